@@ -29,13 +29,13 @@ namespace RmtClient
     {
         /// <summary>
         /// Sets ConfigPath to the folder of the entry executable by cutting the path at its last
-        /// backslash; ConfigFile defaults to RmtClient.cfg in that folder.
+        /// directory separator; ConfigFile defaults to RmtClient.cfg in that folder.
         /// </summary>
         public CfgManger()
         {
             //配置文件默认路径为当前exe目录
             string theFilePath = Assembly.GetEntryAssembly().Location;
-            int posction = theFilePath.LastIndexOf('\\');
+            int posction = theFilePath.LastIndexOf(Path.DirectorySeparatorChar);
             ConfigPath = theFilePath.Substring(0, posction);
             ConfigFile = "RmtClient.cfg";
         }
@@ -101,7 +101,7 @@ namespace RmtClient
             // plus ConfigFile.
             if (!File.Exists(strPath))
             {
-                theFilePath = ConfigPath + "\\" + ConfigFile;
+                theFilePath = Path.Combine(ConfigPath, ConfigFile);
             }
             else
             {
@@ -181,7 +181,7 @@ namespace RmtClient
 
             if (!File.Exists(strPath))
             {
-                theFilePath = ConfigPath + "\\" + ConfigFile;
+                theFilePath = Path.Combine(ConfigPath, ConfigFile);
             }
             else
             {

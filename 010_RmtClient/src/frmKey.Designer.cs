@@ -1771,6 +1771,7 @@ namespace RmtClient
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             this.Name = "frmKey";
             this.Text = "frmKey";
+            this.Load += new System.EventHandler(this.frmKey_Load);
             ((System.ComponentModel.ISupportInitialize)(this.Printview_icon)).EndInit();
             this.KeyFrame.ResumeLayout(false);
             this.ResumeLayout(false);

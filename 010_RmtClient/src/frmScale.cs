@@ -60,8 +60,8 @@ namespace RmtClient
         }
         /// <summary>
         /// Copies one scale into the edit boxes. Each key box is named txtK plus the row digit plus
-        /// the column as one hex digit, so txtK3D is row 3, column 13. Rows 0 and 2 use columns 0
-        /// to 6, row 1 uses columns 0 to 7, and rows 3 to 8 use columns 0 to 13.
+        /// the column as one hex digit, so txtK3D is row 3, column 13. Rows 0 to 2 use columns 0
+        /// to 7, and rows 3 to 8 use columns 0 to 13.
         /// </summary>
         void ShowSelectedScale(CfgScale clScale)
         {
@@ -83,6 +83,7 @@ namespace RmtClient
             this.txtK04.Text = String.Format("0x{0:X2}", clScale.GetKeyset(r, c++));
             this.txtK05.Text = String.Format("0x{0:X2}", clScale.GetKeyset(r, c++));
             this.txtK06.Text = String.Format("0x{0:X2}", clScale.GetKeyset(r, c++));
+            this.txtK07.Text = String.Format("0x{0:X2}", clScale.GetKeyset(r, c++));
             // Each row resets c to 0; the row number must match the digit after txtK in the box
             // names below.
             r = 1;
@@ -104,6 +105,7 @@ namespace RmtClient
             this.txtK24.Text = String.Format("0x{0:X2}", clScale.GetKeyset(r, c++));
             this.txtK25.Text = String.Format("0x{0:X2}", clScale.GetKeyset(r, c++));
             this.txtK26.Text = String.Format("0x{0:X2}", clScale.GetKeyset(r, c++));
+            this.txtK27.Text = String.Format("0x{0:X2}", clScale.GetKeyset(r, c++));
             r = 3;
             c = 0;
             this.txtK30.Text = String.Format("0x{0:X2}", clScale.GetKeyset(r, c++));
@@ -257,6 +259,7 @@ namespace RmtClient
                 cs.SetKeyset(r, c++, Convert.ToByte(this.txtK04.Text, 16));
                 cs.SetKeyset(r, c++, Convert.ToByte(this.txtK05.Text, 16));
                 cs.SetKeyset(r, c++, Convert.ToByte(this.txtK06.Text, 16));
+                cs.SetKeyset(r, c++, Convert.ToByte(this.txtK07.Text, 16));
                 r = 1;
                 c = 0;
                 cs.SetKeyset(r, c++, Convert.ToByte(this.txtK10.Text, 16));
@@ -276,6 +279,7 @@ namespace RmtClient
                 cs.SetKeyset(r, c++, Convert.ToByte(this.txtK24.Text, 16));
                 cs.SetKeyset(r, c++, Convert.ToByte(this.txtK25.Text, 16));
                 cs.SetKeyset(r, c++, Convert.ToByte(this.txtK26.Text, 16));
+                cs.SetKeyset(r, c++, Convert.ToByte(this.txtK27.Text, 16));
                 r = 3;
                 c = 0;
                 cs.SetKeyset(r, c++, Convert.ToByte(this.txtK30.Text, 16));
