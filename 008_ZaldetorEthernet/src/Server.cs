@@ -137,6 +137,8 @@ namespace Zaldetor.Ethernet
 		public void OnRecvCallBack(IAsyncResult ar)
 		{
 			Socket handler		= (Socket) ar.AsyncState;
+			// StopListen has closed this client; its socket can no longer be read.
+			if(IsThreadStop) return;
 			// The key is built before the try, so RemoteEndPoint must still be readable on this
 			// socket.
 			IPEndPoint ipend	= (IPEndPoint) handler.RemoteEndPoint;
@@ -289,7 +291,7 @@ namespace Zaldetor.Ethernet
 
 		public bool IsListen()
 		{
-			return m_sockListen.Connected;
+			return m_sockListen.IsBound;
 		}
 
 		/// <summary>
@@ -321,21 +323,12 @@ namespace Zaldetor.Ethernet
 		}
 
 		/// <summary>
-		/// Connects once to the listening port on this host's first IPv4 address, or loopback if it
-		/// has none, only to unblock Accept.
+		/// Connects once to the listening address and port, or loopback if no address was given, only
+		/// to unblock Accept.
 		/// </summary>
 		private int ConnectListenSrv()
 		{
-            string strSvrIP         = "127.0.0.1";
-
-            foreach (IPAddress ip in Dns.GetHostEntry(Dns.GetHostName()).AddressList)
-            {
-                if (ip.AddressFamily == AddressFamily.InterNetwork)
-                {
-                    strSvrIP        = ip.ToString();
-                    break;
-                }
-            }
+            string strSvrIP         = string.IsNullOrEmpty(m_strIP) ? "127.0.0.1" : m_strIP;
             
             IPEndPoint ipend    = new IPEndPoint(IPAddress.Parse(strSvrIP), m_nPort);
             Socket sock         = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
@@ -365,7 +358,6 @@ namespace Zaldetor.Ethernet
             m_mapClients.Clear();
 			if(IsListen())
 			{
-				m_sockListen.Shutdown(SocketShutdown.Both);
 				m_sockListen.Close();
 				nRet			= ERROR_CODE.SUCCESS;
 			}

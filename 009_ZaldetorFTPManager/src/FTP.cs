@@ -140,7 +140,7 @@ namespace Zaldetor.FTPManager
             // file-name part is used.
             string strFileName = iFileData != null ? iFileData.GetFileName() : string.Empty;
 
-            string currentUri = strUri + GetDestinationFolder(iData);
+            string currentUri = new UriBuilder(strUri) { Port = Port }.Uri.ToString().TrimEnd('/') + GetDestinationFolder(iData);
 
             switch(workType)
             {
@@ -282,10 +282,6 @@ namespace Zaldetor.FTPManager
                 request.Method = WebRequestMethods.Ftp.DeleteFile;
                 FtpWebResponse response = (FtpWebResponse)request.GetResponse();
                 response.Close();
-
-                // On success the data callback fires here and again after the try, so a caller
-                // gets two notifications.
-                m_dgtCallBackRecvData(m_recvFrom, null);
             }
             catch
             {

@@ -1,4 +1,5 @@
 using System;
+using Zaldetor;
 
 namespace GaltaVia
 {

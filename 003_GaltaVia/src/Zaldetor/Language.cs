@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-namespace Zaldetor
+namespace GaltaVia
 {
-    namespace Scale
-    {
         public partial class Language
         {
             static List<Binder> lstBuffer;
@@ -180,7 +178,7 @@ namespace Zaldetor
                 int nCode = 0;
                 if (strCode.Length > 0)
                 {
-                    nCode = Convert.ToUInt16(strCode);
+                    nCode = System.Convert.ToUInt16(strCode);
                 }
                 for (int i = 0; i < lstBuffer.Count; i++)
                 {
@@ -529,7 +527,7 @@ namespace Zaldetor
                         else
                         {
                             btTemp = BitConverter.GetBytes(nCpCode);
-                            btBuffer[nIndex++] = Convert.ToByte(nCpCode);
+                            btBuffer[nIndex++] = System.Convert.ToByte(nCpCode);
                         }
                     }
                 }
@@ -569,7 +567,7 @@ namespace Zaldetor
                         else
                         {
                             btTemp = BitConverter.GetBytes(nCpCode);
-                            btBuffer[nIndex++] = Convert.ToByte(nCpCode);
+                            btBuffer[nIndex++] = System.Convert.ToByte(nCpCode);
                         }
                     }
                 }
@@ -609,7 +607,7 @@ namespace Zaldetor
                         else
                         {
                             btTemp = BitConverter.GetBytes(nCpCode);
-                            btBuffer[nIndex++] = Convert.ToByte(nCpCode);
+                            btBuffer[nIndex++] = System.Convert.ToByte(nCpCode);
                         }
                     }
                 }
@@ -619,5 +617,4 @@ namespace Zaldetor
                 return btResult;
             }
         }
-    }
 }

@@ -838,8 +838,7 @@ namespace Zaldetor
                 {
                     //강제로 꺼버리기
                     INIHandler.SetIniValue(strEXT, strKeyLEVEL, "0", ConfigPath);
-                    // Indexes the map by position i, while LoadConfigFile keys it by field code.
-                    m_mapKindToFieldInfo[i].nLevel = 0;
+                    foreach (FieldInfo field in m_mapKindToFieldInfo.Values.Where(f => f.nIndex == i)) field.nLevel = 0;
                 }
             }
             nRet = 1;
@@ -874,12 +873,11 @@ namespace Zaldetor
 
             foreach (int item in arrField)
             {
-                strKeyEXT = string.Format("{0}{1}_{2}", "PLU_FIELD", item, "LEVEL");
+                strKeyEXT = string.Format("{0}{1}_{2}", "PLU_FIELD", m_mapKindToFieldInfo[item].nIndex, "LEVEL");
                 strValue = INIHandler.GetIniStrValue(strEXT, strKeyEXT, string.Empty, ConfigPath);
                 if (!string.IsNullOrEmpty(strValue) && Convert.ToInt32(strValue) == 0)
                 {
                     INIHandler.SetIniValue(strEXT, strKeyEXT, "2", ConfigPath);
-                    // item is used both as the INI position number and as the map key.
                     m_mapKindToFieldInfo[item].nLevel = 2;
                 }
             }
@@ -889,18 +887,17 @@ namespace Zaldetor
         }
 
         /// <summary>
-        /// Always returns 1. It lists keys 1..Count whose level is above 0, so it assumes keys run
-        /// contiguously from 1.
+        /// Always returns 1. It lists the codes of the fields whose level is above 0.
         /// </summary>
         public int GetPluFieldUse(out List<int> arrField)
         {
             arrField = new List<int>();
             arrField.Clear();
 
-            for (int i = 1; i <= m_mapKindToFieldInfo.Count; i++)
+            foreach (KeyValuePair<int, FieldInfo> item in m_mapKindToFieldInfo)
             {
-                if (m_mapKindToFieldInfo[i].nLevel > 0)
-                    arrField.Add(i);
+                if (item.Value.nLevel > 0)
+                    arrField.Add(item.Key);
             }
 
             return 1;

@@ -1,0 +1,33 @@
+namespace GaltaVia.Data.Structure
+{
+    /// <summary>
+    /// One customer record.
+    /// </summary>
+    public class Customer : IData
+    {
+        public uint nNo;
+        public string strName;
+        public string strTel;
+        public uint nCreditLimit;
+        public string strAdd1;
+        public string strAdd2;
+        public string strAdd3;
+
+        private int m_nSubData;
+
+        public int GetCode()
+        {
+            return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_CUSTOMER_DATA;
+        }
+
+        public int GetSubData()
+        {
+            return m_nSubData;
+        }
+
+        public void SetSubData(int nSubData)
+        {
+            m_nSubData = nSubData;
+        }
+    }
+}

@@ -1,0 +1,48 @@
+namespace GaltaVia.Data.Structure
+{
+    /// <summary>
+    /// One discount record; the sub data picks the discount table the packet is built for.
+    /// </summary>
+    public class Discount : IData
+    {
+        public byte[] arrStartDate;
+        public byte[] arrStartTime;
+        public byte[] arrEndDate;
+        public byte[] arrEndTime;
+        public bool[] arrWeek;
+        public bool blFSP;
+        public uint nPriority;
+        public uint nNo;
+        public string strName;
+        public uint nDeptNo;
+        public uint nPluNo;
+        public ushort nDiscountType;
+        public ushort nPluType;
+        public ushort nTarget1;
+        public ushort nTarget2;
+        public uint nValue1;
+        public uint nValue2;
+
+        private int m_nSubData;
+
+        public Discount()
+        {
+            arrWeek = new bool[7];
+        }
+
+        public int GetCode()
+        {
+            return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_DISCOUNT_DATA;
+        }
+
+        public int GetSubData()
+        {
+            return m_nSubData;
+        }
+
+        public void SetSubData(int nSubData)
+        {
+            m_nSubData = nSubData;
+        }
+    }
+}

@@ -1,0 +1,28 @@
+namespace GaltaVia.Data.Structure
+{
+    /// <summary>
+    /// One part entry of the Korean traceability tables.
+    /// </summary>
+    public class Ktrace_Part : IData
+    {
+        public uint nNo;
+        public string strName;
+
+        private int m_nSubData;
+
+        public int GetCode()
+        {
+            return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_KTRACE_PART_DATA;
+        }
+
+        public int GetSubData()
+        {
+            return m_nSubData;
+        }
+
+        public void SetSubData(int nSubData)
+        {
+            m_nSubData = nSubData;
+        }
+    }
+}

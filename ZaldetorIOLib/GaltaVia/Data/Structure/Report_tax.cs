@@ -1,0 +1,45 @@
+namespace GaltaVia.Data.Structure
+{
+    /// <summary>
+    /// The tax report.
+    /// </summary>
+    public class Report_tax : IData
+    {
+        private const int TAX_KIND_COUNT = 9;             // count guessed: the reply carries the kind as two hex digits
+
+        public int nNo;
+        public ushort nPeriodType;
+        public ushort nScaleID;
+        public ushort[] arrTaxType;
+        public int[] arrTaxRate;
+        public int[] arrTaxPrice;
+        public byte[] arrResetDate;
+        public byte[] arrResetTime;
+
+        private int m_nSubData;
+
+        public Report_tax()
+        {
+            arrResetDate = new byte[3];
+            arrResetTime = new byte[3];
+            arrTaxType = new ushort[TAX_KIND_COUNT];
+            arrTaxRate = new int[TAX_KIND_COUNT];
+            arrTaxPrice = new int[TAX_KIND_COUNT];
+        }
+
+        public int GetCode()
+        {
+            return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_AGGREGATE_DATA;
+        }
+
+        public int GetSubData()
+        {
+            return m_nSubData;
+        }
+
+        public void SetSubData(int nSubData)
+        {
+            m_nSubData = nSubData;
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using Zaldetor;
+
+namespace GaltaVia.Data.Structure
+{
+    /// <summary>
+    /// One job for a scale link: the records (arrData) and the work type going out, the packet bytes (btBuffer);
+    /// coming back, the comm state and the records read.
+    /// </summary>
+    public class SendData : IData
+    {
+        public List<IData> arrData = new List<IData>();
+        public int WorkType;
+        public int CommState;
+        public int CurLanguage;
+        public byte[] btBuffer;
+        public PROTOCOL_TYPE ProtocolType;
+
+        private int m_nSubData;
+
+        public int GetCode()
+        {
+            return 0;
+        }
+
+        public int GetSubData()
+        {
+            return m_nSubData;
+        }
+
+        public void SetSubData(int nSubData)
+        {
+            m_nSubData = nSubData;
+        }
+    }
+}

@@ -1,0 +1,57 @@
+namespace Zaldetor
+{
+    /// <summary>
+    /// Link kinds, as GetKind returns them.
+    /// </summary>
+    public enum MODULE
+    {
+        NET = 1,
+        SERIAL = 2,
+        FTP = 3,
+    }
+
+    /// <summary>
+    /// RecvFrom.Type of the Ethernet links.
+    /// </summary>
+    public static class SCALE_CONNECT_TYPE
+    {
+        public const int CONNECT_ETHERNET = 1;
+        public const int CONNECT_ETHERNET_SERVER = 8;
+    }
+
+    /// <summary>
+    /// Parser family of a scale; each value is the model code.
+    /// </summary>
+    public enum PROTOCOL_TYPE
+    {
+        NONE = 0,
+        P3000 = 3000,
+        P5000 = 5000,
+        P5010 = 5010,
+        P5200 = 5200,
+        P5210 = 5210,
+        P5500 = 5500,
+        P6000 = 6000,
+        P7000 = 7000,
+        P7200 = 7200,
+    }
+
+    /// <summary>
+    /// Results of the link classes and of the receive callback. The codes reported as states have their text in STATE.StateText.
+    /// </summary>
+    public static class ERROR_CODE
+    {
+        public const int UNDEFINED_ERROR = 0;
+        public const int SUCCESS = 1;
+        public const int ZALDETOR_PARSE_FAIL = 0;
+        public const int ZALDETOR_PARSE_COMPLETE = 1;
+        public const int ZALDETOR_PARSE_INACCURATE = 8;
+        public const int ZALDETOR_PARSE_NO_RESPONSE = -79;
+        public const int UNEXPECTED_DATA_SIZE = -105;
+        public const int ZALDETOR_SOCK_NULL_IP = -101;
+        public const int ZALDETOR_SOCK_NULL_PORT = -102;
+        public const int ZALDETOR_SOCK_NON_DEFINED = -103;
+        public const int ZALDETOR_SOCK_NOT_CONNECTED = -104;
+        public const int FAIL_SOCKET_OPEN = -1002;
+    }
+}

@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using GaltaVia;
+using GaltaVia.Data;
+using Model = GaltaVia.Model;
+
+namespace Zaldetor
+{
+    /// <summary>
+    /// Base of the scale links (Ethernet.Client): the model behind the link, its parser family and the data queued to it.
+    /// </summary>
+    public class ScaleDevice : GaltaViaDevice
+    {
+        public PROTOCOL_TYPE ProtocolType { get; set; }
+
+        public List<IData> arrTransData;
+
+        public virtual int SendData(IData iData)
+        {
+            return 0;
+        }
+
+        /// <summary>
+        /// Sets ScaleInfo to the Model class of nModel with strVer as its version, and the parser family; an unknown model leaves ScaleInfo null.
+        /// </summary>
+        public IScale GetScaleOfModel(int nModel, string strVer, PROTOCOL_TYPE nProtocolType)
+        {
+            ProtocolType = nProtocolType;
+            switch (nModel)
+            {
+                case Model.CL3000.Code: ScaleInfo = new Model.CL3000 { Version = strVer }; break;
+                case Model.CL3500.Code: ScaleInfo = new Model.CL3500 { Version = strVer }; break;
+                case Model.CL5000.Code: ScaleInfo = new Model.CL5000 { Version = strVer }; break;
+                case Model.CL5000J.Code: ScaleInfo = new Model.CL5000J { Version = strVer }; break;
+                case Model.CL5200.Code: ScaleInfo = new Model.CL5200 { Version = strVer }; break;
+                case Model.CL5200J.Code: ScaleInfo = new Model.CL5200J { Version = strVer }; break;
+                case Model.CL5500.Code: ScaleInfo = new Model.CL5500 { Version = strVer }; break;
+                case Model.CN1.Code: ScaleInfo = new Model.CN1 { Version = strVer }; break;
+                case Model.CL7000.Code: ScaleInfo = new Model.CL7000 { Version = strVer }; break;
+                case Model.CL7200.Code: ScaleInfo = new Model.CL7200 { Version = strVer }; break;
+                case Model.LP2.Code: ScaleInfo = new Model.LP2 { Version = strVer }; break;
+                case Model.LP2N.Code: ScaleInfo = new Model.LP2N { Version = strVer }; break;
+                case Model.LP15.Code: ScaleInfo = new Model.LP15 { Version = strVer }; break;
+                case Model.LP16.Code: ScaleInfo = new Model.LP16 { Version = strVer }; break;
+                case Model.LP17.Code: ScaleInfo = new Model.LP17 { Version = strVer }; break;
+                case Model.POSCALE.Code: ScaleInfo = new Model.POSCALE { Version = strVer }; break;
+                case Model.CT100.Code: ScaleInfo = new Model.CT100 { Version = strVer }; break;
+                case Model.INDICATOR.Code: ScaleInfo = new Model.INDICATOR { Version = strVer }; break;
+            }
+            return ScaleInfo;
+        }
+    }
+}
+
+/// <summary>
+/// Receive state shared by every scale link (base of Zaldetor.ScaleDevice): the model and the reply being collected.
+/// </summary>
+public class GaltaViaDevice
+{
+    public IScale ScaleInfo { get; set; }
+
+    public byte[] m_arrRecvBuffer;
+    public int m_nRecvExpectSize;
+    public int m_nRecvCurSize;
+}
