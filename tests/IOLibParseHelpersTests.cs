@@ -11,10 +11,10 @@ namespace Tests
         {
             const string version = "1.89.1,1.8,3";
             Assert.True(VERSION.IsCorrectVersion(version, 5200));
-            Assert.Equal(189, VERSION.GetIntMainVer(version));
+            Assert.Equal(189, (int)VERSION.GetIntMainVer(version));
             Assert.Equal(1, VERSION.GetIntSubVer(version));
-            Assert.Equal(108, VERSION.GetIntDataVer(version));
-            Assert.Equal(3, VERSION.GetNation(version));
+            Assert.Equal(108, (int)VERSION.GetIntDataVer(version));
+            Assert.Equal("3", (string)VERSION.GetNation(version));
 
             byte[] frame = Encoding.ASCII.GetBytes("W20F07,");
             Assert.Equal((byte)('W' ^ '2' ^ '0' ^ 'F' ^ '0' ^ '7' ^ ','), CHECKSUM.GetBcc(frame, 0, frame.Length));

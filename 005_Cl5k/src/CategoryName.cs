@@ -8,7 +8,6 @@ using GaltaVia.Data.Structure;
 using Serializeable;
 using SerializeableKeyPad;
 
-using Cl5k.Utility;
 
 namespace Cl5k
 {

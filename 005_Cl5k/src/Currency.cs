@@ -1,21 +1,7 @@
 using Zaldetor;
 using GaltaVia;
-using GaltaVia.Config;
 using GaltaVia.Data;
 using GaltaVia.Data.Structure;
-using GaltaVia.Data.Structure.Member;
-using GaltaVia.Data.List;
-using GaltaVia.Data.List.Member;
-using GaltaVia.Data.List.Core;
-using GaltaVia.Packet.iTask;
-using GaltaVia.Packet.iTask.Extra2000;
-using GaltaVia.Packet.iTask.Extra2400;
-using GaltaVia.Packet.iTask.Extra2500;
-using GaltaVia.Packet.iTask.Factory2000;
-using GaltaVia.Packet.iTask.Factory2400;
-using GaltaVia.Packet.iTask.Factory2500;
-using GaltaVia.Packet.iTask.Factory3300;
-using GaltaVia.Packet.iTask.Factory3500;
 using Zaldetor.Serial;
 using Zaldetor.Ethernet;
 
@@ -135,15 +121,15 @@ namespace Cl5k
         /// </summary>
         public static IData Interprete4Download(int nLanguage, IConnect scaleConnect, byte[] btRecvBuffer, int nRecvSize, ref int nResult)
         {
-            return new Depart();
+            return new GaltaVia.Data.Structure.Depart();
         }
         public static IData Interprete4Upload(int nLanguage, IConnect scaleConnect, byte[] btRecvBuffer, int nRecvSize, ref int nResult)
         {
-            return new Depart();
+            return new GaltaVia.Data.Structure.Depart();
         }
         public static IData Interprete4Delete(int nLanguage, IConnect scaleConnect, byte[] btRecvBuffer, int nRecvSize, ref int nResult)
         {
-            return new Depart();
+            return new GaltaVia.Data.Structure.Depart();
         }
     }
 }

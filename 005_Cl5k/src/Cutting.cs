@@ -581,7 +581,7 @@ namespace Cl5k
 		}
 		public static GaltaVia.Data.IData Interprete4DeleteAll(int nLanguage, byte[] btNowBuffer, int nNowSize, ref IConnect scaleConnect, ref int nResult, ref int nCommState)
 		{
-			SaleMsg nowData = new SaleMsg();
+			GaltaVia.Data.Structure.SaleMsg nowData = new GaltaVia.Data.Structure.SaleMsg();
 			string strData = "";
 			int nI = 0;
 			int nJ = 0;

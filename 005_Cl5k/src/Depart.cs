@@ -5,7 +5,6 @@ namespace Cl5k
     using GaltaVia;
     using GaltaVia.Data;
     using GaltaVia.Data.Structure;
-    using GaltaVia.Comm;
     using Scale = GaltaVia;
     using Ethernet = Zaldetor.Ethernet;
     using Serial = Zaldetor.Serial;

@@ -1,6 +1,9 @@
 using System;
 
 using Zaldetor;
+using Scale = GaltaVia;
+using Ethernet = Zaldetor.Ethernet;
+using Serial = Zaldetor.Serial;
 
 namespace Cl5k
 {

@@ -3,6 +3,8 @@ using Zaldetor;
 using GaltaVia;
 using GaltaVia.Data;
 using GaltaVia.Data.Structure;
+using Ethernet = Zaldetor.Ethernet;
+using Serial = Zaldetor.Serial;
 
 namespace Cl5k
 {
@@ -843,7 +845,7 @@ namespace Cl5k
         /// </summary>
         public static IData Interprete4DeleteAll(int nLanguage, byte[] btNowBuffer, int nNowSize, ref IConnect scaleConnect, ref int nResult, ref int nCommState)
         {
-            SaleMsg data = new SaleMsg();
+            GaltaVia.Data.Structure.SaleMsg data = new GaltaVia.Data.Structure.SaleMsg();
 
             nResult = CheckRecvPacket(btNowBuffer, nNowSize, ref scaleConnect);
             if (nResult != CmdResult.OK)

@@ -2,6 +2,9 @@ using System;
 using Zaldetor;
 using GaltaVia.Data;
 using GaltaVia.Data.Structure;
+using Ethernet = Zaldetor.Ethernet;
+using Serial = Zaldetor.Serial;
+using Scale = GaltaVia;
 
 namespace Cl5k
 {
@@ -721,7 +724,7 @@ namespace Cl5k
 
         public static IData Interprete4DeleteAll(int nLanguage, byte[] btNowBuffer, int nNowSize, ref IConnect scaleConnect, ref int nResult, ref int nCommState)
         {
-            SaleMsg msg = new SaleMsg();
+            GaltaVia.Data.Structure.SaleMsg msg = new GaltaVia.Data.Structure.SaleMsg();
             nResult = CheckRecvPacket(btNowBuffer, nNowSize, ref scaleConnect);
             if (nResult != (int)Scale.SCALE_WORK_RESULT.OK)
                 return msg;

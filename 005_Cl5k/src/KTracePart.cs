@@ -4,7 +4,6 @@ using Zaldetor;
 using GaltaVia;
 using GaltaVia.Data;
 using GaltaVia.Data.Structure;
-using GaltaVia.Command;
 using Zaldetor.Ethernet;
 using Zaldetor.Serial;
 
@@ -730,7 +729,7 @@ namespace Cl5k
         {
             // Delete-all returns a SaleMsg rather than a Ktrace_Part. Callers receive the reply
             // text in its name on success.
-            var pSaleMsg = new SaleMsg(); byte[] btTmp = null; string strTmp = "";
+            var pSaleMsg = new GaltaVia.Data.Structure.SaleMsg(); byte[] btTmp = null; string strTmp = "";
 
             nResult = CheckRecvPacket(btNowBuffer, nNowSize, ref scaleConnect);
 

@@ -878,7 +878,7 @@ namespace Cl5k
         /// </summary>
         public static IData Interprete4DeleteAll(int nLanguage, byte[] btNowBuffer, int nNowSize, ref IConnect scaleConnect, ref int nResult, ref int nCommState)
         {
-            SaleMsg ksData = new SaleMsg();
+            GaltaVia.Data.Structure.SaleMsg ksData = new GaltaVia.Data.Structure.SaleMsg();
 
             nResult = CheckRecvPacket(btNowBuffer, nNowSize, ref scaleConnect);
             if (nResult != GaltaVia.RET.RESULT_SUCCESS)

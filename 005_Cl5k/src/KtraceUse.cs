@@ -784,7 +784,7 @@ namespace Cl5k
         // interprete delete all packet
         static public IData Interprete4DeleteAll(int nLanguage, Byte[] btNowBuffer, int nNowSize, ref IConnect scaleConnect, ref int nResult, ref int nCommState)
         {
-            SaleMsg receive = new SaleMsg();
+            GaltaVia.Data.Structure.SaleMsg receive = new GaltaVia.Data.Structure.SaleMsg();
 
             // 1.check valid packet
             nResult = CheckRecvPacket(btNowBuffer, nNowSize, ref scaleConnect);

@@ -115,7 +115,7 @@ namespace Cl5k
 
         public static IData Interprete4Download(int nLanguage, byte[] btNowBuffer, int nNowSize, ref IConnect scaleConnect, ref int nResult, ref int nCommState)
         {
-            Ingredient data = new Ingredient();
+            GaltaVia.Data.Structure.Ingredient data = new GaltaVia.Data.Structure.Ingredient();
 
             // An empty reply is reported through nCommState as an abnormal operation, leaving
             // nResult unchanged.

@@ -2,22 +2,8 @@ using System;
 
 using Zaldetor;
 using GaltaVia;
-using GaltaVia.Config;
 using GaltaVia.Data;
 using GaltaVia.Data.Structure;
-using GaltaVia.Data.Structure.Member;
-using GaltaVia.Data.List;
-using GaltaVia.Data.List.Member;
-using GaltaVia.Data.List.Core;
-using GaltaVia.Packet.iTask;
-using GaltaVia.Packet.iTask.Extra2000;
-using GaltaVia.Packet.iTask.Extra2400;
-using GaltaVia.Packet.iTask.Extra2500;
-using GaltaVia.Packet.iTask.Factory2000;
-using GaltaVia.Packet.iTask.Factory2400;
-using GaltaVia.Packet.iTask.Factory2500;
-using GaltaVia.Packet.iTask.Factory3300;
-using GaltaVia.Packet.iTask.Factory3500;
 using Zaldetor.Serial;
 using Zaldetor.Ethernet;
 
@@ -845,7 +831,7 @@ namespace Cl5k
         /// </summary>
         public static IData Interprete4DeleteAll(int nLanguage, byte[] btNowBuffer, int nNowSize, ref IConnect scaleConnect, ref int nResult, ref int nCommState)
         {
-            SaleMsg results = new SaleMsg();
+            GaltaVia.Data.Structure.SaleMsg results = new GaltaVia.Data.Structure.SaleMsg();
             nResult = CheckRecvPacket(btNowBuffer, nNowSize, ref scaleConnect);
             if (nResult != RESULT.OK)
             {

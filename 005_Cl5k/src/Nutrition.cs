@@ -944,7 +944,7 @@ namespace Cl5k
 
         public static IData Interprete4DeleteAll(int nLanguage, byte[] btNowBuffer, int nNowSize, ref IConnect scaleConnect, ref int nResult, ref int nCommState)
         {
-            SaleMsg reqRecvData = new SaleMsg();
+            GaltaVia.Data.Structure.SaleMsg reqRecvData = new GaltaVia.Data.Structure.SaleMsg();
             nResult = CheckRecvPacket(btNowBuffer, nNowSize, ref scaleConnect);
             if (nResult != (int)ResultOfRecvPacket.CHECK_SUCCESS)
             {

@@ -642,7 +642,7 @@ namespace Cl5k
 
         public static IData Interprete4DeleteAll(int nLanguage, byte[] btNowBuffer, int nNowSize, ref IConnect scaleConnect, ref int nResult, ref int nCommState)
         {
-            SaleMsg data = new SaleMsg();
+            GaltaVia.Data.Structure.SaleMsg data = new GaltaVia.Data.Structure.SaleMsg();
             nResult = CheckRecvPacket(btNowBuffer, nNowSize, ref scaleConnect);
 
             if (nResult != 1) // 1 means RECEIVED

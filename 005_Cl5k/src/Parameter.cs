@@ -133,7 +133,7 @@ namespace Cl5k
                 nTareNo = ((ScaleDevice)(Serial.Port)scaleConnect).LastUploadNo;
             }
 
-            ((Tare)sendData).nNo = (uint)(nTareNo + 1);
+            ((GaltaVia.Data.Structure.Tare)sendData).nNo = (uint)(nTareNo + 1);
         }
 
         /// <summary>
@@ -539,7 +539,7 @@ namespace Cl5k
             VERSION.GetIntDataVer(strModel);
             VERSION.GetIntMainVer(strModel);
 
-            Tare pData = (Tare)sendData;
+            GaltaVia.Data.Structure.Tare pData = (GaltaVia.Data.Structure.Tare)sendData;
 
             if (pData.nNo < 1)
             {
@@ -1258,7 +1258,7 @@ namespace Cl5k
         /// </summary>
         public static IData Interprete4Delete(int nLanguage, byte[] btNowBuffer, int nNowSize, ref IConnect scaleConnect, ref int nResult, ref int nCommState)
         {
-            Tare outData = new Tare();
+            GaltaVia.Data.Structure.Tare outData = new GaltaVia.Data.Structure.Tare();
 
             nResult = CheckRecvPacket(btNowBuffer, nNowSize, ref scaleConnect);
             if (1 != nResult)
@@ -1353,7 +1353,7 @@ namespace Cl5k
         /// </summary>
         public static IData Interprete4DeleteAll(int nLanguage, byte[] btNowBuffer, int nNowSize, ref IConnect scaleConnect, ref int nResult, ref int nCommState)
         {
-            SaleMsg outData = new SaleMsg();
+            GaltaVia.Data.Structure.SaleMsg outData = new GaltaVia.Data.Structure.SaleMsg();
 
             nResult = CheckRecvPacket(btNowBuffer, nNowSize, ref scaleConnect);
             if (1 != nResult)

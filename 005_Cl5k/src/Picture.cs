@@ -4,9 +4,9 @@ using Zaldetor.Ethernet;
 using GaltaVia;
 using GaltaVia.Data;
 
-using System.Windows.Forms;
 
 using KeyPad;
+using Scale = GaltaVia;
 
 namespace Cl5k
 {

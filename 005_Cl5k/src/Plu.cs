@@ -4,6 +4,9 @@ using System.Linq;
 using System.Text;
 using Zaldetor;
 using GaltaVia;
+using Scale = GaltaVia;
+using Ethernet = Zaldetor.Ethernet;
+using Serial = Zaldetor.Serial;
 
 
 namespace Cl5k

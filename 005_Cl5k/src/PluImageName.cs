@@ -310,7 +310,7 @@ namespace Cl5k
 
         public static GaltaVia.Data.IData Interprete4Download(int nLanguage, byte[] btNowBuffer, int nNowSize, ref Zaldetor.IConnect scaleConnect, ref int nResult, ref int nCommState)
         {
-            Plu clResult = new Plu();
+            GaltaVia.Data.Structure.Plu clResult = new GaltaVia.Data.Structure.Plu();
 
             if (btNowBuffer == null || nNowSize == 0)
             {

@@ -126,7 +126,7 @@ namespace Cl5k
             // The firmware and data versions are read here but do not change the packet layout.
             int nForeignVer = VERSION.GetIntDataVer(strVersion);
 
-            string[] arrFirmwareVer = VERSION.GetStrFwVer(strVersion);
+            string[] arrFirmwareVer = VERSION.GetStrFwVer(strVersion).Split('.');
 
             GaltaVia.Data.Structure.ScaleConfig sendInfo = sendData as GaltaVia.Data.Structure.ScaleConfig;
 

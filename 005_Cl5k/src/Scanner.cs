@@ -5,6 +5,7 @@ using Zaldetor.Serial;
 using GaltaVia;
 using GaltaVia.Data;
 using GaltaVia.Data.Structure;
+using Scale = GaltaVia;
 
 namespace Cl5k
 {
@@ -880,7 +881,7 @@ namespace Cl5k
         {
             // Delete-all replies are returned as a SaleMsg, not a ScannerMap, so callers must not
             // cast the result to ScannerMap.
-            SaleMsg recvDataMap = new SaleMsg();
+            GaltaVia.Data.Structure.SaleMsg recvDataMap = new GaltaVia.Data.Structure.SaleMsg();
 
             nResult = CheckRecvPacket(btNowBuffer, nNowSize, ref scaleConnect);
 

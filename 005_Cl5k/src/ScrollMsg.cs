@@ -2174,7 +2174,7 @@ namespace Cl5k
         /// <returns>처리결과 Message데이터</returns>
         public static IData Interprete4DeleteAll(int nLanguage, byte[] btNowBuffer, int nNowSize, ref IConnect scaleConnect, ref int nResult, ref int nCommState)
         {
-            SaleMsg clRtnData = new SaleMsg();
+            GaltaVia.Data.Structure.SaleMsg clRtnData = new GaltaVia.Data.Structure.SaleMsg();
             nResult = CheckRecvPacket(btNowBuffer, nNowSize, ref scaleConnect);
             if (nResult != 1)
             {

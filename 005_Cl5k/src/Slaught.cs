@@ -828,7 +828,7 @@ namespace Cl5k
                         int nNowSize, ref IConnect scaleConnect,
                             ref int nResult, ref int nCommState)
         {
-            SaleMsg data = new SaleMsg();
+            GaltaVia.Data.Structure.SaleMsg data = new GaltaVia.Data.Structure.SaleMsg();
             nResult = CheckRecvPacket(btNowBuffer, nNowSize, ref scaleConnect);
             if (nResult != 1)
             {

@@ -3,11 +3,10 @@ using Zaldetor;
 using GaltaVia;
 using GaltaVia.Data;
 using GaltaVia.Data.Structure;
+using Ethernet = Zaldetor.Ethernet;
+using Serial = Zaldetor.Serial;
 
-using Zaldetor.ReadScaleLibrary;
-using Zaldetor.WriteScaleLibrary;
 
-using ZaldetorLib;
 
 namespace Cl5k
 {
@@ -905,7 +904,7 @@ namespace Cl5k
         public static IData Interprete4DeleteAll(int nLanguage, byte[] btNowBuffer, int nNowSize, ref IConnect scaleConnect, ref int nResult, ref int nCommState)
         {
             // Returns a SaleMsg rather than a Store; callers must not cast the result to Store.
-            SaleMsg interpreteData = new SaleMsg();
+            GaltaVia.Data.Structure.SaleMsg interpreteData = new GaltaVia.Data.Structure.SaleMsg();
 
             nResult = CheckRecvPacket(btNowBuffer, nNowSize, ref scaleConnect);
 

@@ -844,7 +844,7 @@ namespace Cl5k
 		/// <param name="nCommState">[out] 수신한 Buffer를 해석한 응답상태</param>
 		public static IData Interprete4DeleteAll(int nLanguage, byte[] btNowBuffer, int nNowSize, ref IConnect scaleConnect, ref int nResult, ref int nCommState)
         {
-            SaleMsg saleMsg = new SaleMsg();
+            GaltaVia.Data.Structure.SaleMsg saleMsg = new GaltaVia.Data.Structure.SaleMsg();
 
             // 유효한 데이터인지 판단
             nResult = CheckRecvPacket(btNowBuffer, nNowSize, ref scaleConnect);

@@ -1,6 +1,5 @@
 using Zaldetor;
 using Zaldetor.Ethernet;
-using Zaldetor.Part;
 using GaltaVia;
 using GaltaVia.Data;
 using GaltaVia.Data.Structure;

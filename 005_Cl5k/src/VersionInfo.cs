@@ -4,6 +4,8 @@ using System.Text;
 
 using Zaldetor;
 using GaltaVia.Data.Structure;
+using Ethernet = Zaldetor.Ethernet;
+using Serial = Zaldetor.Serial;
 
 namespace Cl5k
 {

@@ -18,18 +18,6 @@ namespace Cl5k
         SEND_CONTINUE = 6,
     }
 
-    internal enum COMM_STATE
-    {
-        RECEIVE = 1,
-        SEND = 6,
-    }
-
-    internal enum CONNECT
-    {
-        SCALE_ETHERNET = 1,
-        SCALE_COM = 2,
-    }
-
     internal static class CONNECT_KIND
     {
         public const int ETHERNET = 1;
@@ -337,13 +325,6 @@ namespace Cl5k
             MANUAL_DELETE = 5000,
             MANUAL_DELETE_ALL = 5001,
         }
-    }
-
-    internal static class ERROR
-    {
-        public const int SELF_NOT_SET = 0x50;
-        public const int KEY_POLE_NOT_SET = 0x51;
-        public const int MODEL_NOT_MATCH = 0x52;
     }
 
     internal enum ERRORCODE
@@ -1022,22 +1003,6 @@ namespace Cl5k
     internal static class WorkParam
     {
         public const int KEY_MAX_CATEGORY = 100;
-    }
-
-    internal static class WorkType
-    {
-        public const int DOWNLOAD = 1000;
-        public const int UPLOAD = 2000;
-        public const int UPLOAD_ONE = 2001;
-        public const int UPLOAD_ALL = 2002;
-        public const int DELETE_ONE = 5000;
-        public const int DELETE = 5001;
-        public const int WRITE_STORE_DOWNLOAD = 1000;
-        public const int WRITE_STORE_UPLODAD = 2000;
-        public const int WRITE_STORE_UPLODAD_ONE = 2001;
-        public const int WRITE_STORE_UPLOAD_ALL = 2002;
-        public const int WRITE_STORE_DELETE = 5000;
-        public const int WRITE_STORE_DELETE_ALL = 5001;
     }
 
     internal enum WorkTypeInfo

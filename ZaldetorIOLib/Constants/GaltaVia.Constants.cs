@@ -26,6 +26,7 @@ namespace GaltaVia
         public const int WriteReadError = -84;
         public const int InvalidScale = -1004;
         public const int SYKECHECKERROR = -254;
+        public const int Idle = 1;                  // 006 SaleMsg: state of a good reply; ChangeStateForUploadAll maps it to -101
     }
 
     internal enum DEVICEKIND
@@ -162,5 +163,97 @@ namespace GaltaVia.Data
         public const int PACKET_COMPLETE = 1;
         public const int PACKET_INCOMPLETE = 8;
         public const int PACKET_ERROR = -97;
+        public const int Sucess = 1;                // 006 ScrollMsg
+        public const int Fail = 0;
+        public const int NoNoInFile = -1003;        // number 0 in the data: wrong parameter
+    }
+
+    /// <summary>Comm states of 005 Label (RECEIVE, SEND) and 006 Tax; moved here from Cl5k so both files see one declaration.</summary>
+    internal enum COMM_STATE
+    {
+        RECEIVE = 1,
+        SEND = 6,
+        FINISH = 1,                 // good reply
+        IDLESTATUS_BYTE = -101,     // upload all: ask for the next entry
+        INTERNAL_TAX_NONE = -99,    // entry number 0: end of the list
+        RESPONSE_TIMEOUT = -97,     // nothing received
+        BCC_ERROR = -254,
+        ERROR_SCALE_ONLY = -254,    // scale code 0xFE
+        TAX_DOWNLOADING = -89,      // scale code 0x99
+        TAX_FILLDONE = -95,         // scale code 0x95, entry number 0xFFFF
+    }
+
+    /// <summary>Connection kinds of 005 LabelDeletion and 006 Key; moved here from Cl5k so both files see one declaration.</summary>
+    internal enum CONNECT
+    {
+        SCALE_ETHERNET = 1,
+        SCALE_COM = 2,
+        ETHERNET = 1,
+        SERIAL = 2,
+    }
+
+    /// <summary>Scale error bytes of 005 Key and result/state codes of 006 Key; moved here from Cl5k so both files see one declaration.</summary>
+    internal static class ERROR
+    {
+        public const int SELF_NOT_SET = 0x50;
+        public const int KEY_POLE_NOT_SET = 0x51;
+        public const int MODEL_NOT_MATCH = 0x52;
+        public const int NO_EXSIT_DEPARTMENT = -1003;   // department number 0: wrong parameter
+        public const int NO_EXIST_RESPONSE = -97;       // comment in 006 Key.cs
+        public const int NAK_NOT_EXIST_ERR = -84;       // comment in 006 Key.cs
+        public const int CHILD_ERR = -89;               // scale code 0x99, comment in 006 Key.cs
+        public const int DATA_FULL = -95;               // scale code 0x95, comment in 006 Key.cs
+    }
+}
+
+// Names 006 report.cs writes fully qualified as GaltaVia.Packet.X.
+namespace GaltaVia.Packet
+{
+    /// <summary>Comm states of the 5010 report parser.</summary>
+    internal static class CommState
+    {
+        public const int STATE_OK = 1;
+        public const int STATE_RECV_DATA_BCC_ERR = -254;
+        public const int STATE_WORKTYPE_ERR = -101;     // good record before the type's last number: ask for the next one
+        public const int STATE_REPEAT_END = 3;          // last number reached: must equal ProtocolState.PROTOCOL_SYNC_STATE_WAIT_LAST_RESPONSE
+    }
+
+    /// <summary>Report data types and the error-reply length of the 5010 report parser.</summary>
+    internal static class ENUM
+    {
+        /// <summary>Report data types: the GetCode() of Report_* (ENUM_SCALE_TYPE.FLAG_FOR_*, 61-69 as the comments in report.cs).</summary>
+        internal enum DATA_TYPE
+        {
+            SCALESTAT = 61,
+            CLERK = 62,
+            PLU = 63,
+            NONPLU = 64,
+            GROUP = 65,
+            DEPT = 66,
+            HOURLY = 67,
+            TAX = 68,
+            DELETE = 69,
+        }
+
+        /// <summary>Length word of an error reply (its code follows at offset 14).</summary>
+        internal enum ERROR_CODE
+        {
+            WORK_TYPE_ERR = 5,
+        }
+    }
+
+    /// <summary>Upload-all end markers of the report parser (record number 0 and 0xFFFF).</summary>
+    internal enum PLURequestAll2Error
+    {
+        PLU_REQUEST_ALL_ERROR_END_ALL_TIMES = -99,
+        PLU_REQUEST_ALL_ERROR_NONE = -95,
+    }
+
+    /// <summary>Work types of the report builder, as 003's WORK.</summary>
+    internal enum WORK_TYPE
+    {
+        UPLOAD_ALL = 2002,
+        DELETE_ONE = 5000,
+        DELETE_ALL = 5001,
     }
 }

@@ -6,7 +6,7 @@ namespace GaltaVia
     public interface IScale
     {
         int GetKind();
-        int GetModel();
+        CodeValue GetModel();
         int GetNation();
         string GetName();
         string GetVersion();

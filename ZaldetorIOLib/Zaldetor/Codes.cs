@@ -16,6 +16,7 @@ namespace Zaldetor
     public static class SCALE_CONNECT_TYPE
     {
         public const int CONNECT_ETHERNET = 1;
+        public const int CONNECT_SERIAL = 2;
         public const int CONNECT_ETHERNET_SERVER = 8;
     }
 

@@ -46,3 +46,24 @@ public static class ObjectExtension
         }
     }
 }
+
+/// <summary>
+/// Hex text conversion for the interpreters (an extension, also called as Extensions.ConvertHexStringTo).
+/// </summary>
+internal static class Extensions
+{
+    /// <summary>
+    /// The hex text as T ("1A".ConvertHexStringTo&lt;int&gt;(0) gives 26), or tDefault when it does not convert.
+    /// </summary>
+    public static T ConvertHexStringTo<T>(this string strValue, T tDefault)
+    {
+        try
+        {
+            return (T)System.Convert.ChangeType(System.Convert.ToInt64(strValue.Trim(), 16), typeof(T));
+        }
+        catch
+        {
+            return tDefault;
+        }
+    }
+}

@@ -8,6 +8,9 @@ namespace Zaldetor
     /// </summary>
     public interface IConnect
     {
+        const int KIND_NETWORK = 1;
+        const int KIND_SERIAL = 2;
+
         int GetKind();
         int GetCode();
         string GetName();

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using GaltaVia;
 using GaltaVia.Data;
+using GaltaVia.Data.Structure;
 using Model = GaltaVia.Model;
 
 namespace Zaldetor
@@ -52,13 +53,34 @@ namespace Zaldetor
 }
 
 /// <summary>
-/// Receive state shared by every scale link (base of Zaldetor.ScaleDevice): the model and the reply being collected.
+/// Work state shared by every scale link (base of Zaldetor.ScaleDevice): the model, the work in progress with its
+/// counters and backups, and the reply being collected.
 /// </summary>
 public class GaltaViaDevice
 {
     public IScale ScaleInfo { get; set; }
 
+    public int WorkType { get; set; }
+    public int WorkData { get; set; }
+    public int WorkDataSub { get; set; }
+    public int CountOnMultiSend { get; set; }
+    public int SendCountInOneStep { get; set; }
+    public int SendCountInOneData { get; set; }
+    public int RecvCountInOneData { get; set; }
+    public int TotalSendCount { get; set; }
+    public int SendStep { get; set; }
+    public int SendKeyCategory { get; set; }
+    public int RecvDataSize { get; set; }
+    public int LastUploadNo { get; set; }
+    public bool IsSendRemain { get; set; }
+    public bool IsRecvRemain { get; set; }
+    public SendData BackupSendData { get; set; }
+    public SendData BackupUploadData { get; set; }
+    public SendData TempData { get; set; }
+    public Label_info LabelInfo { get; set; }
+
     public byte[] m_arrRecvBuffer;
     public int m_nRecvExpectSize;
     public int m_nRecvCurSize;
+    public byte[] m_arrBackBuffer;
 }

@@ -17,6 +17,12 @@ namespace GaltaVia
         /// </summary>
         public const int IDUSTRIAL = 3;
 
+        // Link kinds, as IConnect.GetKind returns them.
+        public const int ETHERNET = 1;
+        public const int SERIAL = 2;
+        public const int eNET = 1;
+        public const int eSERIAL = 2;
+
         public const int SCALE_BENCH = 1;
         public const int SCALE_POLE = 2;
         public const int SCALE_HANGING = 3;
@@ -140,7 +146,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             /// <summary>
             /// Derived on each call from Version rather than stored, so changing Version changes
@@ -183,7 +189,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             public int GetNation() { return VERSION.GetNation(Version); }
 
@@ -233,7 +239,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             public string GetName() { return Name; }
 
@@ -277,7 +283,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             public int GetNation() { return VERSION.GetNation(Version); }
 
@@ -311,7 +317,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             public int GetNation() { return VERSION.GetNation(Version); }
 
@@ -354,7 +360,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             public string GetName() { return Name; }
 
@@ -397,7 +403,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             public string GetName() { return Name; }
 
@@ -440,7 +446,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             public string GetName() { return Name; }
 
@@ -484,7 +490,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             public string GetName() { return Name; }
 
@@ -527,7 +533,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             public string GetName() { return Name; }
 
@@ -571,7 +577,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             public string GetName() { return Name; }
 
@@ -611,7 +617,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             public string GetName() { return Name; }
 
@@ -651,7 +657,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             public string GetName() { return Name; }
 
@@ -694,7 +700,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             public string GetName() { return Name; }
 
@@ -738,7 +744,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             public string GetName() { return Name; }
 
@@ -775,7 +781,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             public int GetNation() { return VERSION.GetNation(Version); }
 
@@ -813,7 +819,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             public int GetNation() { return VERSION.GetNation(Version); }
 
@@ -853,7 +859,7 @@ namespace GaltaVia
 
             public int GetKind() { return Type; }
 
-            public int GetModel() { return Code; }
+            public CodeValue GetModel() { return Code; }
 
             public int GetNation() { return VERSION.GetNation(Version); }
 

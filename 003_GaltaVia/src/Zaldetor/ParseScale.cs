@@ -162,7 +162,9 @@ namespace Zaldetor
 
         public const int UPLOAD = 2000;
 	    public const int UPLOAD_ONE = 2001;
+        public const int UPLOADONE = 2001;
 	    public const int UPLOAD_ALL = 2002;
+        public const int UPLOADWITHOUTDELETE = 2002;
         public const int TRANSACTION = 3000;
         public const int SCAN = 4000;
         public const int DELETE_ONE = 5000;
@@ -193,6 +195,7 @@ namespace Zaldetor
         public const int CL5K_MAIN_118 = 118;	// CL5000 MAIN
         public const int CL5K_MAIN_126 = 126;	// CL5000 MAIN
         public const int CL5K_MAIN_131 = 131;	// CL5000 MAIN
+        public const int MAINVER_131 = 131;
         public const int CL5K_MAIN_134 = 134;	// CL5000 MAIN
         public const int CL5K_MAIN_135 = 135;	// CL5000 MAIN
         public const int CL5K_MAIN_181 = 136;	// CL5000 MAIN
@@ -293,7 +296,7 @@ namespace Zaldetor
         /// 105, and "2.7.0" becomes 207. Input shorter than 5 characters after trimming gives 0.
         /// The firmware part needs at least two numeric dot parts, or Convert/indexing throws.
         /// </summary>
-        public static int GetIntMainVer(string strVersion)
+        public static GaltaVia.CodeValue GetIntMainVer(string strVersion)
         {
             int nMainVer = 0; // "MM.mm"
 
@@ -350,7 +353,7 @@ namespace Zaldetor
         /// second part, so "20.3" gives 2003. With three or more parts strTmpVer still holds the
         /// raw text, and the final Convert then throws on the dots.
         /// </summary>
-        public static int GetIntDataVer(string strVersion)
+        public static GaltaVia.CodeValue GetIntDataVer(string strVersion)
         {
             int nDataVer = 0; // "YYMM"
 
@@ -379,7 +382,7 @@ namespace Zaldetor
         /// Nation is the third comma part, compared with the CL5K_COUNTRY_* values. An empty third
         /// part gives 0, fewer than three parts throws, and a null or empty string gives 0.
         /// </summary>
-        public static int GetNation(string strVersion)
+        public static GaltaVia.CodeValue GetNation(string strVersion)
         {
             int nNation = 0;
             if (!string.IsNullOrEmpty(strVersion))

@@ -1,6 +1,5 @@
 using System.Text;
 
-using Zaldetor.Net;
 using Zaldetor.Serial;
 using GaltaVia;
 using GaltaVia.Data;
