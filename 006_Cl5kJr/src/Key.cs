@@ -3,7 +3,6 @@ using System.Text;
 using Zaldetor;
 using Zaldetor.Ethernet;
 using Zaldetor.Serial;
-using GaltaVia.Firmware;
 using GaltaVia.Data;
 
 namespace Cl5kJr

@@ -4,6 +4,8 @@ using Zaldetor;
 using GaltaVia;
 using GaltaVia.Data;
 using GaltaVia.Data.Structure;
+using Ethernet = Zaldetor.Ethernet;
+using Serial = Zaldetor.Serial;
 
 namespace Cl5kJr
 {

@@ -3,8 +3,8 @@ using System.Text;
 using Zaldetor;
 using GaltaVia.Data;
 using GaltaVia.Data.Structure;
-using GaltaVia.Data.Command;
-using GaltaVia.Data.Command.Arg;
+using Ethernet = Zaldetor.Ethernet;
+using Serial = Zaldetor.Serial;
 
 namespace Cl5kJr
 {

@@ -1,10 +1,7 @@
 using Zaldetor;
 using Zaldetor.Ethernet;
-using Zaldetor.Extensions;
 using GaltaVia;
 using GaltaVia.Data;
-using GaltaVia.Data.Expanded;
-using GaltaVia.Data.Extension;
 using GaltaVia.Data.Structure;
 using Zaldetor.Serial;
 using System;

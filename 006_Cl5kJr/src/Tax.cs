@@ -4,10 +4,10 @@ namespace Cl5kJr
    using System.Text;
 
    using Zaldetor;
-   using GaltaVia.ComDef;
    using GaltaVia.Data;
    using GaltaVia.Data.Structure;
    using Zaldetor.Serial;
+   using Ethernet = Zaldetor.Ethernet;
 
    //-------------------------------------------------------------------------
 

@@ -5,8 +5,6 @@ using System.IO.Ports;
 using Zaldetor;
 using Zaldetor.Serial;
 using Zaldetor.Ethernet;
-using Zaldetor.Log;
-using Zaldetor.Query;
 using GaltaVia;
 using GaltaVia.Data.Structure;
 using Data = GaltaVia.Data;

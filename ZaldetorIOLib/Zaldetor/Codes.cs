@@ -55,4 +55,27 @@ namespace Zaldetor
         public const int ZALDETOR_SOCK_NOT_CONNECTED = -104;
         public const int FAIL_SOCKET_OPEN = -1002;
     }
+
+    /// <summary>
+    /// Result and comm state of a parsed reply as Scales and 006 read them, with the values of STATE.
+    /// </summary>
+    public enum ProtocolState
+    {
+        PROTOCOL_SYNC_STATE_FAIL = STATE.FAIL,
+        PROTOCOL_SYNC_STATE_SUCCESS = STATE.SUCCESS,
+        PROTOCOL_SYNC_STATE_WAIT_LAST_RESPONSE = 3,
+        PROTOCOL_SYNC_STATE_WAIT_RESPONSE_MANUAL_LABELS = STATE.SOCK_RECV_REMAIN,
+        PROTOCOL_SYNC_STATE_WAIT_RESPONSE = STATE.SOCK_NEED_MORE_PACKET,
+        PROTOCOL_SYNC_STATE_REBOOT = STATE.SUCCESS_NEED_REBOOTSCALE,
+        PROTOCOL_SYNC_STATE_DISCONNECT = STATE.SUCCESS_NEED_DISCONNECT,
+        PROTOCOL_SYNC_STATE_WAIT_RESPONE_EMPTY = STATE.SCALE_ERR_EMPTY,
+        frameACK = STATE.SUCCESS,
+        SuccessReceived = STATE.SUCCESS,
+        EndOfWork = STATE.SUCCESS,
+        AckToUpperDevice = STATE.SCALE_ERR_GO_NEXT,
+        DataCommState_AllItemTransmissionCompleted = STATE.SCALE_ERR_ENDOFDATA,
+        DataCommState_AllItemErrorCanNotRead = STATE.SCALE_ERR_UNKNOWNDATA,
+        DataCommState_PCSendingFailure = STATE.SCALE_ERR_PACKET,
+        Recvchecksum_Error = STATE.SCALE_ERR_CHECKSUM,
+    }
 }

@@ -11,6 +11,15 @@ namespace Zaldetor
     /// </summary>
     public class ScaleDevice : GaltaViaDevice
     {
+        public const int KIND_CLIENT = 1;
+        public const int KIND_PORT = 2;
+
+        public enum CONNECT
+        {
+            ETHERNET = 1,
+            COMM = 2,
+        }
+
         public PROTOCOL_TYPE ProtocolType { get; set; }
 
         public List<IData> arrTransData;

@@ -4,9 +4,6 @@ using System.IO.Ports;
 using Zaldetor;
 using Zaldetor.Ethernet;
 using Zaldetor.Serial;
-using Zaldetor.Log;
-using Zaldetor.Db;
-using Zaldetor.Query;
 using GaltaVia;
 using GaltaVia.Data.Structure;
 
