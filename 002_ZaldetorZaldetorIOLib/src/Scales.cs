@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using GaltaVia;
 using Zaldetor.Interpreter;
 using GaltaVia.Data.Structure;
+using Plu = GaltaVia.Data.Structure.Plu;
 using GaltaVia.Data;
 using Zaldetor.Ethernet;
 using Zaldetor.Serial;
@@ -854,11 +855,11 @@ namespace Zaldetor.ZaldetorIOLib
                             case PROTOCOL_TYPE.P7000:
                             case PROTOCOL_TYPE.P7200:
                                 LibCl5k libCl5k = new LibCl5k(m_libConfig);
-                                clData.btBuffer = libCl5k.GenerateSendData(m_nLanguage, scale, (clData.arrData[nDataCount]), out nLength);
+                                clData.btBuffer = libCl5k.GenerateSendData(m_nLanguage, scale, (clData.arrData[nDataCount]), ref nLength);
                                 break;
                             case PROTOCOL_TYPE.P5010:
                                 LibCl5kJr libCl5kJr = new LibCl5kJr(m_libConfig);
-                                clData.btBuffer = libCl5kJr.GenerateSendData(m_nLanguage, scale, (clData.arrData[nDataCount]), out nLength);
+                                clData.btBuffer = libCl5kJr.GenerateSendData(m_nLanguage, scale, (clData.arrData[nDataCount]), ref nLength);
                                 break;
                         }
 
@@ -1102,11 +1103,11 @@ namespace Zaldetor.ZaldetorIOLib
                             case PROTOCOL_TYPE.P7000:
                             case PROTOCOL_TYPE.P7200:
                                 LibCl5k libCl5k = new LibCl5k(m_libConfig);
-                                clData.btBuffer = libCl5k.GenerateSendData(m_nLanguage, scale, clData.arrData[nDataPos], out nLength);
+                                clData.btBuffer = libCl5k.GenerateSendData(m_nLanguage, scale, clData.arrData[nDataPos], ref nLength);
                                 break;
                             case PROTOCOL_TYPE.P5010:
                                 LibCl5kJr libCl5kJr = new LibCl5kJr(m_libConfig);
-                                clData.btBuffer = libCl5kJr.GenerateSendData(m_nLanguage, scale, clData.arrData[nDataPos], out nLength);
+                                clData.btBuffer = libCl5kJr.GenerateSendData(m_nLanguage, scale, clData.arrData[nDataPos], ref nLength);
                                 break;
                         }
 
@@ -1321,11 +1322,11 @@ namespace Zaldetor.ZaldetorIOLib
                     case PROTOCOL_TYPE.P7200:
                         LibCl5k libCl5k = new LibCl5k(m_libConfig);
                         libCl5k.SetDtNutriRecvFromDB(new DtNutriDataRecvFromDBDelegate(OnDtNutriDataFromCommManager));
-                        clData = libCl5k.InterpreteRecvData(m_nLanguage, arrBuffer, clRecvFrom.RecvSize, ref clConnect, out protocolRecvSyncState, out nCommState);
+                        clData = libCl5k.InterpreteRecvData(m_nLanguage, arrBuffer, clRecvFrom.RecvSize, ref clConnect, ref protocolRecvSyncState, ref nCommState);
                         break;
                     case PROTOCOL_TYPE.P5010:
                         LibCl5kJr libCl5kJr = new LibCl5kJr(m_libConfig);
-                        clData = libCl5kJr.InterpreteRecvData(m_nLanguage, arrBuffer, clRecvFrom.RecvSize, ref clConnect, out protocolRecvSyncState, out nCommState);
+                        clData = libCl5kJr.InterpreteRecvData(m_nLanguage, arrBuffer, clRecvFrom.RecvSize, ref clConnect, ref protocolRecvSyncState, ref nCommState);
                         break;
                 }
 
@@ -1371,7 +1372,7 @@ namespace Zaldetor.ZaldetorIOLib
 
                             if ((int)DATA_TYPE.LABELINFO == nWorkData)
                             {
-                                if (m_Application != null)
+                                if (m_Application != null && m_Application.InvokeRequired == true)
                                 {
                                     //DO NOT EDIT
                                     if (m_Application.InvokeRequired == true)
@@ -1472,7 +1473,7 @@ namespace Zaldetor.ZaldetorIOLib
                             Plu pluSend = (Plu)scale.BackupUploadData.arrData[0];
                             pluSend.deptNo4DirectNutri = pluToAddNutriFact.nDepart;
                             pluSend.pluNo4DirectNutri = pluToAddNutriFact.nPLU;
-                            scale.BackupSendData.arrData[0] = pluSend;
+                            scale.BackupUploadData.arrData[0] = pluSend;
                         }
                         nResult = SendDataToScale(strKey, scale.BackupUploadData);
                         clData.arrData.Add(InterpretedData);
@@ -1499,10 +1500,6 @@ namespace Zaldetor.ZaldetorIOLib
                             if (nCommState == (int)ProtocolState.PROTOCOL_SYNC_STATE_WAIT_LAST_RESPONSE)
                             {
                                 clData.CommState = (int)ProtocolState.PROTOCOL_SYNC_STATE_SUCCESS;
-                            }
-                            else
-                            {
-                                clData.CommState = -98;      // NETLIST - EMPTY
                             }
                         }
                         clData.WorkType = scale.WorkType;
@@ -1671,7 +1668,7 @@ namespace Zaldetor.ZaldetorIOLib
                 // Client app에게 callback발생시킴
                 if (null != m_dgtRecvToApp)
                 {
-                    if (m_Application != null)
+                    if (m_Application != null && m_Application.InvokeRequired == true)
                     {
                         //DO NOT EDIT
                         if (m_Application.InvokeRequired == true)
@@ -1828,7 +1825,7 @@ namespace Zaldetor.ZaldetorIOLib
                 // Client app에게 callback 발생시킴
                 if (null != m_dgtRecvToApp)
                 {
-                    if (m_Application != null)
+                    if (m_Application != null && m_Application.InvokeRequired == true)
                     {
                         //DO NOT EDIT
                         if (m_Application.InvokeRequired == true)

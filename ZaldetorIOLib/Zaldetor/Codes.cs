@@ -78,4 +78,28 @@ namespace Zaldetor
         DataCommState_PCSendingFailure = STATE.SCALE_ERR_PACKET,
         Recvchecksum_Error = STATE.SCALE_ERR_CHECKSUM,
     }
+
+    /// <summary>
+    /// Builder result that means more packets of the same record follow (STATE.SOCK_SEND_REMAIN).
+    /// </summary>
+    internal enum PACKET_SIZE
+    {
+        Send_GroupIntegrity = STATE.SOCK_SEND_REMAIN,
+    }
+
+    /// <summary>
+    /// PLU schema field levels (LibConfig _LEVEL): 3 is fixed by the scale.
+    /// </summary>
+    internal enum LEVEL
+    {
+        LEVEL_3 = 3,
+    }
+
+    /// <summary>
+    /// Table ids of LibConfig.GetTableSchema.
+    /// </summary>
+    internal enum Schema_id
+    {
+        PLU = 1,
+    }
 }

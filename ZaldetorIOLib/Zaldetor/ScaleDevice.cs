@@ -9,8 +9,10 @@ namespace Zaldetor
     /// <summary>
     /// Base of the scale links (Ethernet.Client): the model behind the link, its parser family and the data queued to it.
     /// </summary>
-    public class ScaleDevice : GaltaViaDevice
+    public class ScaleDevice : GaltaViaDevice, IConnect
     {
+        public const int Code = 0;
+        public const string Name = "DEVICE";
         public const int KIND_CLIENT = 1;
         public const int KIND_PORT = 2;
 
@@ -28,6 +30,18 @@ namespace Zaldetor
         {
             return 0;
         }
+
+        // The links (Ethernet.Client, Serial.Port) hide these with their own.
+        public int GetKind() { return 0; }
+        public int GetCode() { return Code; }
+        public string GetName() { return Name; }
+        public bool IsOpen() { return false; }
+        public int Open() { return 0; }
+        public int Open(int nId, string strIp, int nPort) { return 0; }
+        public int Open(int nId, string strPort, int nBaudrate, int nParity) { return 0; }
+        public int Close() { return 0; }
+        public int SetCallBackRecvData(SockReceiveDelegate dgtRecvData) { return 0; }
+        public int SetCallBackRecvState(DataReceiveDelegate dgtRecvState) { return 0; }
 
         /// <summary>
         /// Sets ScaleInfo to the Model class of nModel with strVer as its version, and the parser family; an unknown model leaves ScaleInfo null.

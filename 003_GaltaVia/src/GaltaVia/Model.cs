@@ -100,7 +100,7 @@ namespace GaltaVia
         {
             int fSendSize = 0;
 
-            // Models 5010, 7000 and 100 are absent from this list, so they get 0 here, as do all
+            // Models 7000 and 100 are absent from this list, so they get 0 here, as do all
             // other unlisted codes.
             switch (nModel)
             {

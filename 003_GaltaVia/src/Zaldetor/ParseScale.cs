@@ -157,8 +157,11 @@ namespace Zaldetor
     {
         public const int ACCEPT = 1;
         public const int RECEIVE = 2;
+        public const int RECEIVE_EX = 3;
+        public const int FILE_UPLOAD = 4;
 
         public const int DOWNLOAD = 1000;
+        public const int STEP_WORK = 1000;
 
         public const int UPLOAD = 2000;
 	    public const int UPLOAD_ONE = 2001;

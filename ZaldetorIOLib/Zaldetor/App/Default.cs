@@ -1,6 +1,6 @@
 using System.IO;
 
-namespace Zaldetor.App
+namespace Zaldetor
 {
     /// <summary>
     /// Settings files beside the program: Config/DalvaLix.ini (PLU schema) and Caption/plu.ini (PLU captions).

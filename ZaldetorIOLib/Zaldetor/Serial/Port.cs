@@ -55,24 +55,24 @@ namespace Zaldetor.Serial
             arrTransData = new List<IData>();
         }
 
-        public int GetKind() { return Code; }
+        public new int GetKind() { return Code; }
         public new int GetCode() { return Code; }
         public new string GetName() { return Name; }
-        public bool IsOpen() { return m_serial.IsOpen; }
+        public new bool IsOpen() { return m_serial.IsOpen; }
 
-        public int SetCallBackRecvData(SockReceiveDelegate dgtRecvData)
+        public new int SetCallBackRecvData(SockReceiveDelegate dgtRecvData)
         {
             m_dgtCallBackRecvData = dgtRecvData;
             return ERROR_CODE.SUCCESS;
         }
 
-        public int SetCallBackRecvState(DataReceiveDelegate dgtRecvState)
+        public new int SetCallBackRecvState(DataReceiveDelegate dgtRecvState)
         {
             m_dgtCallBackRecvState = dgtRecvState;
             return ERROR_CODE.SUCCESS;
         }
 
-        public int Open()
+        public new int Open()
         {
             try
             {
@@ -88,7 +88,7 @@ namespace Zaldetor.Serial
             return ERROR_CODE.SUCCESS;
         }
 
-        public int Close()
+        public new int Close()
         {
             if (m_tRetryTimer != null) m_tRetryTimer.Dispose();
             m_tRetryTimer = null;
