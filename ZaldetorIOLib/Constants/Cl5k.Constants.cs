@@ -849,10 +849,10 @@ namespace Cl5k
 
     internal static class ScaleCommand
     {
-        public const byte PLU_READ_INPUT = (byte)'W';
-        public const byte PLU_WRITE_INPUT = (byte)'O';
-        public const byte SERVER_ACK = (byte)'O';
-        public const byte SERVER_ENQ = (byte)'W';
+        public const byte PLU_READ_INPUT = (byte)'R';
+        public const byte PLU_WRITE_INPUT = (byte)'W';
+        public const byte SERVER_ACK = (byte)'C';
+        public const byte SERVER_ENQ = (byte)'^';
         public const byte SERVER_INQUIRY = (byte)'R';
     }
 
