@@ -12,11 +12,12 @@ namespace Cl5kJr
     /// Stored label data (TYPE_STOREDATA) of the 5010: a label file (the 128-byte header Cl5k.Label reads, then the
     /// form and its bitmaps as the file holds them) written to or read from the scale in 5010 frames with command 'F':
     /// cmd(2) id(4) ',' len(2) ':' body ':' sum CR, sum = byte sum from offset 2 up to the ':' before it.
-    /// Header frame: id 0, body = form number (4) + the 128 header bytes. Block k (1, 2, ...): id k, body = form number
-    /// (4) + up to GaltaVia.Model.GetLabelSendSize bytes (256 for the 5010) of the file after the header; a shorter
-    /// block (empty when the rest is a multiple of that size) is the last one. Read request: 'R', id 0 or k, body = form number (4). The scale acknowledges a write
-    /// with 'G', answers a read with 'W', and reports an error with length 5 and its code at offset 14.
-    /// The transfer state lives in the connection's LabelInfo, which Scales keeps between the frames of one transfer.
+    /// Header frame: id 0, body = form number (4) + the 128 header bytes. Block k (1, 2, ...): id k, body = form
+    /// number (4) + up to GaltaVia.Model.GetLabelSendSize bytes (256 for the 5010) of the file after the header; a
+    /// shorter block (empty when the rest is a multiple of that size) is the last one. Read request: 'R', id 0 or k,
+    /// body = form number (4). The scale acknowledges a write with 'G', answers a read with 'W', and reports an error
+    /// with length 5 and its code at offset 14. The transfer state lives in the connection's LabelInfo (Scales keeps
+    /// it between the frames of one transfer); its arrFormData holds the whole file.
     /// </summary>
     class Label
     {
