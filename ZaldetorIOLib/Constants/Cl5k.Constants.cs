@@ -445,7 +445,7 @@ namespace Cl5k
 
     internal static class IRecordNetwork
     {
-        public const byte CHAR_CTRL = 0x0A;
+        public const byte CHAR_CTRL = (byte)':';     // ends a reply's "L" + length field, as ':' does in every other reply of the family
         public const byte CHAR_LF = 0x0A;
         public const byte CHAR_CARET = (byte)'^';
         public const byte CHAR_COMMA = (byte)',';
