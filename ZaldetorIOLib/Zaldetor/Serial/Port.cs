@@ -11,6 +11,7 @@ namespace Zaldetor.Serial
     /// Scale device on a serial line (System.IO.Ports.SerialPort), the counterpart of Ethernet.Client: the same
     /// reply timeout and resends, replies handed to the receive callback as they arrive. RecvFrom.Name is the
     /// port name and RecvFrom.Port -1. A serial line has no connect event, so Open reports the connected state itself.
+    /// A reader thread hands the bytes on (mono's SerialPort raises no DataReceived on Linux).
     /// </summary>
     public class Port : ScaleDevice, IConnect
     {
@@ -43,7 +44,7 @@ namespace Zaldetor.Serial
         {
             GetScaleOfModel(nModel, strVer, nProtocol);
             m_serial = new SerialPort(strPort, nBaudrate, (Parity)nParity, nDataBits, (StopBits)nStopBits);
-            m_serial.DataReceived += OnDataReceived;
+            m_serial.ReadTimeout = 200;
             Timeout = nTimeout;
             Retry = nRetry;
             mStrCountry = strCountry;
@@ -84,6 +85,7 @@ namespace Zaldetor.Serial
                 return ERROR_CODE.FAIL_SOCKET_OPEN;
             }
             if (m_tRetryTimer == null) m_tRetryTimer = new Timer(RetryTimer_Tick, null, 0, 1000);
+            new Thread(ReadLoop) { IsBackground = true }.Start();
             ReportState(4);
             return ERROR_CODE.SUCCESS;
         }
@@ -113,16 +115,31 @@ namespace Zaldetor.Serial
             return ERROR_CODE.SUCCESS;
         }
 
-        private void OnDataReceived(object sender, SerialDataReceivedEventArgs e)
+        private void ReadLoop()
         {
-            m_blOnTimeOut = false;
             byte[] btBuffer = new byte[1024];
-            int nRecvLen = m_serial.Read(btBuffer, 0, Math.Min(btBuffer.Length, Math.Max(1, m_serial.BytesToRead)));
-            recvFrom.RecvSize = nRecvLen;
-            if (m_dgtCallBackRecvData != null && m_dgtCallBackRecvData(recvFrom, btBuffer) == ERROR_CODE.ZALDETOR_PARSE_INACCURATE)
+            while (m_serial.IsOpen)
             {
-                m_dtmRetryTimeStamp = DateTime.Now;
-                m_blOnTimeOut = true;
+                int nRecvLen;
+                try
+                {
+                    nRecvLen = m_serial.Read(btBuffer, 0, btBuffer.Length);
+                }
+                catch (TimeoutException)
+                {
+                    continue;
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                m_blOnTimeOut = false;
+                recvFrom.RecvSize = nRecvLen;
+                if (m_dgtCallBackRecvData != null && m_dgtCallBackRecvData(recvFrom, btBuffer) == ERROR_CODE.ZALDETOR_PARSE_INACCURATE)
+                {
+                    m_dtmRetryTimeStamp = DateTime.Now;
+                    m_blOnTimeOut = true;
+                }
             }
         }
 
