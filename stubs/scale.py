@@ -1,40 +1,635 @@
 #!/usr/bin/env python3
-"""Stand-in scale: replaces a real label scale on the network for runs and tests on this machine.
+"""Stand-in scale: replaces a real label scale for runs and tests on this machine.
 
-It listens on a TCP address and port (default 127.0.0.1:20304) and prints, in hex, each byte a
-client sends it, one line per read. It is written from the scale's side of the link only and uses
-none of the project's packet builders or parsers.
+It answers the library on its own. It is written from the scale's side of the link only, from the
+wire format as the project's C# code builds and parses it (005_Cl5k, 006_Cl5kJr, 004 ScaleConfig);
+it uses none of the project's packet builders or parsers. Every byte it receives is logged in hex
+("<peer> > ..."), every byte it sends too ("<peer> < ...").
 
-    python3 stubs/scale.py [--host 127.0.0.1] [--port 20304]
+    python3 stubs/scale.py [--model 5200] [--version 1.89.1,1.8,3] [--host 127.0.0.1]
+                           [--port 20304] [--udp-port N] [--serial /dev/pts/X | /tmp/x]
+                           [--push HOST:PORT [--push-count N]]
+
+What it holds: one memory per run (the scale's database), shared by the TCP and serial links.
+
+3000-7200 family (ASCII frames, every model but 5010):
+  R88A\\n                           version: W8L<total>:V=..S=..W=..C=..M=<letters>.
+  W89A0001,09L0001:..              reboot: C89A0001:O0001. and the link is closed
+  W<cc>F<tt>,<no>L<len>:data BCC   table record (cc 20/30/32, e.g. W20F01 department, W20F02
+                                   group, W20F06 tax) stored by table and number; C..:O0001\\n
+  R<cc+1>F<tt>,<no>\\n              the stored record <no>, else the next one above it (so the
+                                   upload-all iteration, which asks LastUploadNo+1, walks the
+                                   table); past the last one R..:E99\\n (no data / end)
+  C41F<cc+1>,<tt><no>\\n            delete one; C41F<cc>,<0><tt>\\n delete all; C<cmd>:O1\\n
+                                   (a delete is acknowledged whether or not the record is held)
+  W02A<plu>,<dept>L<len>:F=..      PLU fields stored by department and PLU (merged per field)
+  R13F<dept><plu6>,00\\n            upload one: W02A..L..:N=<count>F=id.type,len:value.. BCC,
+                                   N=FFFF when the PLU is not held
+  R02F<dept><idx6>,00\\n            upload by index: the idx-th PLU of that department, N=0000 past
+                                   the last one (end of the list)
+  C43F13,<dept><plu6>\\n / C43A02\\n delete one PLU / all PLUs
+  other W / C: acknowledged (W frames are kept raw); other R: R..:E99\\n
+  a W frame whose BCC (XOR of the data) does not match is answered C..:EFE\\n and not stored
+5010 (binary frames: cmd(2) no(4) ',' len(2 LE) ':' body ':' sum CR, total len+13):
+  RV...        version: WV, body class/model 5010/type/id/main/sub/data/name/nation
+  WL, body 147+ (dept, plu, ...)   PLU stored as its body; GL ack with dept*1000000+plu
+  WL, body 6 (dept, plu)           delete that PLU (0, 0: delete all); GL ack
+  RL, body index                   WL reply: index + the index-th PLU body (all PLUs ordered by
+                                   department and PLU); past the last the no-data answer: an
+                                   error frame NL.. with code 99 at byte 14 (read as -99, end)
+  R13F<dept><plu6>,00\\n            WL reply with that PLU, the no-data answer if not held
+UDP (--udp-port): any datagram is answered with the 37-byte discovery reply 'S' 04 ... carrying
+  this scale's address (--host) and TCP port (--port, big-endian at 22-23).
+Serial (--serial PATH): the same protocol on a tty, e.g. one end of a socat pty pair
+  (--port 0 leaves TCP off).
+A model 7200's files (images, movies) go over FTP, which this stand-in does not serve.
+Push (--push HOST:PORT): connects to the PC and sends sale transaction frames ('i', F070, sub 03,
+  V1 record), printing the PC's answer to each.
 """
 import argparse
+import os
+import select
 import socket
+import struct
+import sys
 import threading
+import time
+import tty
+
+LOCK = threading.Lock()
 
 
-def serve_client(conn, addr):
-    with conn:
+def log(*parts):
+    with LOCK:
+        print(*parts, flush=True)
+
+
+def hexs(data):
+    return data.hex(" ")
+
+
+def xor_bcc(data):
+    bcc = 0
+    for b in data:
+        bcc ^= b
+    return bcc
+
+
+def sum_bcc(data):
+    return sum(data) & 0xFF
+
+
+# ----------------------------------------------------------------------------------------------
+# Model and version as the scale reports them
+# ----------------------------------------------------------------------------------------------
+
+MODELS = (3000, 5000, 5200, 5210, 5500, 6000, 7200, 5010)
+
+DEFAULT_VERSION = {5210: "3.01.1,1.8,3", 5500: "2.60.1,1.8,3", 7200: "3.01.1,1.8,3", 5010: "2.1.8,5,0"}
+
+
+class Version:
+    """'1.89.1,1.8,3' = firmware main.minor.sub, data version, nation (the program's own text)."""
+
+    def __init__(self, text):
+        fw, data, nation = text.split(",")
+        parts = fw.split(".")
+        self.main_digits = parts[0] + parts[1]          # "1" "89" -> "189" (ScaleConfig puts the dot back)
+        self.sub_digits = parts[2] if len(parts) > 2 else "0"
+        self.data_digits = data.replace(".", "")        # "1.8" -> "18"
+        self.nation = int(nation)
+
+    @property
+    def main(self):
+        return int(self.main_digits)
+
+
+def model_letters(model, main):
+    """M= letters VersionInfo.cs (005) turns back into the model number."""
+    if model == 5500:
+        return "CL" if main > 250 else "C5"
+    letters = {3000: "CA", 5000: "CL", 5200: "C4", 5210: "C5", 6000: "C6", 7200: "C7"}[model]
+    if (model == 5000 and main > 250) or (model == 5210 and main <= 300):
+        log("warning: model %d with main version %d reads back as another model" % (model, main))
+    return letters
+
+
+def ascii_codes(digits):
+    """'189' -> '313839': the parser reads the value as a decimal number and takes pairs - 30."""
+    return "".join("%02X" % ord(c) for c in digits)
+
+
+# ----------------------------------------------------------------------------------------------
+# The scale's memory
+# ----------------------------------------------------------------------------------------------
+
+class Memory:
+    def __init__(self):
+        self.lock = threading.Lock()
+        self.tables = {}     # (family "20", table "01") -> {number: data bytes}
+        self.raw = {}        # other W frames: header text -> data bytes
+        self.plu = {}        # (dept, plu) -> {field id: (type text, value bytes)}  (3000-7200)
+        self.plu_body = {}   # (dept, plu) -> body bytes                            (5010)
+
+
+# Upload reply layout per table where the download order or width is not what the parser reads:
+# key letter, kind ("str" = two hex digits of length, '.', the bytes; "hexN" = N hex digits, '.').
+SHAPES = {
+    ("20", "01"): [("D", "str"), ("K", "hex2")],    # department: Depart.cs reads D= first, then K=
+    ("20", "02"): [("D", "str")],                   # group
+    ("20", "06"): [("T", "hex2"), ("V", "hex6")],   # tax: Tax.cs reads V= as six hex digits
+}
+
+
+def split_fields(data, shape):
+    """'K=05.D=05.FRUIT' -> {'K': b'05', 'D': b'FRUIT'}, using the shape to know the string keys."""
+    kinds = dict(shape)
+    fields, i = {}, 0
+    while i < len(data):
+        key = chr(data[i])
+        if data[i + 1:i + 2] != b"=":
+            raise ValueError("no '=' at %d" % i)
+        dot = data.index(b".", i + 2)
+        value = data[i + 2:dot]
+        i = dot + 1
+        if kinds.get(key) == "str":
+            n = int(value, 16)
+            value = data[i:i + n]
+            i += n
+        fields[key] = value
+    return fields
+
+
+def shape_record(table, data):
+    shape = SHAPES.get(table)
+    if not shape:
+        return data
+    try:
+        fields = split_fields(data, shape)
+    except (ValueError, IndexError):
+        return data
+    out = b""
+    for key, kind in shape:
+        value = fields.pop(key, b"" if kind == "str" else b"0")
+        if kind == "str":
+            out += b"%s=%02X." % (key.encode(), len(value)) + value
+        else:
+            out += b"%s=%0*X." % (key.encode(), int(kind[3:]), int(value, 16))
+    for key, value in fields.items():
+        out += b"%s=%s." % (key.encode(), value)
+    return out
+
+
+def split_plu_fields(data):
+    """'F=01.57,2:\\x01\\x00F=0A.53,5:APPLE' -> [(1, '57', b'\\x01\\x00'), (10, '53', b'APPLE')]."""
+    fields, i = [], 0
+    while i < len(data):
+        if data[i:i + 2] != b"F=" or data[i + 4:i + 5] != b"." or data[i + 7:i + 8] != b",":
+            raise ValueError("bad PLU field at %d" % i)
+        fid = int(data[i + 2:i + 4], 16)
+        ftype = data[i + 5:i + 7].decode()
+        colon = data.index(b":", i + 8)
+        n = int(data[i + 8:colon], 16)
+        fields.append((fid, ftype, data[colon + 1:colon + 1 + n]))
+        i = colon + 1 + n
+    return fields
+
+
+# ----------------------------------------------------------------------------------------------
+# 3000-7200 family: ASCII frames
+# ----------------------------------------------------------------------------------------------
+
+class AsciiScale:
+    """One link's side of the 3000-7200 protocol. handle() returns (reply or None, close link)."""
+
+    def __init__(self, memory, model, version):
+        self.mem, self.model, self.ver = memory, model, version
+
+    @staticmethod
+    def next_frame(buf):
+        """(frame, rest), or None while the frame is incomplete."""
+        while buf[:1] in (b"\r", b"\n", b"\0"):
+            buf = buf[1:]
+        if not buf:
+            return None
+        if buf[:1] == b"W":
+            colon = buf.find(b":")
+            if colon < 0:
+                return None if len(buf) < 64 else (buf, b"")
+            head = buf[:colon]
+            try:
+                n = int(head[head.rindex(b"L") + 1:], 16)
+            except ValueError:
+                return buf[:colon + 1], buf[colon + 1:]
+            total = colon + 1 + n + 1
+            return None if len(buf) < total else (buf[:total], buf[total:])
+        nl = buf.find(b"\n")
+        if nl < 0:
+            return None if len(buf) < 256 else (buf, b"")
+        return buf[:nl + 1], buf[nl + 1:]
+
+    def handle(self, frame):
+        text = frame.rstrip(b"\r\n").decode("latin-1")
+        if text.startswith("R88A"):
+            return self.version_reply(), False
+        if text.startswith("W89A"):
+            log("reboot requested: acknowledging and dropping the link")
+            return b"C89A0001:O0001.", True
+        if text.startswith("W"):
+            return self.write(frame), False
+        if text.startswith("R13F"):
+            return self.plu_one(int(text[4:6], 16), int(text[6:12], 16)), False
+        if text.startswith("R02F"):
+            return self.plu_by_index(int(text[4:6], 16), int(text[6:12], 16)), False
+        if text[:1] == "R" and text[3:4] == "F" and "," in text:
+            return self.read(text), False
+        if text.startswith("C"):
+            return self.delete(text), False
+        if text.startswith("R"):
+            return (text + ":E99\n").encode("latin-1"), False
+        log("unknown request, not answered: %r" % frame)
+        return None, False
+
+    def version_reply(self):
+        v = self.ver
+        body = "V=%s.S=%s.W=%s.C=%d.M=%s." % (
+            ascii_codes(v.main_digits), ascii_codes(v.sub_digits), ascii_codes(v.data_digits),
+            v.nation, model_letters(self.model, v.main))
+        total = len("W8L0000:") + len(body)
+        return ("W8L%04X:" % total + body).encode("ascii")
+
+    def write(self, frame):
+        colon = frame.index(b":")
+        head = frame[:colon].decode("latin-1")
+        data, bcc = frame[colon + 1:-1], frame[-1]
+        ack_head = "C" + head[1:head.rindex("L")]
+        if xor_bcc(data) != bcc:
+            log("BCC mismatch (got %02X, computed %02X): answering E FE" % (bcc, xor_bcc(data)))
+            return (ack_head + ":EFE\n").encode("latin-1")
+        with self.mem.lock:
+            if head.startswith("W02A"):                      # W02A<plu:X5>,<dept:X2>L<len>
+                plu, dept = int(head[4:9], 16), int(head[10:12], 16)
+                try:
+                    fields = split_plu_fields(data)
+                except (ValueError, IndexError) as e:
+                    log("PLU fields not understood (%s): answering E97" % e)
+                    return (ack_head + ":E97\n").encode("latin-1")
+                held = self.mem.plu.setdefault((dept, plu), {})
+                for fid, ftype, value in fields:
+                    held[fid] = (ftype, value)
+                log("stored PLU dept %d no %d (%d fields)" % (dept, plu, len(fields)))
+            elif head[3:4] == "F" and head[6:7] == ",":      # W<cc>F<tt>,<no>L<len>
+                table = (head[1:3], head[4:6])
+                no = int(head[7:head.rindex("L")], 16)
+                self.mem.tables.setdefault(table, {})[no] = data
+                log("stored W%sF%s record %d" % (table[0], table[1], no))
+            else:
+                self.mem.raw[head] = data
+                log("stored %s (kept raw)" % head)
+        return (ack_head + ":O0001\n").encode("latin-1")
+
+    def read(self, text):                                   # R<rr>F<tt>,<no>
+        rr = int(text[1:3])
+        family = "%02d" % (rr - 1 if rr % 2 else rr)
+        table = (family, text[4:6])
+        no = int(text[7:], 16)
+        with self.mem.lock:
+            records = self.mem.tables.get(table, {})
+            found = sorted(n for n in records if n >= no)
+            if not found:
+                return (text + ":E99\n").encode("latin-1")
+            no = found[0]
+            data = shape_record(table, records[no])
+        if no > 0xFFF:
+            log("warning: record number %X does not fit the 3-digit reply field" % no)
+        head = "W%sF%s,%03XL%04X:" % (family, table[1], no, len(data))
+        return head.encode("ascii") + data + bytes([xor_bcc(data)])
+
+    def plu_reply(self, dept, plu, fields, count=None):
+        data = b"N=%04X" % (len(fields) if count is None else count)
+        for fid, (ftype, value) in fields:
+            if fid == 0x63:
+                data += b"F=%02X.%s,%04X:" % (fid, ftype.encode(), len(value)) + value
+            else:
+                value = value[:255]
+                data += b"F=%02X.%s,%02X:" % (fid, ftype.encode(), len(value)) + value
+        head = "W02A%05X,%02XL%04X:" % (plu, dept, len(data))
+        return head.encode("ascii") + data + bytes([xor_bcc(data)])
+
+    def plu_one(self, dept, plu):
+        with self.mem.lock:
+            held = self.mem.plu.get((dept, plu))
+            if held is None:
+                return self.plu_reply(dept, plu, [], 0xFFFF)
+            return self.plu_reply(dept, plu, list(held.items()))
+
+    def plu_by_index(self, dept, index):
+        with self.mem.lock:
+            keys = sorted(k for k in self.mem.plu if k[0] == dept)
+            if index < 1 or index > len(keys):
+                return self.plu_reply(dept, 0, [], 0)
+            key = keys[index - 1]
+            return self.plu_reply(key[0], key[1], list(self.mem.plu[key].items()))
+
+    def delete(self, text):
+        cmd = text.split(",")[0]
+        arg = text[len(cmd) + 1:]
+        with self.mem.lock:
+            if cmd == "C43F13":                              # one PLU: <dept:X2><plu:X6>
+                self.mem.plu.pop((int(arg[0:2], 16), int(arg[2:], 16)), None)
+                log("deleted PLU dept %d no %d" % (int(arg[0:2], 16), int(arg[2:], 16)))
+            elif cmd in ("C43A02", "C43F48"):
+                self.mem.plu.clear()
+                log("deleted all PLUs")
+            elif cmd[:3] in ("C41", "C00") and cmd[3:4] == "F" and arg:
+                code = int(cmd[4:6])
+                if code % 2:                                 # F21/F31/F33: <tt><no>
+                    table = ("%02d" % (code - 1), arg[0:2])
+                    self.mem.tables.get(table, {}).pop(int(arg[2:], 16), None)
+                    log("deleted W%sF%s record %d" % (table[0], table[1], int(arg[2:], 16)))
+                else:                                        # F20/F30/F32: [0]<tt>
+                    table = ("%02d" % code, arg[-2:])
+                    self.mem.tables.pop(table, None)
+                    log("deleted all of W%sF%s" % table)
+        # The PLU delete-all parser wants the line feed at byte 9: "C43A02:O1\n".
+        return (cmd + ":O1\n").encode("latin-1")
+
+
+# ----------------------------------------------------------------------------------------------
+# 5010: binary frames
+# ----------------------------------------------------------------------------------------------
+
+# No data / end of the list. A held-nothing body (PLU 0) would mean the same, but 006 Plu.cs sets
+# the state back to success after its 'W' branch; an error frame 'N' whose code byte (offset 14)
+# is 99 comes out as -99 (CL_ERR_SCALE_EMPTY_DATA), which upload-all takes as its end.
+NO_DATA = 99
+
+
+def jr_frame(cmd, no, body):
+    """cmd(2) no(u32 LE) ',' len(u16 LE) ':' body ':' sum CR; the sum covers bytes 2 .. the last ':'."""
+    frame = cmd + struct.pack("<I", no) + b"," + struct.pack("<H", len(body)) + b":" + body + b":"
+    return frame + bytes([sum_bcc(frame[2:])]) + b"\r"
+
+
+class JrScale:
+    def __init__(self, memory, model, version):
+        self.mem, self.model, self.ver = memory, model, version
+
+    @staticmethod
+    def next_frame(buf):
+        while buf[:1] in (b"\r", b"\n", b"\0"):
+            buf = buf[1:]
+        if len(buf) < 2:
+            return None
+        if buf[:2] in (b"R1", b"R8") or (len(buf) >= 10 and (buf[6:7] != b"," or buf[9:10] != b":")):
+            nl = buf.find(b"\n")                             # ASCII request (R13F.. upload one, R88A)
+            return None if nl < 0 else (buf[:nl + 1], buf[nl + 1:])
+        if len(buf) < 10:
+            return None
+        total = struct.unpack_from("<H", buf, 7)[0] + 13
+        return None if len(buf) < total else (buf[:total], buf[total:])
+
+    def error(self, code):
+        return jr_frame(b"NL", 0, bytes(4) + bytes([code]))
+
+    def version_reply(self):
+        v = self.ver
+        nation = {3: b"EU", 5: b"RU"}.get(v.nation, b"\0\0")
+        body = struct.pack("<BHBHHHH", 1, 5010, 1, 0, v.main, int(v.sub_digits), int(v.data_digits))
+        return jr_frame(b"WV", 0, body + b"CL" + nation)
+
+    def plu_reply(self, no, index, body):
+        return jr_frame(b"WL", no, struct.pack("<I", index) + body)
+
+    def handle(self, frame):
+        if frame[6:7] != b"," or frame[9:10] != b":":
+            text = frame.rstrip(b"\r\n").decode("latin-1")
+            if text.startswith("R13F"):
+                key = (int(text[4:6], 16), int(text[6:12], 16))
+                with self.mem.lock:
+                    if key not in self.mem.plu_body:
+                        return self.error(NO_DATA), False
+                    return self.plu_reply(0, 0, self.mem.plu_body[key]), False
+            if text.startswith("R88A"):
+                return self.version_reply(), False
+            log("unknown request, not answered: %r" % frame)
+            return None, False
+        cmd, no = frame[:2], struct.unpack_from("<I", frame, 2)[0]
+        body = frame[10:-3]
+        if sum_bcc(frame[2:-2]) != frame[-2]:
+            log("checksum mismatch: answering error FE")
+            return self.error(0xFE), False
+        if cmd == b"RV":
+            return self.version_reply(), False
+        with self.mem.lock:
+            if cmd == b"WL" and len(body) == 6:
+                dept, plu = struct.unpack_from("<HI", body)
+                if dept == 0 and plu == 0:
+                    self.mem.plu_body.clear()
+                    log("deleted all PLUs")
+                else:
+                    self.mem.plu_body.pop((dept, plu), None)
+                    log("deleted PLU dept %d no %d" % (dept, plu))
+                return jr_frame(b"GL", no, struct.pack("<I", dept * 1000000 + plu)), False
+            if cmd == b"WL" and len(body) >= 6:
+                dept, plu = struct.unpack_from("<HI", body)
+                self.mem.plu_body[(dept, plu)] = body
+                log("stored PLU dept %d no %d (%d-byte body)" % (dept, plu, len(body)))
+                return jr_frame(b"GL", no, struct.pack("<I", dept * 1000000 + plu)), False
+            if cmd == b"RL" and len(body) >= 4:
+                index = struct.unpack_from("<I", body)[0]
+                keys = sorted(self.mem.plu_body)
+                if not 1 <= index <= len(keys):
+                    return self.error(NO_DATA), False
+                return self.plu_reply(no, index, self.mem.plu_body[keys[index - 1]]), False
+        log("frame %r not handled here: acknowledged" % cmd)
+        return jr_frame(b"G" + cmd[1:2], no, bytes(4)), False
+
+
+# ----------------------------------------------------------------------------------------------
+# Links
+# ----------------------------------------------------------------------------------------------
+
+def make_protocol(args, memory):
+    cls = JrScale if args.model == 5010 else AsciiScale
+    return cls(memory, args.model, Version(args.version))
+
+
+def serve_stream(name, recv, send, proto):
+    """Reads bytes, answers each complete request. Returns when the peer goes or a reboot drops the link."""
+    buf = b""
+    while True:
+        data = recv()
+        if not data:
+            return
+        log("%s > %s" % (name, hexs(data)))
+        buf += data
         while True:
-            data = conn.recv(4096)
-            if not data:
+            got = proto.next_frame(buf)
+            if got is None:
                 break
-            print("%s:%d %s" % (addr[0], addr[1], data.hex(" ")), flush=True)
+            frame, buf = got
+            try:
+                reply, close = proto.handle(frame)
+            except (ValueError, IndexError, struct.error) as e:
+                log("%s: request not understood (%s): %r" % (name, e, frame))
+                reply, close = None, False
+            if reply:
+                log("%s < %s" % (name, hexs(reply)))
+                send(reply)
+            if close:
+                return
 
 
-def main():
-    ap = argparse.ArgumentParser(description="stand-in label scale")
-    ap.add_argument("--host", default="127.0.0.1")
-    ap.add_argument("--port", type=int, default=20304)
-    args = ap.parse_args()
+def serve_tcp_client(conn, addr, args, memory):
+    name = "%s:%d" % addr
+    with conn:
+        try:
+            serve_stream(name, lambda: conn.recv(4096), conn.sendall, make_protocol(args, memory))
+        except OSError as e:
+            log("%s: %s" % (name, e))
+    log("%s: link closed" % name)
+
+
+def serve_tcp(args, memory):
     srv = socket.socket(socket.AF_INET, socket.SOCK_STREAM)
     srv.setsockopt(socket.SOL_SOCKET, socket.SO_REUSEADDR, 1)
     srv.bind((args.host, args.port))
     srv.listen(5)
-    print("stand-in scale listening on %s:%d" % (args.host, args.port), flush=True)
+    log("stand-in scale %d (%s) listening on %s:%d" % (args.model, args.version, args.host, args.port))
     while True:
         conn, addr = srv.accept()
-        threading.Thread(target=serve_client, args=(conn, addr), daemon=True).start()
+        threading.Thread(target=serve_tcp_client, args=(conn, addr, args, memory), daemon=True).start()
+
+
+def discovery_reply(args):
+    """The 37 bytes ScaleConfig.InterpreterUDPData reads; ports big-endian."""
+    ip = socket.inet_aton(args.host if args.host != "0.0.0.0" else "127.0.0.1")
+    return (b"\x53\x04" + b"\x01\x00"                        # header, version
+            + bytes([0x02, 0, 0, 0, (args.port >> 8) & 0xFF, args.port & 0xFF])   # MAC
+            + ip + ip + socket.inet_aton("255.0.0.0")         # scale IP, gateway, netmask
+            + struct.pack(">HH", args.port, 0) + bytes(4)     # TCP port, aport, aip
+            + struct.pack(">HH", 0, 0) + bytes(3))            # cport, dport, exptime, baud, cfg
+
+
+def serve_udp(args):
+    sock = socket.socket(socket.AF_INET, socket.SOCK_DGRAM)
+    sock.setsockopt(socket.SOL_SOCKET, socket.SO_REUSEADDR, 1)
+    sock.bind((args.host, args.udp_port))
+    log("answering discovery on UDP %s:%d" % (args.host, args.udp_port))
+    reply = discovery_reply(args)
+    while True:
+        data, addr = sock.recvfrom(2048)
+        log("udp %s:%d > %s" % (addr[0], addr[1], hexs(data)))
+        sock.sendto(reply, addr)
+        log("udp %s:%d < %s" % (addr[0], addr[1], hexs(reply)))
+
+
+def serve_serial(args, memory):
+    fd = os.open(args.serial, os.O_RDWR | os.O_NOCTTY)
+    tty.setraw(fd)
+    log("serving the serial line %s" % args.serial)
+
+    def recv():
+        while True:
+            select.select([fd], [], [])
+            try:
+                data = os.read(fd, 4096)
+            except OSError:                   # the other end of the pty is not open yet
+                time.sleep(0.2)
+                continue
+            if data:
+                return data
+            time.sleep(0.05)
+
+    while True:                               # a reboot on a serial line only starts a new session
+        serve_stream(args.serial, recv, lambda b: os.write(fd, b), make_protocol(args, memory))
+
+
+# ----------------------------------------------------------------------------------------------
+# Sale transaction push ('i' frame, command 00, F070, sub 03: text header + 56-byte V1 record)
+# ----------------------------------------------------------------------------------------------
+
+def sale_frame(args, ticket):
+    ip = socket.inet_aton(args.host if args.host != "0.0.0.0" else "127.0.0.1").hex().upper()
+    head = "^=%02X.*=%02X.$=1.&=%s.@=%04X.?=3.C=00.#=01.T=%04X." % (
+        args.scale_id, args.push_dept, ip, args.port, ticket)
+    weight, price = 1000, 2500
+    rec = bytearray(56)
+    rec[0], rec[1], rec[3] = 1, args.scale_id, 0x10          # type, scale id, status: label
+    rec[5] = args.push_dept
+    struct.pack_into("<I", rec, 6, args.push_plu)
+    struct.pack_into("<I", rec, 16, weight)
+    struct.pack_into("<I", rec, 24, price)
+    struct.pack_into("<I", rec, 28, weight * price // 1000)
+    struct.pack_into("<I", rec, 38, ticket)                  # transaction counter
+    struct.pack_into("<I", rec, 48, ticket)                  # ticket number
+    data = head.encode("ascii") + bytes(rec)
+    return b"i00F070,03L%03X:" % len(data) + data + bytes([xor_bcc(data)])
+
+
+def push_sales(args):
+    host, port = args.push.rsplit(":", 1)
+    with socket.create_connection((host, int(port)), timeout=5) as sock:
+        for ticket in range(1, args.push_count + 1):
+            frame = sale_frame(args, ticket)
+            log("push %s < %s" % (args.push, hexs(frame)))
+            sock.sendall(frame)
+            sock.settimeout(args.push_wait)
+            try:
+                answer = sock.recv(4096)
+            except socket.timeout:
+                answer = None
+            if answer:
+                log("push %s > %s" % (args.push, hexs(answer)))
+                log("check-in answer: %r" % answer)
+            else:
+                log("check-in answer: none within %.1f s" % args.push_wait)
+            if ticket < args.push_count:
+                time.sleep(args.push_interval)
+
+
+def main():
+    ap = argparse.ArgumentParser(description="stand-in label scale (see the module text)")
+    ap.add_argument("--model", type=int, default=5200, choices=MODELS)
+    ap.add_argument("--version", help="firmware,data,nation as the program shows it "
+                    "(default 1.89.1,1.8,3; 5210/7200 3.01.1,1.8,3; 5500 2.60.1,1.8,3; 5010 2.1.8,5,0)")
+    ap.add_argument("--host", default="127.0.0.1", help="address to listen on and to report")
+    ap.add_argument("--port", type=int, default=20304, help="TCP port (0: no TCP listener)")
+    ap.add_argument("--udp-port", type=int, help="answer the discovery scan on this UDP port")
+    ap.add_argument("--serial", help="serve this tty (e.g. one end of a socat pty pair)")
+    ap.add_argument("--push", metavar="HOST:PORT", help="push sale transactions to the PC and exit")
+    ap.add_argument("--push-count", type=int, default=1)
+    ap.add_argument("--push-interval", type=float, default=0.5)
+    ap.add_argument("--push-wait", type=float, default=3.0, help="seconds to wait for each answer")
+    ap.add_argument("--push-plu", type=int, default=1)
+    ap.add_argument("--push-dept", type=int, default=1)
+    ap.add_argument("--scale-id", type=int, default=1)
+    args = ap.parse_args()
+    if args.version is None:
+        args.version = DEFAULT_VERSION.get(args.model, "1.89.1,1.8,3")
+    Version(args.version)                     # fail early on a malformed version
+
+    if args.push:
+        push_sales(args)
+        return
+    memory = Memory()
+    workers = []
+    if args.udp_port:
+        workers.append(threading.Thread(target=serve_udp, args=(args,), daemon=True))
+    if args.serial:
+        workers.append(threading.Thread(target=serve_serial, args=(args, memory), daemon=True))
+    for w in workers:
+        w.start()
+    if args.port:
+        serve_tcp(args, memory)
+    else:
+        while True:
+            time.sleep(3600)
 
 
 if __name__ == "__main__":
-    main()
+    try:
+        main()
+    except KeyboardInterrupt:
+        sys.exit(0)
