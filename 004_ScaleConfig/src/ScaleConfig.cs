@@ -165,8 +165,8 @@ namespace ScaleConfig
             m_nNeedSave = false;
 
             // RTL 국가는 폼전체의 컨트롤 방향 전환
-            if ( AppInformation.AppCountryCode == AppDefines.AppCountryCodeName.SaudiArabia ||
-                 AppInformation.AppCountryCode == AppDefines.AppCountryCodeName.Iraq )
+            if ( AppInformation.AppCountryCode == AppCountryCodeName.SaudiArabia ||
+                 AppInformation.AppCountryCode == AppCountryCodeName.Iraq )
             {
                 AppFunctions.SetRTLToAllControl(this.Controls);
             }

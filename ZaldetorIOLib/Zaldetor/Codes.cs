@@ -26,6 +26,8 @@ namespace Zaldetor
     public enum PROTOCOL_TYPE
     {
         NONE = 0,
+        // The scale setup's "any command protocol": Scales then takes the model's own.
+        _CL_CMD = NONE,
         P3000 = 3000,
         P5000 = 5000,
         P5010 = 5010,

@@ -7,8 +7,6 @@ using System.Drawing;
 using System.Data;
 using System.Windows.Forms;
 
-using DBManager;
-
 namespace AlteVik.AppDefines
 {
     /// <summary>

@@ -5,10 +5,9 @@ using System.Data;
 using System.Linq;
 using System.IO.Ports;
 
-using CCL.Grobal;
 using DBManager;
-using CCL.SyveRen;
 using AlteVik.AppDefines;
+using AlteVik.DBInfo;
 
 namespace AlteVik.AppScale
 {

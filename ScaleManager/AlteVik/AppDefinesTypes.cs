@@ -1,0 +1,172 @@
+using System;
+
+namespace AlteVik.AppDefines
+{
+    /// <summary>
+    /// Country of the program; the name goes to the scale library as text.
+    /// </summary>
+    public enum AppCountryCodeName
+    {
+        UN, KR, AR, AM, AU, CA, CN, CRO, DE, FR, HU, IR, JO, KZ, LT, MN, MX, PL, RU, TH, TR, UA, UK, US, VE, VN, GEO_UTF8,
+        SaudiArabia, Iraq, Indonesia, Taiwan, Europe,
+    }
+
+    /// <summary>
+    /// Caption groups; each is a section of a caption file.
+    /// </summary>
+    public enum AppCaptionCategory
+    {
+        ScaleSetForm,
+        BaseInformation_Device_ScaleConfig,
+        FormMessageAskChangeData,
+        Main_StatusMSG,
+        MessageAlertCommon,
+    }
+
+    /// <summary>
+    /// Link type of a scale, stored as CommType in the database and as NET_TYPE in Config.cfg.
+    /// </summary>
+    public enum ScaleNetworkType
+    {
+        Serial = 0,
+        SerialPort = Serial,
+        TcpIp = 1,
+        TCPIP = TcpIp,
+    }
+
+    /// <summary>
+    /// One registered scale.
+    /// </summary>
+    public class ScaleInfo
+    {
+        public ScaleNetworkType ScaleCommType;
+        public int id;
+        public int nListIndex;
+        public string strModel;
+        public int nType;
+        public string strName;
+        public string strVersion;
+        public string strCountry;
+        public int nCategory;
+        public int nTimeout;
+        public int nRetryNum;
+        public string strIPAddress;
+        public int nTcpPort;
+        public string strSerialPort;
+        public int nBaudrate;
+        public int nDataBit;
+        public int nParity;
+        public int nStopBit;
+        public string strScaleKey;
+    }
+
+    /// <summary>
+    /// Data a transfer brought back from one scale.
+    /// </summary>
+    public struct StRecvDataFromScale
+    {
+        public string strScaleKey;
+        public string strScaleName;
+        public int nResult;
+        public int nRecvCount;
+        public object objRecvData;
+    }
+
+    /// <summary>
+    /// Commands the main window sends to the panel it hosts.
+    /// </summary>
+    public enum AppFuncCode
+    {
+        Function_Save,
+    }
+
+    /// <summary>
+    /// A panel of the main window.
+    /// </summary>
+    public interface IDataTransaction
+    {
+        bool OnCallFunctions(AppFuncCode functions);
+        bool SendDataToMain(AppFuncCode functions);
+        void ReceiveDataFromMain(StRecvDataFromScale recvData);
+        void LoadCaption();
+        bool ConfirmCloseForm();
+    }
+
+    /// <summary>
+    /// Results of the database and of the scale library, and the version record's code.
+    /// </summary>
+    public enum ConstDefineControl
+    {
+        FailedCode = 0,
+        SuccessCode = 1,
+        Cde_Ver = 41, // VersionInfo.GetCode()
+    }
+
+    /// <summary>
+    /// Link states that end a check: no answer after the retries, a connection refused, a model the
+    /// library does not serve (values of Zaldetor.STATE).
+    /// </summary>
+    public enum ConstCodeCommControl
+    {
+        Code_Scale_Model_InvalidData = Zaldetor.STATE.SCALE_ERR_RETRYOVER,
+        IGNORED = Zaldetor.STATE.LIB_ERR_SOCKET_CANT_OPEN,
+        Code_Scale_Model_NotMatched = Zaldetor.STATE.LIB_ERR_NOTSUPPORT_IN_THISMODEL,
+    }
+
+    /// <summary>
+    /// Link states that lead on to the version query.
+    /// </summary>
+    public enum ScaleConnectionStateCode
+    {
+        stISConnected = Zaldetor.STATE.SOCK_CONNECTED,
+        stCheckVersion = Zaldetor.STATE.SUCCESS_INCLUDE,
+    }
+
+    /// <summary>
+    /// Model codes of the scale library.
+    /// </summary>
+    public enum ScaleModelCode
+    {
+        CL3000 = 3000,
+        CL3600 = 3600,
+        CL5000 = 5000,
+        CL5000J = 5010,
+        CL5200 = 5200,
+        CL5200J = 5210,
+        CL5500 = 5500,
+        CN1 = 6000,
+        CL7200 = 7200,
+    }
+
+    /// <summary>
+    /// Work types of the scale library.
+    /// </summary>
+    public enum TypeProtocol
+    {
+        _RESET = Zaldetor.WORK.DOWNLOAD,
+    }
+
+    /// <summary>
+    /// Keys of ScaleManager.GetDicScaleType.
+    /// </summary>
+    public enum ScaleTypeCode
+    {
+        None = 0,
+        Bench = 1,
+        Pole = 2,
+        Hanging = 3,
+        Self = 4,
+        DoubleBody = 5,
+    }
+
+    /// <summary>
+    /// Command codes of CDBManager: an EX code and its statement.
+    /// </summary>
+    public enum SP : uint
+    {
+        EX_SP_SAVE_SCALE = 1006002,
+        _SP_SAVE_SCALE = 3,
+        EX_SP_DEL_SCALE = 1006003,
+        _SP_DEL_SCALE = 4,
+    }
+}

@@ -1,0 +1,134 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using Mono.Data.Sqlite;
+
+namespace DBManager
+{
+    /// <summary>
+    /// The program's database access: numbered commands over SQLite. OpenDB gives an index, SelectCmd and
+    /// ExcuteCmd run the statement of an (EX code, SP code) pair with positional parameters, CloseDB ends it.
+    /// Each returns 1 on success and 0 on failure.
+    /// </summary>
+    public class CDBManager
+    {
+        const int SUCCESS = 1;
+        const int FAILED = 0;
+
+        /// <summary>
+        /// Statements by EX code and SP code; parameter i is @p{i}.
+        /// </summary>
+        static readonly Dictionary<Tuple<uint, uint>, string> m_dicCommand = new Dictionary<Tuple<uint, uint>, string>()
+        {
+            // Scales of one link type.
+            { Tuple.Create(1006001u, 2u), "SELECT * FROM Scale WHERE CommType = @p0 ORDER BY rowid" },
+            // One scale, in the column order of ScaleConfig's save.
+            { Tuple.Create(1006002u, 3u), "INSERT INTO Scale (CommType, IPAddress, TCPPort, SerialPort, ScaleName, Speed, Parity, DataBit, StopBit, Timeout, Retry, Model, ModelType, Ver1, Ver2, Reserve1, Reserve2, Country, Reserve3, Reserve4, Reserve5, Reserve6, Category, ID) " +
+                                          "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12, @p13, @p14, @p15, @p16, @p17, @p18, @p19, @p20, @p21, @p22, @p23)" },
+            // All scales of one link type.
+            { Tuple.Create(1006003u, 4u), "DELETE FROM Scale WHERE CommType = @p0" },
+        };
+
+        static readonly Dictionary<int, SqliteConnection> m_dicConnection = new Dictionary<int, SqliteConnection>();
+        static int m_nNextIndex = 1;
+
+        /// <summary>
+        /// Opens the database file strConnectInfo; a missing file is created from the schema (.sql) beside it.
+        /// </summary>
+        public int OpenDB(byte btConnectionType, byte btDatabaseType, string strConnectInfo, ref int nIndex)
+        {
+            try
+            {
+                bool bNew = !File.Exists(strConnectInfo);
+                SqliteConnection conn = new SqliteConnection("Data Source=" + strConnectInfo);
+                conn.Open();
+                if (bNew)
+                {
+                    using (SqliteCommand cmd = new SqliteCommand(File.ReadAllText(Path.ChangeExtension(strConnectInfo, ".sql")), conn))
+                    {
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                lock (m_dicConnection)
+                {
+                    nIndex = m_nNextIndex++;
+                    m_dicConnection.Add(nIndex, conn);
+                }
+                return SUCCESS;
+            }
+            catch (Exception)
+            {
+                return FAILED;
+            }
+        }
+
+        public int SelectCmd(int nIndex, uint nExCode, int nSPCode, ArrayList arrParam, out DataTable dtResult)
+        {
+            dtResult = null;
+            try
+            {
+                using (SqliteCommand cmd = MakeCommand(nIndex, nExCode, (uint)nSPCode, arrParam))
+                using (SqliteDataAdapter adapter = new SqliteDataAdapter(cmd))
+                {
+                    dtResult = new DataTable();
+                    adapter.Fill(dtResult);
+                }
+                return SUCCESS;
+            }
+            catch (Exception)
+            {
+                return FAILED;
+            }
+        }
+
+        public int ExcuteCmd(int nIndex, uint nExCode, uint nSPCode, ArrayList arrParam)
+        {
+            try
+            {
+                using (SqliteCommand cmd = MakeCommand(nIndex, nExCode, nSPCode, arrParam))
+                {
+                    cmd.ExecuteNonQuery();
+                }
+                return SUCCESS;
+            }
+            catch (Exception)
+            {
+                return FAILED;
+            }
+        }
+
+        public int CloseDB(int nIndex)
+        {
+            SqliteConnection conn;
+            lock (m_dicConnection)
+            {
+                if (!m_dicConnection.TryGetValue(nIndex, out conn))
+                {
+                    return FAILED;
+                }
+                m_dicConnection.Remove(nIndex);
+            }
+            conn.Dispose();
+            return SUCCESS;
+        }
+
+        static SqliteCommand MakeCommand(int nIndex, uint nExCode, uint nSPCode, ArrayList arrParam)
+        {
+            SqliteConnection conn;
+            lock (m_dicConnection)
+            {
+                conn = m_dicConnection[nIndex];
+            }
+            SqliteCommand cmd = new SqliteCommand(m_dicCommand[Tuple.Create(nExCode, nSPCode)], conn);
+            for (int i = 0; arrParam != null && i < arrParam.Count; i++)
+            {
+                // Values of the program's own types (version parts) go in as their text.
+                object objValue = arrParam[i] == null || arrParam[i] is IConvertible ? arrParam[i] : arrParam[i].ToString();
+                cmd.Parameters.AddWithValue("@p" + i, objValue ?? DBNull.Value);
+            }
+            return cmd;
+        }
+    }
+}
