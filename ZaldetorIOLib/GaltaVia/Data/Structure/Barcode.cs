@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One barcode format record.
     /// </summary>
-    public class Barcode : IData
+    public class Barcode : DataRecord
     {
         public uint nNo;
         public ushort nType;
@@ -11,21 +11,9 @@ namespace GaltaVia.Data.Structure
         public string strName;
         public string strFormat;
 
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_BARCODE_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

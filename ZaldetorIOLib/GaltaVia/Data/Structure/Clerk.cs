@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One clerk record.
     /// </summary>
-    public class Clerk : IData
+    public class Clerk : DataRecord
     {
         public uint nNo;
         public string strName;
@@ -11,21 +11,9 @@ namespace GaltaVia.Data.Structure
         public string strPassword;
         public uint nLevel;
 
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_CLERK_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

@@ -3,23 +3,11 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One currency record (no field is read yet: Cl5k.Currency builds from a Depart).
     /// </summary>
-    public class Currency : IData
+    public class Currency : DataRecord
     {
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_CURRENCY_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One customer record.
     /// </summary>
-    public class Customer : IData
+    public class Customer : DataRecord
     {
         public uint nNo;
         public string strName;
@@ -13,21 +13,9 @@ namespace GaltaVia.Data.Structure
         public string strAdd2;
         public string strAdd3;
 
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_CUSTOMER_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One discount record; the sub data picks the discount table the packet is built for.
     /// </summary>
-    public class Discount : IData
+    public class Discount : DataRecord
     {
         public byte[] arrStartDate;
         public byte[] arrStartTime;
@@ -22,27 +22,14 @@ namespace GaltaVia.Data.Structure
         public ushort nTarget2;
         public uint nValue1;
         public uint nValue2;
-
-        private int m_nSubData;
-
         public Discount()
         {
             arrWeek = new bool[7];
         }
 
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_DISCOUNT_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

@@ -3,23 +3,11 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One direct ingredient record (no field is read yet).
     /// </summary>
-    public class Dt_ingredient : IData
+    public class Dt_ingredient : DataRecord
     {
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_DT_INGREDIENT_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

@@ -4,7 +4,7 @@ namespace GaltaVia.Data.Structure
     /// Direct nutrition facts of one PLU, read back with the PLU (Plu's upload parser fills it
     /// through the setters).
     /// </summary>
-    public class Dt_nutrition : IData
+    public class Dt_nutrition : DataRecord
     {
         public int nPluNo;
         public int nDeptNo;
@@ -16,8 +16,6 @@ namespace GaltaVia.Data.Structure
         public int nBaseSize;
         public uint[] arrValue;
 
-        private int m_nSubData;
-
         public void SetPluNo(int nPluNo)                    { this.nPluNo = nPluNo; }
         public void SetDeptNo(int nDeptNo)                  { this.nDeptNo = nDeptNo; }
         public void SetStrName(string strName)              { this.strName = strName; }
@@ -28,19 +26,9 @@ namespace GaltaVia.Data.Structure
         public void SetBaseSize(int nBaseSize)              { this.nBaseSize = nBaseSize; }
         public void SetArrValue(uint[] arrValue)            { this.arrValue = arrValue; }
 
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_PLU_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

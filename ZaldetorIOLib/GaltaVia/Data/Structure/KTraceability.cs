@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One Korean traceability record.
     /// </summary>
-    public class KTraceability : IData
+    public class KTraceability : DataRecord
     {
         public string strBreed;
         public string strFarm;
@@ -23,21 +23,9 @@ namespace GaltaVia.Data.Structure
         public ushort nSlaughtDay;
         public string strReserved;
 
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_KRTRACEABILITY_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

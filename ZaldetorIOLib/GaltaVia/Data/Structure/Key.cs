@@ -5,7 +5,7 @@ namespace GaltaVia.Data.Structure
     /// their design, and the clerk keys. The sub data carries the key type (KEY.KEY_TYPE).
     /// The parsers index into a new Key directly, so the constructor allocates every array.
     /// </summary>
-    public class Key : IData
+    public class Key : DataRecord
     {
         // Sizes: categories as WorkParam.KEY_MAX_CATEGORY (100), which GetNextCategory walks;
         // pages and keys per page picked to cover the indexes the parsers use (at most 200 keys
@@ -26,9 +26,6 @@ namespace GaltaVia.Data.Structure
         public KeyFunctionPage[] arrFunctionPage;
         public KeyPLUCategory[] arrPLUCategory;
         public ushort[] arrClerk;
-
-        private int m_nSubData;
-
         public Key()
         {
             arrFunctionPage = new KeyFunctionPage[MAX_FUNCTION_PAGE];
@@ -46,19 +43,9 @@ namespace GaltaVia.Data.Structure
             arrClerk = new ushort[MAX_CLERK];
         }
 
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_KEY_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

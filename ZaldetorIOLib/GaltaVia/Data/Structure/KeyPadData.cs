@@ -10,6 +10,7 @@ namespace SerializableKeyPadData
     {
         public KeyPad.KeyPadLayout KeypadData;
 
+
         public SerializableCategoryData GetCategory(int nCategoryCode)
         {
             if (KeypadData == null || KeypadData.CategoryData == null ||

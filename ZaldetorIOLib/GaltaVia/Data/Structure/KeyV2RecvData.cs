@@ -7,7 +7,7 @@ namespace GaltaVia.Data.Structure
     /// keys, and which part is being received now. GetData(type) hands out the data object kept
     /// for one part (set with SetData); GetData() the one for CurrentDataType.
     /// </summary>
-    public class KeyV2RecvData : IData
+    public class KeyV2RecvData : DataRecord
     {
         /// <summary>
         /// The parts of an upload. RECV_PARAMETER_1 .. RECV_FUNC_IMAGE are the steps in order
@@ -37,8 +37,6 @@ namespace GaltaVia.Data.Structure
         public int CurrentCategorySequence;
 
         private Dictionary<ReceiveType, object> m_dicData;
-        private int m_nSubData;
-
         public KeyV2RecvData()
         {
             ImageNameList = new List<Plu_ImageName>();
@@ -62,19 +60,9 @@ namespace GaltaVia.Data.Structure
             m_dicData[eType] = data;
         }
 
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_EXTENDED_KEY_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

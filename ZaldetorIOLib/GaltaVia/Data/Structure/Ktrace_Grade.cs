@@ -3,27 +3,15 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One grade entry of the Korean traceability tables.
     /// </summary>
-    public class Ktrace_Grade : IData
+    public class Ktrace_Grade : DataRecord
     {
         public uint nNo;
         public string strName;
         public uint nOrder;
 
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_KTRACE_GRADE_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

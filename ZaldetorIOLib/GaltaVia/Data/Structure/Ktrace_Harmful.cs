@@ -3,27 +3,15 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One harmful-substance entry of the Korean traceability tables.
     /// </summary>
-    public class Ktrace_Harmful : IData
+    public class Ktrace_Harmful : DataRecord
     {
         public uint nNo;
         public string strTraceabilityID;
         public string strName;
 
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_KTRACE_HARMFUL_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One label form with its bitmaps, and where a transfer of it stands.
     /// </summary>
-    public class Label_info : IData
+    public class Label_info : DataRecord
     {
         public Bitmap_info[] arrBitmapInfo;
         public int nSendSection;
@@ -18,21 +18,9 @@ namespace GaltaVia.Data.Structure
         public string strName;
         public int nNo;
 
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_LABEL_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One nutrition facts record; the sub data carries the send step.
     /// </summary>
-    public class Nutrition : IData
+    public class Nutrition : DataRecord
     {
         public uint nNo;
         public string strName;
@@ -14,27 +14,14 @@ namespace GaltaVia.Data.Structure
         public uint nServingUnit;
         public uint nServingSize;
         public uint nBaseSize;
-
-        private int m_nSubData;
-
         public Nutrition()
         {
             arrValue = new uint[20];
         }
 
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_NUTRITION_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

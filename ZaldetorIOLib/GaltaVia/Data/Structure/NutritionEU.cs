@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One EU nutrition record; the sub data carries the send step.
     /// </summary>
-    public class NutritionEU : IData
+    public class NutritionEU : DataRecord
     {
         public uint nNo;
         public string strName;
@@ -14,27 +14,14 @@ namespace GaltaVia.Data.Structure
         public uint nServingSize;
         public uint nBaseSize;
         public uint[] arrValue;
-
-        private int m_nSubData;
-
         public NutritionEU()
         {
             arrValue = new uint[39];
         }
 
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_NUTRITION_EU_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

@@ -3,14 +3,11 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One scale parameter or menu key setting.
     /// </summary>
-    public class Parameter_and_menu : IData
+    public class Parameter_and_menu : DataRecord
     {
         public uint nNo;
         public object obValue;
         public bool blRebootScale;
-
-        private int m_nSubData;
-
         /// <summary>
         /// True when the value held for the parameter is text.
         /// </summary>
@@ -19,19 +16,9 @@ namespace GaltaVia.Data.Structure
             return obValue is string;
         }
 
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_PARAMETER;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

@@ -3,23 +3,11 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One picture record (no field is read yet: Cl5k.Picture builds nothing).
     /// </summary>
-    public class Picture : IData
+    public class Picture : DataRecord
     {
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_PICTURE_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One PLU (price look-up) record: names, prices, links to the other tables and the label flags.
     /// </summary>
-    public class Plu : IData
+    public class Plu : DataRecord
     {
         public uint nLinkPLUNo2;
         public uint nCouplePLUNo;
@@ -85,21 +85,9 @@ namespace GaltaVia.Data.Structure
         public ushort nCouplePLUDept;
         public uint nLinkPLUNo1;
 
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_PLU_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

@@ -3,27 +3,15 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// The image file name kept on the scale for one PLU of one department.
     /// </summary>
-    public class Plu_ImageName : IData
+    public class Plu_ImageName : DataRecord
     {
         public uint nPLU;
         public string strPictureFile;
         public ushort nDepart;
 
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_PLU_IMAGE_NAME_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

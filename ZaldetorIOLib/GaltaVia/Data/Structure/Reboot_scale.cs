@@ -3,25 +3,13 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// Asks a scale to reboot.
     /// </summary>
-    public class Reboot_scale : IData
+    public class Reboot_scale : DataRecord
     {
         public int nNo;
 
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_SCALE_REBOOTING;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// The PLU report.
     /// </summary>
-    public class Report_plu : IData
+    public class Report_plu : DataRecord
     {
         public int nNo;
         public ushort nScaleID;
@@ -27,28 +27,15 @@ namespace GaltaVia.Data.Structure
         public byte[] arrResetDate;
         public byte[] arrResetTime;
         public ushort nPeriodType;
-
-        private int m_nSubData;
-
         public Report_plu()
         {
             arrResetDate = new byte[3];
             arrResetTime = new byte[3];
         }
 
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_PLU_TIME_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

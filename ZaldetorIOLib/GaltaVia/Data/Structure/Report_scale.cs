@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// The scale report (sales totals of one scale).
     /// </summary>
-    public class Report_scale : IData
+    public class Report_scale : DataRecord
     {
         public int nNo;
         public ushort nScaleMode;
@@ -64,28 +64,15 @@ namespace GaltaVia.Data.Structure
         public int nKCash;
         public byte[] arrResetDate;
         public byte[] arrResetTime;
-
-        private int m_nSubData;
-
         public Report_scale()
         {
             arrResetDate = new byte[3];
             arrResetTime = new byte[3];
         }
 
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_SALE_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// The tax report.
     /// </summary>
-    public class Report_tax : IData
+    public class Report_tax : DataRecord
     {
         private const int TAX_KIND_COUNT = 9;             // count guessed: the reply carries the kind as two hex digits
 
@@ -15,9 +15,6 @@ namespace GaltaVia.Data.Structure
         public int[] arrTaxPrice;
         public byte[] arrResetDate;
         public byte[] arrResetTime;
-
-        private int m_nSubData;
-
         public Report_tax()
         {
             arrResetDate = new byte[3];
@@ -27,19 +24,9 @@ namespace GaltaVia.Data.Structure
             arrTaxPrice = new int[TAX_KIND_COUNT];
         }
 
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_AGGREGATE_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// The network settings of a scale (address, port, name).
     /// </summary>
-    public class ScaleConfig : IData
+    public class ScaleConfig : DataRecord
     {
         public int nNo;
         public byte nIP1;
@@ -13,21 +13,9 @@ namespace GaltaVia.Data.Structure
         public ushort nPort;
         public string strName;
 
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_SCALE_CONFIG;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One scroll message record; the sub data carries the message kind.
     /// </summary>
-    public class ScrollMsg : IData
+    public class ScrollMsg : DataRecord
     {
         public bool[] arrWeek;
         public byte[] arrStartDate;
@@ -21,9 +21,6 @@ namespace GaltaVia.Data.Structure
         public byte nSpeed;
         public uint nWaitTime;
         public string strName;
-
-        private int m_nSubData;
-
         public ScrollMsg()
         {
             arrWeek = new bool[7];
@@ -33,19 +30,9 @@ namespace GaltaVia.Data.Structure
             arrEndTime = new byte[3];
         }
 
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_SCROLL_MESSAGE_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

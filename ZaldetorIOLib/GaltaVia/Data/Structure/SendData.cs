@@ -7,7 +7,7 @@ namespace GaltaVia.Data.Structure
     /// One job for a scale link: the records (arrData) and the work type going out, the packet bytes (btBuffer);
     /// coming back, the comm state and the records read.
     /// </summary>
-    public class SendData : IData
+    public class SendData : DataRecord
     {
         public List<IData> arrData = new List<IData>();
         public int WorkType;
@@ -16,21 +16,9 @@ namespace GaltaVia.Data.Structure
         public byte[] btBuffer;
         public PROTOCOL_TYPE ProtocolType;
 
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return 0;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

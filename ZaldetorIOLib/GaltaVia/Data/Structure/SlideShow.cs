@@ -3,30 +3,18 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// A slide-show file kept in the scale's /movie folder: strName is the local file (upload) or the file name (delete).
     /// </summary>
-    public class SlideShow : IData, IFilePath
+    public class SlideShow : DataRecord, IFilePath
     {
         public string strName;
-
-        private int m_nSubData;
 
         public string GetFileName()
         {
             return strName;
         }
 
-        public int GetCode()
+        public override int GetCode()
         {
             return 0;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

@@ -3,28 +3,16 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One store record.
     /// </summary>
-    public class Store : IData
+    public class Store : DataRecord
     {
         public uint nNo;
         public string strName;
         public string strTel;
         public string strDescription;
 
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_STORE_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

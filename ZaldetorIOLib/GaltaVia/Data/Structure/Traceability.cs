@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// One traceability record (born, bred, slaughter and cutting places).
     /// </summary>
-    public class Traceability : IData
+    public class Traceability : DataRecord
     {
         public uint nNo;
         public string strName;
@@ -12,21 +12,9 @@ namespace GaltaVia.Data.Structure
         public uint nSlaughtHouse;
         public uint nCuttingHall;
 
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_TRACEABILITY_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// A sale transaction a scale pushes, record version 1 (data type 3).
     /// </summary>
-    public class TransactionRecordV01 : IData
+    public class TransactionRecordV01 : DataRecord
     {
         private const int CODE_CHECKIN_DATA = 0x34;       // SaleTransaction.MakePacket: case 0x34
 
@@ -46,21 +46,9 @@ namespace GaltaVia.Data.Structure
         public int Port;
         public int ServiceType;
 
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return CODE_CHECKIN_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

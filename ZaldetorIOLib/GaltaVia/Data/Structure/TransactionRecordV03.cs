@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// A sale transaction a scale pushes, record version 3 (data type 0x33).
     /// </summary>
-    public class TransactionRecordV03 : IData
+    public class TransactionRecordV03 : DataRecord
     {
         private const int CODE_CHECKIN_DATA = 0x34;       // SaleTransaction.MakePacket: case 0x34
         private const int NAME1_SIZE = 54;                // size guessed (PLU name limit in Plu.cs)
@@ -52,28 +52,15 @@ namespace GaltaVia.Data.Structure
         public byte bIndividualNoIndex;
         public ushort nCreditCustomerNo;
         public uint nOverriddenPrice;
-
-        private int m_nSubData;
-
         public TransactionRecordV03()
         {
             bArrSaleDate = new byte[3];
             bArrName1 = new byte[NAME1_SIZE];
         }
 
-        public int GetCode()
+        public override int GetCode()
         {
             return CODE_CHECKIN_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

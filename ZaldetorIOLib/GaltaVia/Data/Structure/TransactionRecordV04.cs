@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// A sale transaction a scale pushes, record version 4 (data type 0x40).
     /// </summary>
-    public class TransactionRecordV04 : IData
+    public class TransactionRecordV04 : DataRecord
     {
         private const int CODE_CHECKIN_DATA = 0x34;       // SaleTransaction.MakePacket: case 0x34
         private const int NAME1_SIZE = 54;                // size guessed (PLU name limit in Plu.cs)
@@ -45,9 +45,6 @@ namespace GaltaVia.Data.Structure
         public byte[] bArrBarCodeData;
         public byte bSlaughterHouseNo;
         public byte bReserved;
-
-        private int m_nSubData;
-
         public TransactionRecordV04()
         {
             bArrName1 = new byte[NAME1_SIZE];
@@ -58,19 +55,9 @@ namespace GaltaVia.Data.Structure
             bArrBarCodeData = new byte[20];
         }
 
-        public int GetCode()
+        public override int GetCode()
         {
             return CODE_CHECKIN_DATA;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }

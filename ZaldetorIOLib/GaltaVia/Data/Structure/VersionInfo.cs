@@ -3,7 +3,7 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// The version reply of a scale: model, nation and firmware versions.
     /// </summary>
-    public class VersionInfo : IData
+    public class VersionInfo : DataRecord
     {
         public uint nRemainType;
         public uint nRemainCt;
@@ -20,21 +20,9 @@ namespace GaltaVia.Data.Structure
         public uint nSubVer;
         public string strReserve;
 
-        private int m_nSubData;
-
-        public int GetCode()
+        public override int GetCode()
         {
             return Zaldetor.Interpreter.ENUM_SCALE_TYPE.FLAG_FOR_VERSION_INFO;
-        }
-
-        public int GetSubData()
-        {
-            return m_nSubData;
-        }
-
-        public void SetSubData(int nSubData)
-        {
-            m_nSubData = nSubData;
         }
     }
 }
