@@ -20,20 +20,7 @@ namespace Tests
 
         public void Dispose() { Directory.Delete(dir, true); }
 
-        // A 5010 link as Scales.SendDataToScale leaves it: WorkType, WorkData, BackupSendData and TempData set.
-        static Client Link(int nWorkType, IData item)
-        {
-            var conn = new Client(5010, "0.21.8,1.2,3", 1, "127.0.0.1", 20304, 1000, 1, (PROTOCOL_TYPE)5010, "");
-            var send = new SendData { WorkType = nWorkType };
-            send.arrData.Add(item);
-            var temp = new SendData { WorkType = nWorkType };
-            temp.arrData.Add(item);
-            conn.WorkType = nWorkType;
-            conn.WorkData = item.GetCode();
-            conn.BackupSendData = send;
-            conn.TempData = temp;
-            return conn;
-        }
+        static Client Link(int nWorkType, IData item) => IOLibSupport.Link(5010, "0.21.8,1.2,3", nWorkType, item);
 
         static byte[] Send(Client conn, IData item, ref int nResult)
         {
@@ -46,13 +33,7 @@ namespace Tests
             return new LibCl5kJr(LibConfig.Instance).InterpreteRecvData(0, reply, reply.Length, ref c, ref nResult, ref nCommState);
         }
 
-        // Scales clears the receive state before each frame it sends (SendDataToScale, SendRemainData).
-        static void NextFrame(Client conn)
-        {
-            Array.Clear(conn.m_arrRecvBuffer, 0, conn.m_arrRecvBuffer.Length);
-            conn.m_nRecvCurSize = 0;
-            conn.m_nRecvExpectSize = 0;
-        }
+        static void NextFrame(Client conn) => IOLibSupport.ClearReceive(conn);
 
         // Hex text, a count of zero bytes, bytes, or a list of these.
         static byte[] B(params object[] parts)

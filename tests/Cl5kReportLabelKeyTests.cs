@@ -19,20 +19,7 @@ namespace Tests
 
         public void Dispose() { File.Delete(labelFile); }
 
-        // A link as SendDataToScale leaves it: WorkType, WorkData, BackupSendData and TempData set, LabelInfo cleared.
-        static Client Link(int nWorkType, IData item)
-        {
-            var conn = new Client(5200, "1.89.1,1.8,3", 1, "127.0.0.1", 20304, 1000, 1, (PROTOCOL_TYPE)5200, "");
-            var send = new SendData { WorkType = nWorkType };
-            send.arrData.Add(item);
-            var temp = new SendData { WorkType = nWorkType };
-            temp.arrData.Add(item);
-            conn.WorkType = nWorkType;
-            conn.WorkData = item.GetCode();
-            conn.BackupSendData = send;
-            conn.TempData = temp;
-            return conn;
-        }
+        static Client Link(int nWorkType, IData item) => IOLibSupport.Link(5200, "1.89.1,1.8,3", nWorkType, item);
 
         static byte[] Send(Client conn, IData item, ref int nResult)
         {
@@ -45,13 +32,7 @@ namespace Tests
             return new LibCl5k(LibConfig.Instance).InterpreteRecvData(0, b, b.Length, ref c, ref nResult, ref nCommState);
         }
 
-        // What SendRemainData does before the next step of the same work.
-        static void NextStep(Client conn)
-        {
-            Array.Clear(conn.m_arrRecvBuffer, 0, conn.m_arrRecvBuffer.Length);
-            conn.m_nRecvCurSize = 0;
-            conn.m_nRecvExpectSize = 0;
-        }
+        static void NextStep(Client conn) => IOLibSupport.ClearReceive(conn);
 
         static byte[] Cat(params object[] parts)
         {

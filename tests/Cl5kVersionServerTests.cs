@@ -15,17 +15,7 @@ namespace Tests
     {
         static readonly Encoding Ascii = Encoding.ASCII;
 
-        // A link as Scales keeps it, with WorkType, WorkData and BackupSendData set as SendDataToScale does.
-        static Client Link(int nWorkType, IData item)
-        {
-            var conn = new Client(5200, "1.89.1,1.8,3", 1, "127.0.0.1", 20304, 1000, 1, (PROTOCOL_TYPE)5200, "");
-            var send = new SendData { WorkType = nWorkType };
-            send.arrData.Add(item);
-            conn.WorkType = nWorkType;
-            conn.WorkData = item.GetCode();
-            conn.BackupSendData = send;
-            return conn;
-        }
+        static Client Link(int nWorkType, IData item) => IOLibSupport.Link(5200, "1.89.1,1.8,3", nWorkType, item);
 
         static IData Recv(Client conn, string chunk, ref int nResult, ref int nCommState)
         {
