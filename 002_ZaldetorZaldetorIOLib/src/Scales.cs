@@ -810,7 +810,7 @@ namespace Zaldetor.ZaldetorIOLib
                             CopyDataToTemp(scale.WorkData, ref clTemp, ref clData);
                             scale.TempData = clTemp;
 
-                            if ((int)WORK.RECEIVE == clData.WorkType || (int)WORK.RECEIVE_EX == clData.WorkType || (int)WORK.UPLOAD == scale.WorkType)
+                            if ((int)WORK.RECEIVE == clData.WorkType || (int)WORK.RECEIVE_EX == clData.WorkType || (int)WORK.UPLOAD == scale.WorkType || (int)WORK.UPLOAD_ALL == scale.WorkType)
                             {
                                 scale.BackupUploadData = clData;
                             }
@@ -1457,7 +1457,7 @@ namespace Zaldetor.ZaldetorIOLib
                             break;
                     }
                 }
-                else if (scale.WorkType == (int)WORK.UPLOAD || ((scale.WorkType == (int)WORK.RECEIVE || scale.WorkType == (int)WORK.RECEIVE_EX) && scale.BackupUploadData.arrData.Count > 1))
+                else if (scale.WorkType == (int)WORK.UPLOAD || scale.WorkType == (int)WORK.UPLOAD_ALL || ((scale.WorkType == (int)WORK.RECEIVE || scale.WorkType == (int)WORK.RECEIVE_EX) && scale.BackupUploadData.arrData.Count > 1))
                 {
                     if (nCommState == -101 || nCommState == (int)ProtocolState.PROTOCOL_SYNC_STATE_WAIT_RESPONSE_MANUAL_LABELS)
                     {

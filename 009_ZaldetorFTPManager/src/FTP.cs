@@ -127,8 +127,8 @@ namespace Zaldetor.FTPManager
         }
 
         /// <summary>
-        /// Work type 1000 uploads, 2000 downloads, 5000 deletes; any other value returns 0 and does
-        /// nothing.
+        /// Work type 1000 (and Scales' FILE_UPLOAD) uploads, 2000 (and Scales' RECEIVE) downloads,
+        /// 5000 deletes; any other value returns 0 and does nothing.
         /// </summary>
         public int SendDataToScale(int workType, string strUri, IData iData)
         {
@@ -145,10 +145,12 @@ namespace Zaldetor.FTPManager
             switch(workType)
             {
                 case 1000://W0_DATA:
+                case WORK.FILE_UPLOAD:
                     nResult = PutToScale( currentUri,  strFileName);
 
                     break;
                 case 2000://R0_DATA:
+                case WORK.RECEIVE:
                     var iDestinationPath = iData as IFileDestinationPath;
 
                     // A download needs a destination folder, so data without IFileDestinationPath
