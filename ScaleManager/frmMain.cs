@@ -8,7 +8,7 @@ namespace CASUC
     /// The main window: hosts the scale setup panel, shows its messages in the status line and saves
     /// it from Save. (The transfer commands come here too.)
     /// </summary>
-    public class frmMain : Form
+    public partial class frmMain : Form
     {
         private ToolStrip tsMain;
         private ToolStripButton tsbSave;
@@ -36,6 +36,8 @@ namespace CASUC
             Controls.Add(tsMain);
             Controls.Add(ssMain);
             FormClosing += frmMain_FormClosing;
+            InitSaleListener();
+            InitTransferMenu();
         }
 
         void tsbSave_Click(object sender, EventArgs e)

@@ -4,30 +4,16 @@ using System.Linq;
 
 using System.Windows.Forms;
 
-using Zaldetor.IO;
-using Zaldetor.IO.Serial;
-using Zaldetor.IO.Network;
-using Zaldetor.IO.FTP;
-using Zaldetor.Communication;
-using Zaldetor.Communication.Protocol;
-using Zaldetor.Communication.Protocol.CL2200;
-using Zaldetor.Communication.Protocol.NCR7878;
 using GaltaVia.Data;
 using GaltaVia.Data.Structure;
-using GaltaVia.Protocol.CL2200;
-using GaltaVia.Protocol.NCR7878;
-using GaltaVia.Protocol.Common;
 
-using Zaldetor.IO.Image;
 
 using AlteVik;
 using AlteVik.AppDefines;
 using AlteVik.AppScale;
-using ASOCTool.Data;
+using Zaldetor;
 using Zaldetor.ZaldetorIOLib;
-using CommUtility;
 
-using ZaldetorLib;
 
 namespace CommManager
 {
@@ -55,6 +41,7 @@ namespace CommManager
                         break;
                     case ScaleNetworkType.IPV4:
                     case ScaleNetworkType.IPV6:
+                    case ScaleNetworkType.FTP:
                         m_mapScaleSendInfo[strScaleKey].Status = TransStatus.Wait;
                         nRet = m_clScales.SendData(m_mapScaleSendInfo[strScaleKey].strScaleName, m_mapScaleSendInfo[strScaleKey].nScaleTcpPort, dataSend);
                         break;
@@ -64,13 +51,13 @@ namespace CommManager
                 // communication error, with the raw code added in parentheses.
                 switch (nRet)
                 {
-                    case (int)Scales.Result.SUCCESS:
+                    case Zaldetor.STATE.SUCCESS:
                         break;
-                    case (int)Scales.Result.ERROR_NOT_SUPPORT:
+                    case Zaldetor.STATE.LIB_ERR_NOTSUPPORT_IN_THISMODEL:
                         strError = "ERROR_NOT_SUPPORT_IN_THISMODEL";
                         strErrorMessage = "Not support in this model";
                         break;
-                    case (int)Scales.Result.ERROR_INPUTVALUE:
+                    case Zaldetor.STATE.LIB_ERR_WRONG_PARAMETER:
                         strError = "ERROR_WRONG_PARAMETER";
                         strErrorMessage = "Wrong Parameter";
                         break;
@@ -80,7 +67,7 @@ namespace CommManager
                         break;
                 }
 
-                if (nRet != (int)Scales.Result.SUCCESS)
+                if (nRet != Zaldetor.STATE.SUCCESS)
                     SetStateInformation(strScaleKey, SendState.Fail, AppFunctions.GetCaption(AppCaptionCategory.Message, strError, strErrorMessage) + string.Format(" ({0})", nRet));
 
             }
@@ -230,6 +217,7 @@ namespace CommManager
             {
                 case ScaleNetworkType.IPV4:
                 case ScaleNetworkType.IPV6:
+                case ScaleNetworkType.FTP:
                     strKey = string.Format("{0}_{1}", clRecvFrom.Name, clRecvFrom.Port);
                     break;
                 default:
@@ -375,6 +363,7 @@ namespace CommManager
             {
                 case ScaleNetworkType.IPV4:
                 case ScaleNetworkType.IPV6:
+                case ScaleNetworkType.FTP:
                     strKey = string.Format("{0}_{1}", clRecvFrom.Name, clRecvFrom.Port);
                     break;
                 default:
@@ -500,6 +489,7 @@ namespace CommManager
             {
                 case ScaleNetworkType.IPV4:
                 case ScaleNetworkType.IPV6:
+                case ScaleNetworkType.FTP:
                     strScaleKey = string.Format("{0}_{1}", clRecvFrom.Name, clRecvFrom.Port);
                     break;
                 default:
@@ -648,6 +638,7 @@ namespace CommManager
             {
                 case ScaleNetworkType.IPV4:
                 case ScaleNetworkType.IPV6:
+                case ScaleNetworkType.FTP:
                     strScaleKey = string.Format("{0}_{1}", clRecvFrom.Name, clRecvFrom.Port);
                     break;
                 default:
@@ -721,6 +712,7 @@ namespace CommManager
             {
                 case ScaleNetworkType.IPV4:
                 case ScaleNetworkType.IPV6:
+                case ScaleNetworkType.FTP:
                     strScaleKey = string.Format("{0}_{1}", clRecvFrom.Name, clRecvFrom.Port);
                     break;
                 default:

@@ -4,6 +4,8 @@ using System.Data;
 using System.IO;
 using System.Text;
 using AlteVik;
+using AlteVik.AppDefines;
+using AppDefines = AlteVik.AppDefines;
 using static AlteVik.AppFunctions;
 using static AlteVik.AppInformation;
 

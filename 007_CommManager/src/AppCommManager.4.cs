@@ -1,4 +1,6 @@
 using AlteVik;
+using AlteVik.AppDefines;
+using AppDefines = AlteVik.AppDefines;
 using System;
 using System.Data;
 using System.Data.SqlClient;

@@ -2,15 +2,12 @@ using System;
 using System.Data;
 
 
-using GaltaVia.Data.Serialize;
 using GaltaVia.Data.Structure;
-using GaltaVia.Data.Network;
-using ZALDETORComm.Handler;
 
-using CommonHandler = ZALDETORComm.Handler.CommonHandler;
 
 using AlteVik;
-using GaltaVia.Data.Defines;
+using AlteVik.AppDefines;
+using AppDefines = AlteVik.AppDefines;
 
 namespace CommManager
 {

@@ -5,15 +5,13 @@ using System.Drawing;
 
 using System.Data;
 
-using Zaldetor.Lib;
 using GaltaVia.Data;
 using GaltaVia.Data.Structure;
-using GaltaVia.Comm;
 
 using AlteVik;
-using static AlteVik.AppDefines;
+using AlteVik.AppDefines;
+using AppDefines = AlteVik.AppDefines;
 
-using AppCommonLib;
 
 namespace CommManager
 {
@@ -907,7 +905,7 @@ namespace CommManager
                         case (int)DefCommErrCode.ZALDETOR_TRANS_UPLOAD_DATA:
                             // Only a full upload expects more replies, so it asks for the next
                             // one. A single upload finishes on its first OK reply.
-                            if ((TransType)m_CommTransInfo.DataType != TransType.UploadAll) //전체PLU요청이 아닌경우, 수신 카운트는 1개 이므로, 정상으로 처리
+                            if (m_CommTransInfo.TransType != TransType.UploadAll) //전체PLU요청이 아닌경우, 수신 카운트는 1개 이므로, 정상으로 처리
                             {
                                 nResStatus = TransStatus.Success;
                             }

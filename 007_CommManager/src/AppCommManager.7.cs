@@ -1,17 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Microsoft.WindowsAPICodePack.Shell;
 
 using GaltaVia.Data;
 using GaltaVia.Data.Structure;
-using GaltaVia.Lib.ZaldetorDataDefine;
-using GaltaVia.Lib.PageDefine;
-using GaltaVia.Comm;
-using GaltaVia.Comm.Data;
 
 using DBManager;
 using AlteVik;
+using AlteVik.AppDefines;
+using AppDefines = AlteVik.AppDefines;
 
 namespace CommManager
 {

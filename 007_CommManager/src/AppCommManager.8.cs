@@ -1,47 +1,18 @@
-using ZaldetorComm;
-using ZaldetorComm.CommBase;
-using ZaldetorComm.CommTcp;
-using ZaldetorComm.CommTcp.TcpClient;
-using ZaldetorLib.Algorithm;
 using GaltaVia.Data;
 using GaltaVia.Data.Structure;
-using GaltaVia.Data.Structure.CategoryImage;
-using GaltaVia.Data.Structure.FrameImage;
-using GaltaVia.Data.Structure.IndicatorPrice;
-using GaltaVia.Data.Structure.MACAddress;
-using GaltaVia.Data.Structure.ModelTable;
-using GaltaVia.Data.Structure.PriceMode;
-using GaltaVia.Data.Structure.Property;
-using GaltaVia.Data.Structure.ScaleImage;
-using GaltaVia.Data.Structure.SlideShow;
-using GaltaVia.Data.Structure.Stop;
-using GaltaVia.Data.Structure.Stop.StopScroll;
-using GaltaVia.Data.Structure.Sum;
-using GaltaVia.Data.Structure.SWVersion;
-using GaltaVia.Data.Structure.TareTable;
-using GaltaVia.Data.Structure.Temperature;
-using OSAL;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using CommManager.ExtendedClass;
-using Microsoft.WindowsAPICodePack.Shell;
-using AlteVik.AppSetting;
 using DBManager;
 using AlteVik.AppDefines;
-using ZaldetorLib.Tool.SWUpdate;
 using System.Net.NetworkInformation;
-using ZaldetorLib.Tool.Media;
 using System.Threading;
-using GaltaVia.Data.Structure.ZeroSetting;
 using AlteVik.AppScale;
 
 namespace CommManager
 {
     public partial class AppCommManager
     {
-        public delegate void ReceiveDataHandler(StRecvDataFromScale stRecvData);
-        public delegate void SetSelectAllCheckboxHandler();
 
         /// <summary>
         /// Decides what happens next for one scale after a reply arrives: Complete, SendNext,
@@ -96,7 +67,7 @@ namespace CommManager
                         case (int)TransType.UploadAll:
                             {
                                 SlideShow.UploadSendStep step;
-                                if (m_CommTransInfo.DataType == (int)ScaleProtocol.DataType.SlideShow)
+                                if ((int)m_CommTransInfo.DataType == (int)ScaleProtocol.DataType.SlideShow)
                                 {
                                     // The per-scale progress counter doubles as the step number,
                                     // so the numeric order of the UploadSendStep values must match
@@ -136,7 +107,7 @@ namespace CommManager
                                             }
                                     }
                                 }
-                                else if (m_CommTransInfo.DataType == (int)ScaleProtocol.DataType.CategoryImage)
+                                else if ((int)m_CommTransInfo.DataType == (int)ScaleProtocol.DataType.CategoryImage)
                                 {
                                     // Category images follow the same Reset/Run sequence as
                                     // slideshows, with the step again taken from the per-scale

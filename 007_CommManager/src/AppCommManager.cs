@@ -4,7 +4,6 @@ using System.Linq;
 using GaltaVia;
 using Zaldetor;
 using Zaldetor.ZaldetorIOLib;
-using ZALDETOR;
 using AlteVik;
 using AlteVik.AppDefines;
 using AlteVik.AppScale;
@@ -778,17 +777,17 @@ namespace CommManager
                         }
                     }
 
-                    // Client port 3000 is the default. Only KeyV2AllKeyFile switches to 20000, for
+                    // The link's reply timeout is 3000 ms. Only KeyV2AllKeyFile waits 20000 ms, for
                     // the listed model codes and for model code 5200 when the first character of
                     // the version is 3 or higher.
-                    int nClientPort = 3000;
+                    int nTimeout = 3000;
                     if ((int)m_CommTransInfo.DataType == (int)DataType.KeyV2AllKeyFile)
                     {
                         if (AlteVik.AppScale.ScaleManager.GetScaleModelCodeByName(obInfo.strModel) == 3000
                             || AlteVik.AppScale.ScaleManager.GetScaleModelCodeByName(obInfo.strModel) == 5210
                             || AlteVik.AppScale.ScaleManager.GetScaleModelCodeByName(obInfo.strModel) == 6000
                             || (AlteVik.AppScale.ScaleManager.GetScaleModelCodeByName(obInfo.strModel) == 5200 && Convert.ToInt32(obInfo.strVersion.Substring(0, 1)) >= 3)
-                            ) nClientPort = 20000;
+                            ) nTimeout = 20000;
                     }
 
                     switch (networkType)
@@ -806,7 +805,7 @@ namespace CommManager
                             nOpenCount++;
 
                             nRetOpen = m_clScales.Open(ScaleManager.GetScaleModelCodeByName(obInfo.strModel), obInfo.strVersion, obInfo.strSerialPort, obInfo.nBaudrate,
-                                        obInfo.nDataBit, obInfo.nParity, obInfo.nStopBit, nClientPort, 3, PROTOCOL_TYPE.Default, AppInformation.AppCountryCode.ToString());
+                                        obInfo.nDataBit, obInfo.nParity, obInfo.nStopBit, nTimeout, 3, PROTOCOL_TYPE.Default, AppInformation.AppCountryCode.ToString());
                             if (nRetOpen != 1)
                             {
                                 m_mapScaleSendInfo.Remove(obInfo.strScaleKey);
@@ -820,7 +819,7 @@ namespace CommManager
 
 
                             nRetOpen = m_clScales.Open(ScaleManager.GetScaleModelCodeByName(obInfo.strModel), obInfo.strVersion, obInfo.strIPAddress, obInfo.nTcpPort,
-                                nClientPort, 3, PROTOCOL_TYPE.Default, AppInformation.AppCountryCode.ToString());
+                                nTimeout, 3, PROTOCOL_TYPE.Default, AppInformation.AppCountryCode.ToString());
                             if (nRetOpen == 1)
                             {
                                 SetSendDataEachScale(obInfo.strScaleKey, ref obSend);

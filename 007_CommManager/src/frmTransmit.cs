@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using AlteVik;
 using AlteVik.AppDefines;
 using AlteVik.AppScale;
-using AlteVik.AppSetting;
 using Microsoft.WindowsAPICodePack.Taskbar;
 using DataGridViewProgressbar;
 
@@ -529,9 +528,9 @@ namespace CommManager
                 //% 완료되지 않은 저울에 대한 상태 메세지 출력
                 for (int i = 0; i < grdList.RowCount; i++)
                 {
-                    // Rows whose progress is not at the maximum are marked canceled, as are all
+                    // Rows whose progress (a percent) is not full are marked canceled, as are all
                     // checked rows in upload modes, where colProgress never moves.
-                    if (Convert.ToInt32(grdList.Rows[i].Cells["colProgress"].Value) != m_curMaximum || ((m_curTrasnType == TransType.Upload || m_curTrasnType == TransType.UploadAll) && Convert.ToBoolean(this.grdList.Rows[i].Cells["colCheck"].Value)))
+                    if (Convert.ToInt32(grdList.Rows[i].Cells["colProgress"].Value) != 100 || ((m_curTrasnType == TransType.Upload || m_curTrasnType == TransType.UploadAll) && Convert.ToBoolean(this.grdList.Rows[i].Cells["colCheck"].Value)))
                     {
                         this.grdList.Rows[i].Cells["colState"].Value = AppFunctions.GetCaption(AppCaptionCategory.MENU_DATA_TRANSFER, "CANCELED", "Canceled");
 

@@ -9,6 +9,7 @@ namespace AlteVik.AppDefines
     {
         UN, KR, AR, AM, AU, CA, CN, CRO, DE, FR, HU, IR, JO, KZ, LT, MN, MX, PL, RU, TH, TR, UA, UK, US, VE, VN, GEO_UTF8,
         SaudiArabia, Iraq, Indonesia, Taiwan, Europe,
+        GLFine, Nutri, GLFreshFinder, GLFoodClassic,
     }
 
     /// <summary>
@@ -21,6 +22,12 @@ namespace AlteVik.AppDefines
         FormMessageAskChangeData,
         Main_StatusMSG,
         MessageAlertCommon,
+        CommManager,
+        Message,
+        MENU_DATA_TRANSFER,
+        TOOL_MENU,
+        MENU_DATA,
+        MENU_STORE,
     }
 
     /// <summary>
@@ -32,6 +39,13 @@ namespace AlteVik.AppDefines
         SerialPort = Serial,
         TcpIp = 1,
         TCPIP = TcpIp,
+        TCP = TcpIp,
+        IPV4 = TcpIp,
+        Ethernet = TcpIp,
+        LAN = TcpIp,
+        FTP = 2,
+        IPV6 = 3,
+        WIFI = IPV6,
     }
 
     /// <summary>
@@ -67,6 +81,8 @@ namespace AlteVik.AppDefines
     {
         public string strScaleKey;
         public string strScaleName;
+        public int DataType;
+        public int TransType;
         public int nResult;
         public int nRecvCount;
         public object objRecvData;
@@ -168,5 +184,20 @@ namespace AlteVik.AppDefines
         _SP_SAVE_SCALE = 3,
         EX_SP_DEL_SCALE = 1006003,
         _SP_DEL_SCALE = 4,
+        EX_SP_SELECT_DATA = 1007001,
+        _SP_SELECT_DIRECT_NUTRI = 1,
+        _SP_SELECT_PLU = 10,
+        _SP_SELECT_DEPARTMENT = 11,
+        _SP_SELECT_GROUP = 12,
+        _SP_SELECT_TAX = 13,
+        _SP_SELECT_TARE = 14,
+        _SP_SELECT_ORIGIN = 15,
+        _SP_SELECT_INGREDIENT = 16,
+        _SP_SELECT_BARCODE = 17,
+        _SP_SELECT_DISCOUNT = 18,
+        _SP_SELECT_SCROLLMSG = 19,
+        _SP_SELECT_SCANNERMAP = 20,
+        _SP_SELECT_LABELCAPTION = 21,
+        _SP_SELECT_NUTRITION = 22,
     }
 }

@@ -28,6 +28,14 @@ namespace AlteVik
             get { return Path.Combine(AppStartPath, AppDirectoryNames.Caption); }
         }
 
+        /// <summary>
+        /// Pictures of PLUs and keys, sent to and fetched from the scales.
+        /// </summary>
+        public static string AppImagePath
+        {
+            get { return Path.Combine(AppStartPath, AppDirectoryNames.Image); }
+        }
+
         public static string AppConfigFilePath
         {
             get { return Path.Combine(AppConfigPath, AppFileNames.ConfigFile); }

@@ -29,6 +29,22 @@ namespace DBManager
                                           "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12, @p13, @p14, @p15, @p16, @p17, @p18, @p19, @p20, @p21, @p22, @p23)" },
             // All scales of one link type.
             { Tuple.Create(1006003u, 4u), "DELETE FROM Scale WHERE CommType = @p0" },
+            // Direct nutrition of one PLU: department, PLU number.
+            { Tuple.Create(1007001u, 1u), "SELECT * FROM DirectNutrition WHERE DeptNo = @p0 AND PluNo = @p1" },
+            // All rows of one master-data table, for a transfer.
+            { Tuple.Create(1007001u, 10u), "SELECT * FROM PLU ORDER BY rowid" },
+            { Tuple.Create(1007001u, 11u), "SELECT * FROM Department ORDER BY rowid" },
+            { Tuple.Create(1007001u, 12u), "SELECT * FROM \"Group\" ORDER BY rowid" },
+            { Tuple.Create(1007001u, 13u), "SELECT * FROM Tax ORDER BY rowid" },
+            { Tuple.Create(1007001u, 14u), "SELECT * FROM Tare ORDER BY rowid" },
+            { Tuple.Create(1007001u, 15u), "SELECT * FROM Origin ORDER BY rowid" },
+            { Tuple.Create(1007001u, 16u), "SELECT * FROM Ingredient ORDER BY rowid" },
+            { Tuple.Create(1007001u, 17u), "SELECT * FROM Barcode ORDER BY rowid" },
+            { Tuple.Create(1007001u, 18u), "SELECT * FROM Discount ORDER BY rowid" },
+            { Tuple.Create(1007001u, 19u), "SELECT * FROM ScrollMsg ORDER BY rowid" },
+            { Tuple.Create(1007001u, 20u), "SELECT * FROM ScannerMap ORDER BY rowid" },
+            { Tuple.Create(1007001u, 21u), "SELECT * FROM LabelCaption ORDER BY rowid" },
+            { Tuple.Create(1007001u, 22u), "SELECT * FROM Nutrition ORDER BY rowid" },
         };
 
         static readonly Dictionary<int, SqliteConnection> m_dicConnection = new Dictionary<int, SqliteConnection>();

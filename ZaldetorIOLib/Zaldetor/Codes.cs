@@ -28,6 +28,9 @@ namespace Zaldetor
         NONE = 0,
         // The scale setup's "any command protocol": Scales then takes the model's own.
         _CL_CMD = NONE,
+        // The main program's default (the model's own) and its FN protocol, which has no parser of its own.
+        Default = NONE,
+        FN = NONE,
         P3000 = 3000,
         P5000 = 5000,
         P5010 = 5010,

@@ -16,6 +16,14 @@ namespace GaltaVia.Data.Structure
         public byte[] btBuffer;
         public PROTOCOL_TYPE ProtocolType;
 
+        /// <summary>
+        /// The data-type flag of the records carried (the first one's GetCode()), 0 when there are none.
+        /// </summary>
+        public int GetDataType()
+        {
+            return arrData.Count > 0 && arrData[0] != null ? arrData[0].GetCode() : 0;
+        }
+
         public override int GetCode()
         {
             return 0;
