@@ -14,23 +14,15 @@ namespace Tests
     /// <summary>Runs Debian's pyftpdlib on loopback as the scale's FTP server, with a user, a password and a temp folder.</summary>
     public class IOLibFtpTests : IDisposable
     {
-        readonly string root = Path.Combine(Path.GetTempPath(), "iolib-ftp-" + Guid.NewGuid().ToString("N"));
+        readonly ScaleFtpServer ftp = new ScaleFtpServer();
         readonly string local = Path.Combine(Path.GetTempPath(), "iolib-local-" + Guid.NewGuid().ToString("N"));
-        readonly int port = FreePort();
-        readonly Process ftpd;
         readonly FTPClient client;
         readonly ConcurrentQueue<int> done = new ConcurrentQueue<int>();
 
         public IOLibFtpTests()
         {
-            Directory.CreateDirectory(Path.Combine(root, "image"));
             Directory.CreateDirectory(local);
-            ftpd = Process.Start(new ProcessStartInfo("/usr/bin/python3",
-                $"-m pyftpdlib -i 127.0.0.1 -p {port} -w -d {root} -u scale -P secret") { UseShellExecute = false, RedirectStandardError = true });
-            ftpd.ErrorDataReceived += (s, e) => { };
-            ftpd.BeginErrorReadLine();
-            Assert.True(WaitFor(() => { try { new TcpClient("127.0.0.1", port).Close(); return true; } catch (SocketException) { return false; } }));
-            client = new FTPClient(7200, 0, "127.0.0.1", port, "scale", "secret");
+            client = new FTPClient(7200, 0, "127.0.0.1", ftp.Port, "scale", "secret");
             client.SetCallBackRecvData((from, buf) => { done.Enqueue(from.RecvSize); return 1; });
             client.SetCallBackRecvState((from, data) => 1);
             client.Open();
@@ -38,9 +30,7 @@ namespace Tests
 
         public void Dispose()
         {
-            ftpd.Kill();
-            ftpd.WaitForExit();
-            Directory.Delete(root, true);
+            ftp.Dispose();
             Directory.Delete(local, true);
         }
 
@@ -51,7 +41,7 @@ namespace Tests
             File.WriteAllText(file, "BM-apple");
             Assert.Equal(1, client.SendData(1000, "ftp://127.0.0.1", new Plu_image { strName = file }));
             Assert.True(WaitFor(() => done.Count == 1));
-            Assert.Equal("BM-apple", File.ReadAllText(Path.Combine(root, "image", "apple.bmp")));
+            Assert.Equal("BM-apple", File.ReadAllText(Path.Combine(ftp.Root, "image", "apple.bmp")));
 
             string down = Directory.CreateDirectory(Path.Combine(local, "down")).FullName;
             Assert.Equal(1, client.SendData(2000, "ftp://127.0.0.1", new Plu_image { strName = "apple.bmp", DestinationPath = down }));
@@ -61,7 +51,7 @@ namespace Tests
 
             Assert.Equal(1, client.SendData(5000, "ftp://127.0.0.1", new Plu_image { strName = "apple.bmp" }));
             Assert.Equal(3, done.Count);
-            Assert.False(File.Exists(Path.Combine(root, "image", "apple.bmp")));
+            Assert.False(File.Exists(Path.Combine(ftp.Root, "image", "apple.bmp")));
         }
 
         [Fact]

@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -51,6 +53,35 @@ namespace Tests
         {
             for (int i = 0; i < ms / 50 && !done(); i++) Thread.Sleep(50);
             return done();
+        }
+    }
+
+    /// <summary>
+    /// Debian's pyftpdlib on a free loopback port as a 7200 scale's FTP server: user "scale", password
+    /// "secret", a temp folder with the scale's /image folder.
+    /// </summary>
+    sealed class ScaleFtpServer : IDisposable
+    {
+        public readonly string Root = Path.Combine(Path.GetTempPath(), "scale-ftp-" + Guid.NewGuid().ToString("N"));
+        public readonly int Port = IOLibSupport.FreePort();
+        readonly Process m_ftpd;
+
+        public ScaleFtpServer()
+        {
+            Directory.CreateDirectory(Path.Combine(Root, "image"));
+            m_ftpd = Process.Start(new ProcessStartInfo("/usr/bin/python3",
+                $"-m pyftpdlib -i 127.0.0.1 -p {Port} -w -d {Root} -u scale -P secret") { UseShellExecute = false, RedirectStandardError = true });
+            m_ftpd.ErrorDataReceived += (s, e) => { };
+            m_ftpd.BeginErrorReadLine();
+            if (!IOLibSupport.WaitFor(() => { try { new TcpClient("127.0.0.1", Port).Close(); return true; } catch (SocketException) { return false; } }))
+                throw new InvalidOperationException("pyftpdlib did not start");
+        }
+
+        public void Dispose()
+        {
+            m_ftpd.Kill();
+            m_ftpd.WaitForExit();
+            Directory.Delete(Root, true);
         }
     }
 }

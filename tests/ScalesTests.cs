@@ -334,29 +334,19 @@ namespace Tests
     /// <summary>Job 6: a 7200's files through Scales' FTP Open, Debian's pyftpdlib on loopback as the scale's FTP server.</summary>
     public class ScalesFtpTests : IDisposable
     {
-        readonly string root = Path.Combine(Path.GetTempPath(), "scales-ftp-" + Guid.NewGuid().ToString("N"));
+        readonly ScaleFtpServer ftp = new ScaleFtpServer();
         readonly string local = Path.Combine(Path.GetTempPath(), "scales-local-" + Guid.NewGuid().ToString("N"));
-        readonly int port = FreePort();
-        readonly Process ftpd;
         readonly ScalesApp app = new ScalesApp();
 
         public ScalesFtpTests()
         {
-            Directory.CreateDirectory(Path.Combine(root, "image"));
             Directory.CreateDirectory(local);
-            ftpd = Process.Start(new ProcessStartInfo("/usr/bin/python3",
-                $"-m pyftpdlib -i 127.0.0.1 -p {port} -w -d {root} -u scale -P secret") { UseShellExecute = false, RedirectStandardError = true });
-            ftpd.ErrorDataReceived += (s, e) => { };
-            ftpd.BeginErrorReadLine();
-            Assert.True(WaitFor(() => { try { new TcpClient("127.0.0.1", port).Close(); return true; } catch (SocketException) { return false; } }));
         }
 
         public void Dispose()
         {
             app.Scales.CloseAllOfScale();
-            ftpd.Kill();
-            ftpd.WaitForExit();
-            Directory.Delete(root, true);
+            ftp.Dispose();
             Directory.Delete(local, true);
         }
 
@@ -371,9 +361,9 @@ namespace Tests
         [Fact]
         public void UploadsDownloadsAndDeletesAnImage()
         {
-            Assert.Equal(1, app.Scales.Open(7200, "3.01.1,1.8,3", "127.0.0.1", port, "scale", "secret"));
-            Assert.Equal(new[] { 4 }, app.States("127.0.0.1_" + port));
-            Func<Scales, SendData, int> send = (s, d) => s.SendData("127.0.0.1", port, d);
+            Assert.Equal(1, app.Scales.Open(7200, "3.01.1,1.8,3", "127.0.0.1", ftp.Port, "scale", "secret"));
+            Assert.Equal(new[] { 4 }, app.States("127.0.0.1_" + ftp.Port));
+            Func<Scales, SendData, int> send = (s, d) => s.SendData("127.0.0.1", ftp.Port, d);
 
             // Two images in one SendData (WORK.FILE_UPLOAD): the first reply sends the second (8), the second ends (1).
             string apple = Path.Combine(local, "apple.bmp"), pear = Path.Combine(local, "pear.bmp");
@@ -381,8 +371,8 @@ namespace Tests
             File.WriteAllText(pear, "BM-pear");
             Assert.Equal(1, app.Job(send, WORK.FILE_UPLOAD, new Plu_image { strName = apple }, new Plu_image { strName = pear }).CommState);
             Assert.Equal(new[] { 8, 1 }, app.Replies().Select(r => r.CommState));
-            Assert.Equal("BM-apple", File.ReadAllText(Path.Combine(root, "image", "apple.bmp")));
-            Assert.Equal("BM-pear", File.ReadAllText(Path.Combine(root, "image", "pear.bmp")));
+            Assert.Equal("BM-apple", File.ReadAllText(Path.Combine(ftp.Root, "image", "apple.bmp")));
+            Assert.Equal("BM-pear", File.ReadAllText(Path.Combine(ftp.Root, "image", "pear.bmp")));
 
             // Back as Scales receives a key pad's images (WORK.RECEIVE, the names in KeyV2RecvData): 3 once the last is in.
             string down = Directory.CreateDirectory(Path.Combine(local, "down")).FullName;
@@ -392,7 +382,7 @@ namespace Tests
             Assert.Equal("BM-apple", File.ReadAllText(Path.Combine(down, "apple.bmp")));
 
             Assert.Equal(1, app.Job(send, 5000, new Plu_image { strName = "apple.bmp" }).CommState);
-            Assert.False(File.Exists(Path.Combine(root, "image", "apple.bmp")));
+            Assert.False(File.Exists(Path.Combine(ftp.Root, "image", "apple.bmp")));
         }
     }
 }
