@@ -28,6 +28,9 @@ What it holds: one memory per run (the scale's database), shared by the TCP and 
   R02F<dept><idx6>,00\\n            upload by index: the idx-th PLU of that department, N=0000 past
                                    the last one (end of the list)
   C43F13,<dept><plu6>\\n / C43A02\\n delete one PLU / all PLUs
+  R43F<pp><tt>,<no>\\n              sales report record <no> (period pp, kind tt), nothing sold:
+                                   W43F<pp><tt>,<no6>L<len>:<fields> BCC; kind 03 (PLU) lists the
+                                   PLUs held, numbered 1.. (D=dept.P=plu.n=0.), then E=1. (end)
   other W / C: acknowledged (W frames are kept raw); other R: R..:E99\\n
   a W frame whose BCC (XOR of the data) does not match is answered C..:EFE\\n and not stored
 5010 (binary frames: cmd(2) no(4) ',' len(2 LE) ':' body ':' sum CR, total len+13):
@@ -241,6 +244,8 @@ class AsciiScale:
             return self.plu_one(int(text[4:6], 16), int(text[6:12], 16)), False
         if text.startswith("R02F"):
             return self.plu_by_index(int(text[4:6], 16), int(text[6:12], 16)), False
+        if text.startswith("R43F"):
+            return self.report(int(text[4:6], 16), int(text[6:8], 16), int(text[9:], 16)), False
         if text[:1] == "R" and text[3:4] == "F" and "," in text:
             return self.read(text), False
         if text.startswith("C"):
@@ -330,6 +335,22 @@ class AsciiScale:
                 return self.plu_reply(dept, 0, [], 0)
             key = keys[index - 1]
             return self.plu_reply(key[0], key[1], list(self.mem.plu[key].items()))
+
+    def report(self, period, kind, no):
+        """R43F<period><kind>,<no>: record <no> of a sales report, nothing sold. The PLU report (kind
+        03) numbers the PLUs held 1.. in department order (D=, P=, n= count 0); past the last one
+        the record carries E=1 (end). Other kinds answer the record asked for with no fields."""
+        body = b""
+        if kind == 3:
+            with self.mem.lock:
+                keys = sorted(self.mem.plu)
+            no = max(no, 1)
+            if no <= len(keys):
+                body = b"D=%02X.P=%06X.n=0." % keys[no - 1]
+            else:
+                body = b"E=1."
+        head = "W43F%02X%02X,%06XL%04X:" % (period, kind, no, len(body))
+        return head.encode("ascii") + body + bytes([xor_bcc(body)])
 
     def delete(self, text):
         cmd = text.split(",")[0]

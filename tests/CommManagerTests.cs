@@ -31,7 +31,7 @@ namespace Tests
             ResetSettings();
         }
 
-        static void Sql(string strSql, params object[] arrParam)
+        internal static void Sql(string strSql, params object[] arrParam)
         {
             CDBManager db = new CDBManager();
             int nIndex = 0;
@@ -49,18 +49,20 @@ namespace Tests
             }
         }
 
-        static void StoreScale(int nPort, string strModel = "CL5200")
+        internal static void StoreScale(int nPort, string strModel = "CL5200")
         {
             Sql("INSERT INTO Scale (CommType, IPAddress, TCPPort, ScaleName, Model, ModelType, Ver1, Ver2, Country, Category, Timeout, Retry) VALUES (1, '127.0.0.1', @p0, @p1, @p2, 1, '1.89.1', '1.8', 3, 0, 3000, 3)", nPort, "S" + nPort, strModel);
         }
 
         /// <summary>
         /// Clicks the menu entry; when the dialog opens, ticks every scale and presses Start, and
-        /// closes it once every scale ended (or presses Cancel at once when bCancel). Returns the
-        /// dialog's state column and its OK/Fail counts.
+        /// closes it once every scale ended (or presses Cancel at once when bCancel). Returns per
+        /// row the dialog's state column (or the given columns, joined by spaces).
         /// </summary>
-        static string[] RunTransfer(frmMain frm, string strMenu, string strItem, bool bCancel = false)
+        internal static string[] RunTransfer(frmMain frm, string strMenu, string strItem, bool bCancel = false, params string[] arrColumn)
         {
+            if (arrColumn.Length == 0)
+                arrColumn = new[] { "colState" };
             string[] arrState = null;
             bool bStarted = false;
             System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
@@ -75,9 +77,13 @@ namespace Tests
                 if (!bStarted)
                 {
                     bStarted = true;
-                    foreach (DataGridViewRow row in grid.Rows)
-                        row.Cells["colCheck"].Value = true;
-                    btnStart.PerformClick();
+                    if (grid.Columns["colCheck"].Visible)
+                    {
+                        // with one scale the dialog started on its own: Start would cancel it
+                        foreach (DataGridViewRow row in grid.Rows)
+                            row.Cells["colCheck"].Value = true;
+                        btnStart.PerformClick();
+                    }
                     if (bCancel)
                         btnStart.PerformClick();
                     return;
@@ -86,7 +92,7 @@ namespace Tests
                 if (bCancel || nDone == grid.Rows.Count || sw.ElapsedMilliseconds > 20000)
                 {
                     timer.Stop();
-                    arrState = grid.Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(r.Cells["colState"].Value)).ToArray();
+                    arrState = grid.Rows.Cast<DataGridViewRow>().Select(r => string.Join(" ", arrColumn.Select(c => Convert.ToString(r.Cells[c].Value)))).ToArray();
                     dlg.Close();
                 }
             };
@@ -99,13 +105,49 @@ namespace Tests
             return arrState;
         }
 
-        static string[] Received(frmMain frm)
+        internal static string[] Received(frmMain frm)
         {
             return Find<ListBox>(frm, "lstRecvData").Items.Cast<object>().Select(o => o.ToString()).ToArray();
         }
 
-        [Fact(Skip = "issue 8 in progress: the dialog's row ends 'Canceled' instead of 'Completed' (see the step report)")]
-        public void DepartmentsGoDownComeBackAndAreDeleted()
+        /// <summary>
+        /// Uploads the table from the scales and returns what the window lists.
+        /// </summary>
+        static string[] Held(frmMain frm, string strMenu)
+        {
+            RunTransfer(frm, strMenu, "Upload");
+            return Received(frm);
+        }
+
+        [Fact]
+        public void PluGoesDownToTheCheckedScalesAndComesBackEqual()
+        {
+            int nPort1 = FreeUdpPort(), nPort2 = FreeUdpPort();
+            using (StandInScale scale1 = new StandInScale(nPort1))
+            using (StandInScale scale2 = new StandInScale(nPort2))
+            {
+                ShowMain().Dispose();
+                StoreScale(nPort1);
+                StoreScale(nPort2);
+                Sql("INSERT INTO PLU (DeptNo, PluNo, ItemCode, PluType, UnitPrice, Name1, GroupNo, TaxNo) VALUES (1, 11, 1011, 1, 2.5, 'Apple', 2, 1), (1, 12, 1012, 1, 3.75, 'Pear', 3, 2)");
+                frmMain frm = ShowMain();
+
+                Assert.Equal(new[] { "Completed 2/2 100", "Completed 2/2 100" }, RunTransfer(frm, "PLU", "Download", false, "colState", "colCount", "colProgress"));
+                foreach (StandInScale scale in new[] { scale1, scale2 })
+                    Assert.True(scale.Logged("stored PLU dept 1 no 11") && scale.Logged("stored PLU dept 1 no 12"));
+
+                string[] arrRecv = Held(frm, "PLU");
+                foreach (int nPort in new[] { nPort1, nPort2 })
+                {
+                    Assert.Contains(arrRecv, l => l.StartsWith("127.0.0.1_" + nPort + " Plu ") && l.Contains("strName1=Apple;") && l.Contains("nPLU=11; nDepart=1;") && l.Contains("nPLUType=1; nUnitPrice=250;") && l.Contains("nTaxNo=1; nGroup=2; nItemCode=1011;"));
+                    Assert.Contains(arrRecv, l => l.StartsWith("127.0.0.1_" + nPort + " Plu ") && l.Contains("strName1=Pear;") && l.Contains("nPLU=12; nDepart=1;") && l.Contains("nPLUType=1; nUnitPrice=375;") && l.Contains("nTaxNo=2; nGroup=3; nItemCode=1012;"));
+                }
+                Assert.Equal(4, arrRecv.Length);
+            }
+        }
+
+        [Fact]
+        public void TablesOfTheDataMenuGoDownAndComeBackEqual()
         {
             int nPort = FreeUdpPort();
             using (StandInScale scale = new StandInScale(nPort))
@@ -113,19 +155,55 @@ namespace Tests
                 ShowMain().Dispose();
                 StoreScale(nPort);
                 Sql("INSERT INTO Department (Code, Speedkey, DeptName) VALUES (1, 1, 'Meat'), (2, 2, 'Fish')");
+                Sql("INSERT INTO \"Group\" (Code, GroupName) VALUES (3, 'Fruit'), (4, 'Veg')");
+                Sql("INSERT INTO Tax (Code, TaxType, Ratio) VALUES (1, 0, 7.5), (2, 1, 19)");
+                Sql("INSERT INTO Origin (Code, OriginName) VALUES (5, 'Spain')");
                 frmMain frm = ShowMain();
+                var sent = new[]
+                {
+                    new { Menu = "DEPARTMENT", Records = new[] { "Depart nNo=1; nSpeedKey=1; strName=Meat", "Depart nNo=2; nSpeedKey=2; strName=Fish" } },
+                    new { Menu = "RANDOMWEIGHT", Records = new[] { "Group nNo=3; strName=Fruit", "Group nNo=4; strName=Veg" } },
+                    new { Menu = "TAX", Records = new[] { "Tax nNo=1; nType=0; nValue=750; strName=", "Tax nNo=2; nType=1; nValue=1900; strName=" } },
+                    new { Menu = "ORIGIN", Records = new[] { "Origin nNo=5; strName=Spain" } },
+                };
+                foreach (var table in sent)
+                {
+                    int nStored = scale.Log().Count(l => l.StartsWith("stored W"));
+                    Assert.Equal(new[] { "Completed" }, RunTransfer(frm, table.Menu, "Download"));
+                    Assert.Equal(nStored + table.Records.Length, scale.Log().Count(l => l.StartsWith("stored W")));
+                    Assert.Equal(table.Records.Select(r => "127.0.0.1_" + nPort + " " + r), Held(frm, table.Menu));
+                }
+            }
+        }
 
-                string[] arrState = RunTransfer(frm, "DEPARTMENT", "Download");
-                Assert.Equal(new[] { "Completed" }, arrState);
+        [Fact]
+        public void DeleteOneAndDeleteAllRemoveTheRecordsFromTheScale()
+        {
+            int nPort = FreeUdpPort();
+            using (StandInScale scale = new StandInScale(nPort))
+            {
+                ShowMain().Dispose();
+                StoreScale(nPort);
+                Sql("INSERT INTO Department (Code, Speedkey, DeptName) VALUES (1, 1, 'Meat'), (2, 2, 'Fish'), (3, 3, 'Deli')");
+                Sql("INSERT INTO PLU (DeptNo, PluNo, Name1) VALUES (1, 11, 'Apple'), (1, 12, 'Pear'), (1, 13, 'Plum')");
+                frmMain frm = ShowMain();
+                RunTransfer(frm, "DEPARTMENT", "Download");
+                RunTransfer(frm, "PLU", "Download");
+                Sql("DELETE FROM Department WHERE Code = 3");
+                Sql("DELETE FROM PLU WHERE PluNo = 13");
 
-                RunTransfer(frm, "DEPARTMENT", "Upload");
-                string[] arrRecv = Received(frm);
-                Assert.Contains(arrRecv, l => l.Contains("Depart") && l.Contains("nNo=1;") && l.Contains("strName=Meat"));
-                Assert.Contains(arrRecv, l => l.Contains("Depart") && l.Contains("nNo=2;") && l.Contains("strName=Fish"));
+                // Delete one removes the records of the table, one by one: only the third stays.
+                Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "DEPARTMENT", "DeleteOne"));
+                Assert.Equal(new[] { "strName=Deli" }, Held(frm, "DEPARTMENT").Select(l => l.Substring(l.LastIndexOf(' ') + 1)));
+                Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "PLU", "DeleteOne"));
+                Assert.Equal(new[] { "nPLU=13;" }, Held(frm, "PLU").Select(l => l.Split(' ').First(f => f.StartsWith("nPLU="))));
 
-                RunTransfer(frm, "DEPARTMENT", "DeleteAll");
-                RunTransfer(frm, "DEPARTMENT", "Upload");
-                Assert.DoesNotContain(Received(frm), l => l.Contains("strName=Meat"));
+                // Delete all empties them: the upload ends on an empty record.
+                Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "DEPARTMENT", "DeleteAll"));
+                Assert.Equal(new[] { "strName=" }, Held(frm, "DEPARTMENT").Select(l => l.Substring(l.LastIndexOf(' ') + 1)));
+                Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "PLU", "DeleteAll"));
+                Assert.Equal(new[] { "nPLU=0;" }, Held(frm, "PLU").Select(l => l.Split(' ').First(f => f.StartsWith("nPLU="))));
+                Assert.True(scale.Logged("deleted all of W20F01") && scale.Logged("deleted all PLUs"));
             }
         }
     }

@@ -281,6 +281,7 @@ namespace CommManager
                     {
                         case (int)TransType.Download:
                         case (int)TransType.DeleteAll:
+                        case (int)TransType.DeleteOne:
                             // The index is zero-based, so with 5 items the last one is index 4 and
                             // only the reply to it completes the job; every earlier item returns
                             // SendNext.
@@ -308,9 +309,6 @@ namespace CommManager
                             // received data for a key must be taken out before the next upload to
                             // the same scale.
                             m_mapScaleRecvData.Add(strScaleKey, stRecvDataFromScale);
-                            emTransStatus = TransStatus.Complete;
-                            break;
-                        case (int)TransType.DeleteOne:
                             emTransStatus = TransStatus.Complete;
                             break;
                     }
@@ -451,6 +449,7 @@ namespace CommManager
                     switch (nWorkType)
                     {
                         case (int)TransType.Upload:
+                        case (int)TransType.UploadAll:
                             if (objRecvData.CommState == 1)
                             {
                                 AppDefines.StRecvDataFromScale stRecvDataFromScale = new AppDefines.StRecvDataFromScale();
@@ -509,7 +508,6 @@ namespace CommManager
                         // These work types do not produce a reply through this path, so a success
                         // leaves the status at Ready.
                         case (int)TransType.Download:
-                        case (int)TransType.UploadAll:
                         case (int)TransType.DeleteAll:
                             break;
                     }

@@ -798,9 +798,9 @@ namespace CommManager
                             obSend.Step = TransStep.OpenScale;
                             SetSendDataEachScale(obInfo.strScaleKey, ref obSend);
 
-                            // The serial and FTP paths add the scale to the map before opening,
-                            // then remove it if the open fails. The TCP path adds it only after a
-                            // successful open.
+                            // Each path adds the scale to the map before opening (the connected
+                            // callback that starts its transfer may come before Open returns),
+                            // then removes it if the open fails.
                             m_mapScaleSendInfo.Add(obInfo.strScaleKey, obSend);
                             nOpenCount++;
 
@@ -816,15 +816,13 @@ namespace CommManager
                             obSend.nScaleTcpPort = obInfo.nTcpPort;
                             obSend.strScaleKey = obInfo.strScaleKey;
                             obSend.Step = TransStep.OpenScale;
-
+                            SetSendDataEachScale(obInfo.strScaleKey, ref obSend);
+                            m_mapScaleSendInfo.Add(obInfo.strScaleKey, obSend);
 
                             nRetOpen = m_clScales.Open(ScaleManager.GetScaleModelCodeByName(obInfo.strModel), obInfo.strVersion, obInfo.strIPAddress, obInfo.nTcpPort,
                                 nTimeout, 3, PROTOCOL_TYPE.Default, AppInformation.AppCountryCode.ToString());
                             if (nRetOpen == 1)
                             {
-                                SetSendDataEachScale(obInfo.strScaleKey, ref obSend);
-
-                                m_mapScaleSendInfo.Add(obInfo.strScaleKey, obSend);
                                 nOpenCount++;
                             }
                             else

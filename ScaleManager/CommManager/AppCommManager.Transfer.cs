@@ -22,8 +22,8 @@ namespace CommManager
     public partial class AppCommManager
     {
         /// <summary>
-        /// Link states of a scale being opened: a connected link starts its transfer; a link that
-        /// cannot be made fails the scale.
+        /// Link states of a scale: a link connected while opening starts its transfer; a link that
+        /// cannot be made, or a scale that stops answering, fails the scale.
         /// </summary>
         private int OnStateRecvFromClient(RecvFrom clRecvFrom, IData iRecvData)
         {
@@ -33,7 +33,7 @@ namespace CommManager
             }
             string strKey = GetScaleKey(clRecvFrom);
             CScaleSendInfo obSend;
-            if (!m_mapScaleSendInfo.TryGetValue(strKey, out obSend) || obSend.Step != TransStep.OpenScale)
+            if (!m_mapScaleSendInfo.TryGetValue(strKey, out obSend))
             {
                 return 0;
             }
@@ -41,7 +41,8 @@ namespace CommManager
             {
                 case STATE.SOCK_CONNECTED:
                 case STATE.SUCCESS_INCLUDE:
-                    ProcStartSendDataToScale(strKey);
+                    if (obSend.Step == TransStep.OpenScale)
+                        ProcStartSendDataToScale(strKey);
                     break;
                 case STATE.SCALE_ERR_RETRYOVER:
                 case STATE.LIB_ERR_SOCKET_CANT_OPEN:

@@ -503,7 +503,7 @@ namespace Cl5k
 
         public const int MIN_SCALE_NO = 1;
         public const int MIN_CLERK_NO = 1;
-        public const int MIN_PLU = 1;
+        public const int MIN_PLU = 0;                   // Report.SetNextUploadNo starts the PLU report at 0
         public const int MIN_NONPLU_NO = 1;
         public const int MIN_GROUP_NO = 1;
         public const int MIN_DEPT_NO = 1;

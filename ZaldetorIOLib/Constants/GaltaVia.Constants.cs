@@ -215,7 +215,7 @@ namespace GaltaVia.Packet
         public const int STATE_OK = 1;
         public const int STATE_RECV_DATA_BCC_ERR = -254;
         public const int STATE_WORKTYPE_ERR = -101;     // good record before the type's last number: ask for the next one
-        public const int STATE_REPEAT_END = 3;          // last number reached: must equal ProtocolState.PROTOCOL_SYNC_STATE_WAIT_LAST_RESPONSE
+        public const int STATE_REPEAT_END = 9;          // last number reached: must equal ProtocolState.PROTOCOL_SYNC_STATE_WAIT_LAST_RESPONSE
     }
 
     /// <summary>Report data types and the error-reply length of the 5010 report parser.</summary>
