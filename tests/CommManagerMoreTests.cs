@@ -48,7 +48,7 @@ namespace Tests
         static string[] Transfer(System.Action start, Func<bool> cancelWhen = null, Func<bool> closeWhen = null)
         {
             string[] arrState = null;
-            bool bStarted = false, bCanceled = false;
+            bool bStarted = false, bCanceled = false, bSawEnd = false;
             Stopwatch sw = Stopwatch.StartNew();
             Timer timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
@@ -75,7 +75,12 @@ namespace Tests
                     btnStart.PerformClick();
                 }
                 int nDone = int.Parse(Find<Label>(dlg, "lblCountOK").Text) + int.Parse(Find<Label>(dlg, "lblCountNG").Text);
-                if ((bCanceled && (closeWhen == null || closeWhen())) || nDone == grid.Rows.Count || sw.ElapsedMilliseconds > 25000)
+                bool bEnd = (bCanceled && (closeWhen == null || closeWhen())) || nDone == grid.Rows.Count || sw.ElapsedMilliseconds > 25000;
+                // Closed a tick after the end is seen: the dialog's SetState pumps messages
+                // (DoEvents) before it has finished with its controls.
+                bool bClose = bEnd && bSawEnd;
+                bSawEnd = bEnd;
+                if (bClose)
                 {
                     timer.Stop();
                     arrState = grid.Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(r.Cells["colState"].Value)).ToArray();

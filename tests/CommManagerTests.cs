@@ -55,16 +55,17 @@ namespace Tests
         }
 
         /// <summary>
-        /// Clicks the menu entry; when the dialog opens, ticks every scale and presses Start, and
-        /// closes it once every scale ended (or presses Cancel at once when bCancel). Returns per
-        /// row the dialog's state column (or the given columns, joined by spaces).
+        /// Clicks the menu entry; when the dialog opens, clicks each scale's tick (an upload keeps the
+        /// last one only) and presses Start, and closes it once every ticked scale ended (or presses
+        /// Cancel at once when bCancel). Returns per row the dialog's state column (or the given
+        /// columns, joined by spaces).
         /// </summary>
         internal static string[] RunTransfer(frmMain frm, string strMenu, string strItem, bool bCancel = false, params string[] arrColumn)
         {
             if (arrColumn.Length == 0)
                 arrColumn = new[] { "colState" };
             string[] arrState = null;
-            bool bStarted = false;
+            bool bStarted = false, bSawEnd = false;
             System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
@@ -81,7 +82,7 @@ namespace Tests
                     {
                         // with one scale the dialog started on its own: Start would cancel it
                         foreach (DataGridViewRow row in grid.Rows)
-                            row.Cells["colCheck"].Value = true;
+                            typeof(DataGridView).GetMethod("OnCellClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(grid, new object[] { new DataGridViewCellEventArgs(0, row.Index) });
                         btnStart.PerformClick();
                     }
                     if (bCancel)
@@ -89,7 +90,12 @@ namespace Tests
                     return;
                 }
                 int nDone = int.Parse(Find<Label>(dlg, "lblCountOK").Text) + int.Parse(Find<Label>(dlg, "lblCountNG").Text);
-                if (bCancel || nDone == grid.Rows.Count || sw.ElapsedMilliseconds > 20000)
+                bool bEnd = bCancel || nDone == int.Parse(Find<Label>(dlg, "lblCountSelect").Text) || sw.ElapsedMilliseconds > 20000;
+                // Closed a tick after the end is seen: the dialog's SetState pumps messages
+                // (DoEvents) before it has finished with its controls.
+                bool bClose = bEnd && bSawEnd;
+                bSawEnd = bEnd;
+                if (bClose)
                 {
                     timer.Stop();
                     arrState = grid.Rows.Cast<DataGridViewRow>().Select(r => string.Join(" ", arrColumn.Select(c => Convert.ToString(r.Cells[c].Value)))).ToArray();
@@ -136,13 +142,11 @@ namespace Tests
                 foreach (StandInScale scale in new[] { scale1, scale2 })
                     Assert.True(scale.Logged("stored PLU dept 1 no 11") && scale.Logged("stored PLU dept 1 no 12"));
 
+                // An upload reads one scale: the last one ticked.
                 string[] arrRecv = Held(frm, "PLU");
-                foreach (int nPort in new[] { nPort1, nPort2 })
-                {
-                    Assert.Contains(arrRecv, l => l.StartsWith("127.0.0.1_" + nPort + " Plu ") && l.Contains("strName1=Apple;") && l.Contains("nPLU=11; nDepart=1;") && l.Contains("nPLUType=1; nUnitPrice=250;") && l.Contains("nTaxNo=1; nGroup=2; nItemCode=1011;"));
-                    Assert.Contains(arrRecv, l => l.StartsWith("127.0.0.1_" + nPort + " Plu ") && l.Contains("strName1=Pear;") && l.Contains("nPLU=12; nDepart=1;") && l.Contains("nPLUType=1; nUnitPrice=375;") && l.Contains("nTaxNo=2; nGroup=3; nItemCode=1012;"));
-                }
-                Assert.Equal(4, arrRecv.Length);
+                Assert.Equal(2, arrRecv.Length);
+                Assert.Contains(arrRecv, l => l.StartsWith("127.0.0.1_" + nPort2 + " Plu ") && l.Contains("strName1=Apple;") && l.Contains("nPLU=11; nDepart=1;") && l.Contains("nPLUType=1; nUnitPrice=250;") && l.Contains("nTaxNo=1; nGroup=2; nItemCode=1011;"));
+                Assert.Contains(arrRecv, l => l.StartsWith("127.0.0.1_" + nPort2 + " Plu ") && l.Contains("strName1=Pear;") && l.Contains("nPLU=12; nDepart=1;") && l.Contains("nPLUType=1; nUnitPrice=375;") && l.Contains("nTaxNo=2; nGroup=3; nItemCode=1012;"));
             }
         }
 

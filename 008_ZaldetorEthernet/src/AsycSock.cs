@@ -212,6 +212,8 @@ namespace Zaldetor.Ethernet
 						nRet			= ERROR_CODE.SUCCESS;
 
 						m_blOnTryOpen	= false;
+						// A closed link waits for no reply, so the resend timer reports nothing more.
+						m_blOnTimeOut	= false;
 					}
 				}
 				catch {}
@@ -293,7 +295,9 @@ namespace Zaldetor.Ethernet
 								// Timeout and Timeout plus one second after the last send or
 								// partial reply. With the default 3000 ms, a resend comes 3 to 4
 								// seconds later.
-								m_tRetryTimer	= new System.Threading.Timer(new TimerCallback(RetryTimer_Tick), null, 0, 1000);
+								// One resend timer per link: a second one would report the same no-response again.
+								if(m_tRetryTimer == null)
+									m_tRetryTimer	= new System.Threading.Timer(new TimerCallback(RetryTimer_Tick), null, 0, 1000);
 							}
 							
 							nRet = ERROR_CODE.SUCCESS;

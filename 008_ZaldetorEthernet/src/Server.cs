@@ -210,6 +210,9 @@ namespace Zaldetor.Ethernet
 		public void OnSendCallback(IAsyncResult ar)
 		{
 			Socket handler		= (Socket) ar.AsyncState;
+			// StopListen, or the receive side on the peer's close, has closed this client before the
+			// send completed; its socket can no longer be read.
+			if(IsThreadStop || !handler.Connected) return;
 			IPEndPoint ipend	= (IPEndPoint) handler.RemoteEndPoint;
 			string strKey		= string.Format("{0}_{1}", ipend.Address.ToString(), ipend.Port);
 			try
