@@ -20,6 +20,9 @@ What it holds: one memory per run (the scale's database), shared by the TCP and 
   R<cc+1>F<tt>,<no>\\n              the stored record <no>, else the next one above it (so the
                                    upload-all iteration, which asks LastUploadNo+1, walks the
                                    table); past the last one R..:E99\\n (no data / end)
+                                   (an ingredient's request R31F01,<no4><piece2> carries a piece
+                                   count after the number; one piece is kept per record; past
+                                   the last one it answers E96)
   C41F<cc+1>,<tt><no>\\n            delete one; C41F<cc>,<0><tt>\\n delete all; C<cmd>:O1\\n
                                    (a delete is acknowledged whether or not the record is held)
   W02A<plu>,<dept>L<len>:F=..      PLU fields stored by department and PLU (merged per field)
@@ -136,11 +139,16 @@ class Memory:
 
 
 # Upload reply layout per table where the download order or width is not what the parser reads:
-# key letter, kind ("str" = two hex digits of length, '.', the bytes; "hexN" = N hex digits, '.').
+# key letter, kind ("str" = two hex digits of length, '.', the bytes; "str3" the same with three
+# digits; "hexN" = N hex digits, '.'; "bareN" = N hex digits, no '.').
 SHAPES = {
     ("20", "01"): [("D", "str"), ("K", "hex2")],    # department: Depart.cs reads D= first, then K=
     ("20", "02"): [("D", "str")],                   # group
     ("20", "06"): [("T", "hex2"), ("V", "hex6")],   # tax: Tax.cs reads V= as six hex digits
+    ("20", "07"): [("D", "str"), ("T", "hex2"), ("V", "hex6")],   # tare: Tare.cs reads D=, T=, V=6
+    ("20", "08"): [("D", "str"), ("F", "str"), ("N", "bare3"), ("T", "bare2")],  # barcode
+    ("30", "01"): [("X", "hex2"), ("D", "str3")],   # ingredient: piece X=, then D= with 3 digits
+    ("32", "06"): [("P", "str"), ("h", "hex6"), ("j", "hex6")],   # scanner map: h= and j= six digits
 }
 
 
@@ -155,7 +163,7 @@ def split_fields(data, shape):
         dot = data.index(b".", i + 2)
         value = data[i + 2:dot]
         i = dot + 1
-        if kinds.get(key) == "str":
+        if kinds.get(key, "").startswith("str"):
             n = int(value, 16)
             value = data[i:i + n]
             i += n
@@ -173,11 +181,11 @@ def shape_record(table, data):
         return data
     out = b""
     for key, kind in shape:
-        value = fields.pop(key, b"" if kind == "str" else b"0")
-        if kind == "str":
-            out += b"%s=%02X." % (key.encode(), len(value)) + value
+        value = fields.pop(key, b"" if kind.startswith("str") else b"0")
+        if kind.startswith("str"):
+            out += b"%s=%0*X." % (key.encode(), 3 if kind == "str3" else 2, len(value)) + value
         else:
-            out += b"%s=%0*X." % (key.encode(), int(kind[3:]), int(value, 16))
+            out += b"%s=%0*X%s" % (key.encode(), int(kind[-1]), int(value, 16), b"." * (kind[:3] == "hex"))
     for key, value in fields.items():
         out += b"%s=%s." % (key.encode(), value)
     return out
@@ -297,12 +305,12 @@ class AsciiScale:
         rr = int(text[1:3])
         family = "%02d" % (rr - 1 if rr % 2 else rr)
         table = (family, text[4:6])
-        no = int(text[7:], 16)
+        no = int(text[7:11] if table == ("30", "01") else text[7:], 16)   # ingredient: <no4><piece2>
         with self.mem.lock:
             records = self.mem.tables.get(table, {})
             found = sorted(n for n in records if n >= no)
-            if not found:
-                return (text + ":E99\n").encode("latin-1")
+            if not found:                                   # ingredient.cs ends on 96, others on 99
+                return (text + (":E96\n" if table == ("30", "01") else ":E99\n")).encode("latin-1")
             no = found[0]
             data = shape_record(table, records[no])
         if no > 0xFFF:

@@ -119,6 +119,12 @@ namespace Tests
                 string[] arrRecv = Received(frm);
                 Assert.Contains(arrRecv, l => l.Contains("Report_plu") && l.Contains("nPluNo=11;") && l.Contains("nDeptNo=1;"));
                 Assert.Contains(arrRecv, l => l.Contains("Report_plu") && l.Contains("nPluNo=12;"));
+
+                // A counter report has no end record: it is read from hour 0 up to 23 and ends there.
+                arrState = Transfer(() => Comm(frm).SendTransData(TransType.UploadAll, DataType.REPORT, new[] { REPORT_DATA_TYPE.REPORT_TYPE_HOURLY_DATA }));
+
+                Assert.Equal(new[] { "Completed" }, arrState);
+                Assert.Equal(24, Received(frm).Count(l => l.Contains("Report_hourly")));
             }
         }
         [Fact]
@@ -221,10 +227,8 @@ namespace Tests
 
                 string[] arrState = Transfer(() => Comm(frm).SendTransData(TransType.Download, DataType.PLUIMAGE, new[] { new Plu_image { strName = strLocal } }));
 
-                // The file is on the scale and its row ended; the row reads "Communication Error"
-                // because no reply check takes an FTP record (Plu_image's code is 0): see the report.
                 Assert.Equal("BM-apple", File.ReadAllText(Path.Combine(strRoot, "image", Path.GetFileName(strLocal))));
-                Assert.NotEqual("", Assert.Single(arrState));
+                Assert.Equal(new[] { "Completed" }, arrState);
             }
             finally
             {

@@ -21,7 +21,7 @@ namespace CommManager
     public enum CodeData
     {
         REC_PLU = 1,
-        UPD_PLU = 9001,
+        UPD_PLU = 0,                // Plu_image (and the other FTP file records): its reply is checked as a PLU's
         STR_IMG_NAME = 2,
         TRANS_KEY = 3,
         UPD_KEY = 33,

@@ -212,7 +212,7 @@ namespace Cl5k
             public const int ERR = 0;
             public const int OK_CONT = 6;
             public const int SHORT_RECV_TEXT = 8;
-            public const int RETRY_ACK = 8;
+            public const int RETRY_ACK = -101;      // ask the next record (upload all), as -101 elsewhere
             public const int RETRY_ENQ = -101;
             public const int PROC_ERR = -16;
             public const int MEM_FULL = -89;
@@ -310,7 +310,7 @@ namespace Cl5k
         {
             public const byte OK = (byte)'O';
             public const byte OKENQ = (byte)'W';
-            public const byte OKLINEFEED = 0x0A;
+            public const byte OKLINEFEED = (byte)'R';         // a read's reply without a record (R..:E99 past the last)
             public const byte ERROR = (byte)'E';
             public const int ERROR_EOR = 0x98;
             public const int TABLE_FULL = 0x89;
@@ -502,12 +502,12 @@ namespace Cl5k
         public const int DATA_TAX_CODE = 0x08;
 
         public const int MIN_SCALE_NO = 1;
-        public const int MIN_CLERK_NO = 1;
+        public const int MIN_CLERK_NO = 0;              // Report.SetNextUploadNo starts the clerk report at 0
         public const int MIN_PLU = 0;                   // Report.SetNextUploadNo starts the PLU report at 0
         public const int MIN_NONPLU_NO = 1;
-        public const int MIN_GROUP_NO = 1;
+        public const int MIN_GROUP_NO = 0;              // Report.SetNextUploadNo starts the group report at 0
         public const int MIN_DEPT_NO = 1;
-        public const int MIN_SEQ_NO = 1;
+        public const int MIN_SEQ_NO = 0;                // Report.SetNextUploadNo starts the hourly report at 0
         public const int MIN_TAX_NO = 1;
 
         public const int PASS = 1;
@@ -892,7 +892,7 @@ namespace Cl5k
             ACK = 'O',
             ENQ = 'Q',
             RX = 'W',
-            RS = 'E',
+            RS = 'R',
             X = 'X',
             D = 'D',
             C = 'C',

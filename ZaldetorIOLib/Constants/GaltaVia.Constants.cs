@@ -75,10 +75,10 @@ namespace GaltaVia
 
         public enum ScannerSection
         {
-            DATASTART = 0,
-            DEPARTNO = 1,
-            PLUNO = 2,
-            DATAEND = 3,
+            DATASTART = 2,
+            DEPARTNO = 3,
+            PLUNO = 4,
+            DATAEND = 5,
         }
     }
 
