@@ -3,44 +3,16 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// A sale transaction a scale pushes, record version 4 (data type 0x40).
     /// </summary>
-    public class TransactionRecordV04 : DataRecord
+    public class TransactionRecordV04 : TransactionRecord
     {
-        private const int CODE_CHECKIN_DATA = 0x34;       // SaleTransaction.MakePacket: case 0x34
         private const int NAME1_SIZE = 54;                // size guessed (PLU name limit in Plu.cs)
         private const int INDIVIDUAL_NO_SIZE = 24;        // size guessed
 
-        public int ScaleID;
-        public int DepartmentID;
-        public int ScaleLock;
-        public int Port;
-        public int ServiceType;
-        public int TailNumber;
-        public byte[] EthernetIP;
         public byte[] bArrName1;
         public byte[] bArrSystemDate;
         public byte[] bArrIndividualNo;
-        public byte bTransactionType;
-        public byte bScaleID;
-        public byte bPLUType;
-        public byte bDept;
-        public uint nPLU;
         public uint nCode;
-        public uint nWeight;
-        public ushort nQty;
-        public ushort nPCS;
-        public uint nUnitPrice;
-        public uint nVolume;
-        public uint nDiscountVolume;
-        public uint nTransactionCounter;
         public byte[] bArrPrefix;
-        public int nStatusNegative;
-        public int nStatusReturn;
-        public int nStatusVoid;
-        public int nStatusPrepack;
-        public int nStatusLabel;
-        public int nStatusOverride;
-        public int nStatusAdd;
-        public int nStatusNoVoid;
         public byte[] bArrSaleDate;
         public byte[] bArrBarCodeData;
         public byte bSlaughterHouseNo;
@@ -53,11 +25,6 @@ namespace GaltaVia.Data.Structure
             bArrPrefix = new byte[2];
             bArrSaleDate = new byte[3];
             bArrBarCodeData = new byte[20];
-        }
-
-        public override int GetCode()
-        {
-            return CODE_CHECKIN_DATA;
         }
     }
 }
