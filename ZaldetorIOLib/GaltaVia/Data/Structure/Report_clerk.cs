@@ -3,72 +3,13 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// The clerk report.
     /// </summary>
-    public class Report_clerk : DataRecord
+    public class Report_clerk : Report_sales
     {
-        public int nNo;
-        public ushort nPeriodType;
         public ushort nClerk;
-        public ushort nScaleID;
-        public int nAmountCount;
-        public int nAmount;
-        public int nVoidCount;
-        public int nVoid;
-        public int nRepackCount;
-        public int nRepack;
-        public int nOverrideCount;
-        public int nOverride;
-        public int nDiscountCount;
-        public int nDiscount;
-        public int nPrepackCount;
-        public int nPrepack;
-        public int nReturnCount;
-        public int nReturn;
-        public int nChangeCount;
-        public int nChange;
         public int nNegativeCount;
         public int nNegative;
-        public int nAmountWeight;
-        public int nVoidWeight;
-        public int nRepackWeight;
-        public int nOverrideWeight;
-        public int nDiscountWeight;
-        public int nPrepackWeight;
-        public int nReturnWeight;
-        public int nChangeWeight;
         public int nNegativeWeight;
-        public int nAmountQty;
-        public int nVoidQty;
-        public int nRepackQty;
-        public int nOverrideQty;
-        public int nDiscountQty;
-        public int nPrepackQty;
-        public int nReturnQty;
-        public int nChangeQty;
         public int nNegativeQty;
-        public int nPCashCount;
-        public int nPCash;
-        public int nPPinCount;
-        public int nPPin;
-        public int nPCheckCount;
-        public int nPCheck;
-        public int nPCreditCount;
-        public int nPCredit;
-        public int nPNoteCount;
-        public int nPNote;
-        public int nPCouponCount;
-        public int nPCoupon;
-        public int nPBonusCount;
-        public int nPBonus;
-        public int nPCreditSaleCount;
-        public int nPCreditSale;
-        public int nKCash;
-        public byte[] arrResetDate;
-        public byte[] arrResetTime;
-        public Report_clerk()
-        {
-            arrResetDate = new byte[3];
-            arrResetTime = new byte[3];
-        }
 
         public override int GetCode()
         {
