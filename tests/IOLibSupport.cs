@@ -51,8 +51,9 @@ namespace Tests
 
         public static bool WaitFor(Func<bool> done, int ms = 10000)
         {
-            for (int i = 0; i < ms / 50 && !done(); i++) Thread.Sleep(50);
-            return done();
+            // done runs once per try: a try that opens a connection must not be repeated after it holds.
+            for (int i = 0; i < ms / 50; i++, Thread.Sleep(50)) if (done()) return true;
+            return false;
         }
     }
 
