@@ -209,10 +209,23 @@ namespace Zaldetor.Ethernet
 		// Async-Socket:발신
 		public void OnSendCallback(IAsyncResult ar)
 		{
+			// StopListen, or the receive side on the peer's close (a scale that closes once it has its
+			// answer), may shut this client while its send completes: nothing is left to end or close.
+			try
+			{
+				EndSendCallback(ar);
+			}
+			catch(ObjectDisposedException)
+			{
+			}
+			catch(SocketException)
+			{
+			}
+		}
+
+		private void EndSendCallback(IAsyncResult ar)
+		{
 			Socket handler		= (Socket) ar.AsyncState;
-			// StopListen, or the receive side on the peer's close, has closed this client before the
-			// send completed; its socket can no longer be read.
-			if(IsThreadStop || !handler.Connected) return;
 			IPEndPoint ipend	= (IPEndPoint) handler.RemoteEndPoint;
 			string strKey		= string.Format("{0}_{1}", ipend.Address.ToString(), ipend.Port);
 			try
