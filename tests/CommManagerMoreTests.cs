@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -37,68 +36,6 @@ namespace Tests
         static AppCommManager Comm(frmMain frm)
         {
             return (AppCommManager)typeof(frmMain).GetField("m_clCommManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(frm);
-        }
-
-        /// <summary>
-        /// Runs start (a SendTransData or a menu click); when the dialog opens, ticks every scale
-        /// and presses Start unless it started on its own; presses Cancel once cancelWhen() holds;
-        /// closes it once every scale ended, once closeWhen() holds after a cancel, or after 25 s.
-        /// Returns the dialog's state column.
-        /// </summary>
-        static string[] Transfer(System.Action start, Func<bool> cancelWhen = null, Func<bool> closeWhen = null)
-        {
-            string[] arrState = null;
-            bool bStarted = false, bCanceled = false, bSawEnd = false;
-            Stopwatch sw = Stopwatch.StartNew();
-            Timer timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                Form dlg = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f is frmTransmit);
-                if (dlg == null)
-                    return;
-                DataGridView grid = Find<DataGridView>(dlg, "grdList");
-                Button btnStart = Find<Button>(dlg, "btnStart");
-                if (!bStarted)
-                {
-                    bStarted = true;
-                    if (grid.Columns["colCheck"].Visible)
-                    {
-                        foreach (DataGridViewRow row in grid.Rows)
-                            row.Cells["colCheck"].Value = true;
-                        btnStart.PerformClick();
-                    }
-                    return;
-                }
-                if (!bCanceled && cancelWhen != null && cancelWhen())
-                {
-                    bCanceled = true;
-                    btnStart.PerformClick();
-                }
-                int nDone = int.Parse(Find<Label>(dlg, "lblCountOK").Text) + int.Parse(Find<Label>(dlg, "lblCountNG").Text);
-                bool bEnd = (bCanceled && (closeWhen == null || closeWhen())) || nDone == grid.Rows.Count || sw.ElapsedMilliseconds > 25000;
-                // Closed a tick after the end is seen: the dialog's SetState pumps messages
-                // (DoEvents) before it has finished with its controls.
-                bool bClose = bEnd && bSawEnd;
-                bSawEnd = bEnd;
-                if (bClose)
-                {
-                    timer.Stop();
-                    arrState = grid.Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(r.Cells["colState"].Value)).ToArray();
-                    dlg.Close();
-                }
-            };
-            timer.Start();
-            try
-            {
-                start();
-            }
-            finally
-            {
-                timer.Stop();
-                timer.Dispose();
-            }
-            Assert.NotNull(arrState);
-            return arrState;
         }
 
         [Fact]
@@ -191,9 +128,7 @@ namespace Tests
 
                 // Cancel once the request is in; the dialog stays open until the link is dropped.
                 int nAtCancel = -1;
-                ToolStripDropDownButton tsd = (ToolStripDropDownButton)Find<ToolStrip>(frm, "tsMain").Items["tsdTransfer"];
-                ToolStripMenuItem menu = (ToolStripMenuItem)tsd.DropDownItems["tsmiDEPARTMENT"];
-                string[] arrState = Transfer(() => menu.DropDownItems["tsmiDEPARTMENTDownload"].PerformClick(),
+                string[] arrState = Transfer(() => TransferMenu(frm, "DEPARTMENT", "Download").PerformClick(),
                     () => { nAtCancel = nBytes; return nBytes > 0; }, () => bClosed);
 
                 Assert.Equal(new[] { "Canceled" }, arrState);
@@ -209,34 +144,21 @@ namespace Tests
         [Fact]
         public void PluImagesGoToA7200OverFtp()
         {
-            string strRoot = Path.Combine(Path.GetTempPath(), "comm-ftp-" + Guid.NewGuid().ToString("N"));
             string strLocal = Path.Combine(Path.GetTempPath(), "comm-img-" + Guid.NewGuid().ToString("N") + ".bmp");
-            Directory.CreateDirectory(Path.Combine(strRoot, "image"));
             File.WriteAllText(strLocal, "BM-apple");
-            int nPort = FreeUdpPort();
-            Process ftpd = Process.Start(new ProcessStartInfo("/usr/bin/python3",
-                string.Format("-m pyftpdlib -i 127.0.0.1 -p {0} -w -d {1} -u \"<FTP_USER>\" -P \"<FTP_PASSWORD>\"", nPort, strRoot)) { UseShellExecute = false, RedirectStandardError = true });
-            ftpd.ErrorDataReceived += (s, e) => { };
-            ftpd.BeginErrorReadLine();
-            try
+            // The main program logs in to a 7200 with the user and password AppCommManager names.
+            using (ScaleFtpServer ftp = new ScaleFtpServer("<FTP_USER>", "<FTP_PASSWORD>"))
             {
-                Assert.True(IOLibSupport.WaitFor(() => { try { new TcpClient("127.0.0.1", nPort).Close(); return true; } catch (SocketException) { return false; } }));
                 ShowMain().Dispose();
-                Sql("INSERT INTO Scale (CommType, IPAddress, TCPPort, ScaleName, Model, ModelType, Ver1, Ver2, Country, Category, Timeout, Retry) VALUES (1, '127.0.0.1', @p0, 'S7200', 'CL7200', 1, '3.01.1', '1.8', 3, 0, 3000, 3)", nPort);
+                Sql("INSERT INTO Scale (CommType, IPAddress, TCPPort, ScaleName, Model, ModelType, Ver1, Ver2, Country, Category, Timeout, Retry) VALUES (1, '127.0.0.1', @p0, 'S7200', 'CL7200', 1, '3.01.1', '1.8', 3, 0, 3000, 3)", ftp.Port);
                 frmMain frm = ShowMain();
 
                 string[] arrState = Transfer(() => Comm(frm).SendTransData(TransType.Download, DataType.PLUIMAGE, new[] { new Plu_image { strName = strLocal } }));
 
-                Assert.Equal("BM-apple", File.ReadAllText(Path.Combine(strRoot, "image", Path.GetFileName(strLocal))));
+                Assert.Equal("BM-apple", File.ReadAllText(Path.Combine(ftp.Root, "image", Path.GetFileName(strLocal))));
                 Assert.Equal(new[] { "Completed" }, arrState);
             }
-            finally
-            {
-                ftpd.Kill();
-                ftpd.WaitForExit(5000);
-                Directory.Delete(strRoot, true);
-                File.Delete(strLocal);
-            }
+            File.Delete(strLocal);
         }
     }
 }

@@ -55,19 +55,20 @@ namespace Tests
         }
 
         /// <summary>
-        /// Clicks the menu entry; when the dialog opens, clicks each scale's tick (an upload keeps the
-        /// last one only) and presses Start, and closes it once every ticked scale ended (or presses
-        /// Cancel at once when bCancel). Returns per row the dialog's state column (or the given
+        /// Runs start (a menu click or a SendTransData); when the dialog opens, clicks each scale's tick
+        /// (an upload keeps the last one only) and presses Start unless it started on its own; presses
+        /// Cancel once cancelWhen() holds; closes it once every ticked scale ended, once closeWhen()
+        /// holds after a cancel, or after 25 s. Returns per row the dialog's state column (or the given
         /// columns, joined by spaces).
         /// </summary>
-        internal static string[] RunTransfer(frmMain frm, string strMenu, string strItem, bool bCancel = false, params string[] arrColumn)
+        internal static string[] Transfer(Action start, Func<bool> cancelWhen = null, Func<bool> closeWhen = null, params string[] arrColumn)
         {
             if (arrColumn.Length == 0)
                 arrColumn = new[] { "colState" };
             string[] arrState = null;
-            bool bStarted = false, bSawEnd = false;
+            bool bStarted = false, bCanceled = false, bSawEnd = false;
             System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
-            Timer timer = new Timer { Interval = 100 };
+            Timer timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
                 Form dlg = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f is CommManager.frmTransmit);
@@ -85,12 +86,15 @@ namespace Tests
                             typeof(DataGridView).GetMethod("OnCellClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(grid, new object[] { new DataGridViewCellEventArgs(0, row.Index) });
                         btnStart.PerformClick();
                     }
-                    if (bCancel)
-                        btnStart.PerformClick();
                     return;
                 }
+                if (!bCanceled && cancelWhen != null && cancelWhen())
+                {
+                    bCanceled = true;
+                    btnStart.PerformClick();
+                }
                 int nDone = int.Parse(Find<Label>(dlg, "lblCountOK").Text) + int.Parse(Find<Label>(dlg, "lblCountNG").Text);
-                bool bEnd = bCancel || nDone == int.Parse(Find<Label>(dlg, "lblCountSelect").Text) || sw.ElapsedMilliseconds > 20000;
+                bool bEnd = (bCanceled && (closeWhen == null || closeWhen())) || nDone == int.Parse(Find<Label>(dlg, "lblCountSelect").Text) || sw.ElapsedMilliseconds > 25000;
                 // Closed a tick after the end is seen: the dialog's SetState pumps messages
                 // (DoEvents) before it has finished with its controls.
                 bool bClose = bEnd && bSawEnd;
@@ -103,12 +107,32 @@ namespace Tests
                 }
             };
             timer.Start();
-            ToolStripDropDownButton tsd = (ToolStripDropDownButton)Find<ToolStrip>(frm, "tsMain").Items["tsdTransfer"];
-            ToolStripMenuItem menu = (ToolStripMenuItem)tsd.DropDownItems["tsmi" + strMenu];
-            menu.DropDownItems["tsmi" + strMenu + strItem].PerformClick();
-            timer.Stop();
+            try
+            {
+                start();
+            }
+            finally
+            {
+                timer.Stop();
+                timer.Dispose();
+            }
             Assert.NotNull(arrState);
             return arrState;
+        }
+
+        internal static ToolStripItem TransferMenu(frmMain frm, string strMenu, string strItem)
+        {
+            ToolStripDropDownButton tsd = (ToolStripDropDownButton)Find<ToolStrip>(frm, "tsMain").Items["tsdTransfer"];
+            ToolStripMenuItem menu = (ToolStripMenuItem)tsd.DropDownItems["tsmi" + strMenu];
+            return menu.DropDownItems["tsmi" + strMenu + strItem];
+        }
+
+        /// <summary>
+        /// Clicks the transfer menu entry and drives its dialog as Transfer does.
+        /// </summary>
+        internal static string[] RunTransfer(frmMain frm, string strMenu, string strItem, params string[] arrColumn)
+        {
+            return Transfer(() => TransferMenu(frm, strMenu, strItem).PerformClick(), null, null, arrColumn);
         }
 
         internal static string[] Received(frmMain frm)
@@ -138,7 +162,7 @@ namespace Tests
                 Sql("INSERT INTO PLU (DeptNo, PluNo, ItemCode, PluType, UnitPrice, Name1, GroupNo, TaxNo) VALUES (1, 11, 1011, 1, 2.5, 'Apple', 2, 1), (1, 12, 1012, 1, 3.75, 'Pear', 3, 2)");
                 frmMain frm = ShowMain();
 
-                Assert.Equal(new[] { "Completed 2/2 100", "Completed 2/2 100" }, RunTransfer(frm, "PLU", "Download", false, "colState", "colCount", "colProgress"));
+                Assert.Equal(new[] { "Completed 2/2 100", "Completed 2/2 100" }, RunTransfer(frm, "PLU", "Download", "colState", "colCount", "colProgress"));
                 foreach (StandInScale scale in new[] { scale1, scale2 })
                     Assert.True(scale.Logged("stored PLU dept 1 no 11") && scale.Logged("stored PLU dept 1 no 12"));
 

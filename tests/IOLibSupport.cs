@@ -59,7 +59,7 @@ namespace Tests
 
     /// <summary>
     /// Debian's pyftpdlib on a free loopback port as a 7200 scale's FTP server: user "scale", password
-    /// "secret", a temp folder with the scale's /image folder.
+    /// "secret" unless others are given, a temp folder with the scale's /image folder.
     /// </summary>
     sealed class ScaleFtpServer : IDisposable
     {
@@ -67,11 +67,11 @@ namespace Tests
         public readonly int Port = IOLibSupport.FreePort();
         readonly Process m_ftpd;
 
-        public ScaleFtpServer()
+        public ScaleFtpServer(string strUser = "scale", string strPassword = "secret")
         {
             Directory.CreateDirectory(Path.Combine(Root, "image"));
             m_ftpd = Process.Start(new ProcessStartInfo("/usr/bin/python3",
-                $"-m pyftpdlib -i 127.0.0.1 -p {Port} -w -d {Root} -u scale -P secret") { UseShellExecute = false, RedirectStandardError = true });
+                $"-m pyftpdlib -i 127.0.0.1 -p {Port} -w -d {Root} -u \"{strUser}\" -P \"{strPassword}\"") { UseShellExecute = false, RedirectStandardError = true });
             m_ftpd.ErrorDataReceived += (s, e) => { };
             m_ftpd.BeginErrorReadLine();
             if (!IOLibSupport.WaitFor(() => { try { new TcpClient("127.0.0.1", Port).Close(); return true; } catch (SocketException) { return false; } }))

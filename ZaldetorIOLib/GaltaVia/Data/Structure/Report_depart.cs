@@ -3,22 +3,9 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// The department report.
     /// </summary>
-    public class Report_depart : DataRecord
+    public class Report_depart : Report_totals
     {
-        public int nNo;
-        public ushort nPeriodType;
         public ushort nDeptNo;
-        public int nAmountCount;
-        public int nAmount;
-        public int nAmountWeight;
-        public int nAmountQty;
-        public byte[] arrResetDate;
-        public byte[] arrResetTime;
-        public Report_depart()
-        {
-            arrResetDate = new byte[3];
-            arrResetTime = new byte[3];
-        }
 
         public override int GetCode()
         {

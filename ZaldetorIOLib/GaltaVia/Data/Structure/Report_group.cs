@@ -3,22 +3,9 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// The group report.
     /// </summary>
-    public class Report_group : DataRecord
+    public class Report_group : Report_totals
     {
-        public int nNo;
-        public ushort nPeriodType;
         public ushort nGroupNo;
-        public int nAmountCount;
-        public int nAmount;
-        public int nAmountWeight;
-        public int nAmountQty;
-        public byte[] arrResetDate;
-        public byte[] arrResetTime;
-        public Report_group()
-        {
-            arrResetDate = new byte[3];
-            arrResetTime = new byte[3];
-        }
 
         public override int GetCode()
         {

@@ -3,22 +3,9 @@ namespace GaltaVia.Data.Structure
     /// <summary>
     /// The hourly report.
     /// </summary>
-    public class Report_hourly : DataRecord
+    public class Report_hourly : Report_totals
     {
-        public int nNo;
-        public ushort nPeriodType;
         public ushort nHour;
-        public int nAmountCount;
-        public int nAmount;
-        public int nAmountWeight;
-        public int nAmountQty;
-        public byte[] arrResetDate;
-        public byte[] arrResetTime;
-        public Report_hourly()
-        {
-            arrResetDate = new byte[3];
-            arrResetTime = new byte[3];
-        }
 
         public override int GetCode()
         {
