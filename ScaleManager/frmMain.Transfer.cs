@@ -70,7 +70,7 @@ namespace CASUC
             }
             tsMain.Items.Add(tsdTransfer);
 
-            lstRecvData = new ListBox { Name = "lstRecvData", Dock = DockStyle.Bottom, Height = 120 };
+            lstRecvData = new ListBox { Name = "lstRecvData", Dock = DockStyle.Bottom, Height = 120, HorizontalScrollbar = true };
             Controls.Add(lstRecvData);
             Controls.SetChildIndex(lstRecvData, 0);
             ucScaleConfig.BringToFront();

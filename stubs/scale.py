@@ -28,8 +28,8 @@ What it holds: one memory per run (the scale's database), shared by the TCP and 
   W02A<plu>,<dept>L<len>:F=..      PLU fields stored by department and PLU (merged per field)
   R13F<dept><plu6>,00\\n            upload one: W02A..L..:N=<count>F=id.type,len:value.. BCC,
                                    N=FFFF when the PLU is not held
-  R02F<dept><idx6>,00\\n            upload by index: the idx-th PLU of that department, N=0000 past
-                                   the last one (end of the list)
+  R02F<dept><idx6>,00\\n            upload by index: the idx-th PLU of all held (ordered by department
+                                   and PLU), N=0000 past the last one (end of the list)
   C43F13,<dept><plu6>\\n / C43A02\\n delete one PLU / all PLUs
   R43F<pp><tt>,<no>\\n              sales report record <no> (period pp, kind tt), nothing sold:
                                    W43F<pp><tt>,<no6>L<len>:<fields> BCC; kind 03 (PLU) lists the
@@ -337,8 +337,9 @@ class AsciiScale:
             return self.plu_reply(dept, plu, list(held.items()))
 
     def plu_by_index(self, dept, index):
+        """The PC asks department 1 for "all" (007 GetPluData): the index walks every PLU held."""
         with self.mem.lock:
-            keys = sorted(k for k in self.mem.plu if k[0] == dept)
+            keys = sorted(self.mem.plu)
             if index < 1 or index > len(keys):
                 return self.plu_reply(dept, 0, [], 0)
             key = keys[index - 1]

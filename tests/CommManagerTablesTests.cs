@@ -57,5 +57,21 @@ namespace Tests
                 }
             }
         }
+
+        [Fact]
+        public void EveryLabelCaptionGoesToA5010()
+        {
+            int nPort = FreeUdpPort();
+            using (StandInScale scale = new StandInScale(nPort, 0, "5010"))
+            {
+                ShowMain().Dispose();
+                StoreScale(nPort, "CL5000J");
+                Sql("INSERT INTO LabelCaption (Code, CaptionText) VALUES (1, 'Packed'), (2, 'Best before')");
+                frmMain frm = ShowMain();
+
+                Assert.Equal(new[] { "Completed 2/2" }, RunTransfer(frm, "LABELCAPTIONLIST", "Download", "colState", "colCount"));
+                Assert.Equal(2, scale.Log().Count(l => l.Contains("'WX'")));
+            }
+        }
     }
 }

@@ -55,13 +55,14 @@ namespace Tests
         }
 
         /// <summary>
-        /// Runs start (a menu click or a SendTransData); when the dialog opens, clicks each scale's tick
-        /// (an upload keeps the last one only) and presses Start unless it started on its own; presses
+        /// Runs start (a menu click or a SendTransData); when the dialog opens, clicks the tick of each
+        /// scale (or of the rows tick() takes; an upload keeps the last one only) and presses Start
+        /// unless it started on its own; presses
         /// Cancel once cancelWhen() holds; closes it once every ticked scale ended, once closeWhen()
         /// holds after a cancel, or after 25 s. Returns per row the dialog's state column (or the given
         /// columns, joined by spaces).
         /// </summary>
-        internal static string[] Transfer(Action start, Func<bool> cancelWhen = null, Func<bool> closeWhen = null, params string[] arrColumn)
+        internal static string[] Transfer(Action start, Func<bool> cancelWhen = null, Func<bool> closeWhen = null, Func<int, bool> tick = null, params string[] arrColumn)
         {
             if (arrColumn.Length == 0)
                 arrColumn = new[] { "colState" };
@@ -83,7 +84,9 @@ namespace Tests
                     {
                         // with one scale the dialog started on its own: Start would cancel it
                         foreach (DataGridViewRow row in grid.Rows)
-                            typeof(DataGridView).GetMethod("OnCellClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(grid, new object[] { new DataGridViewCellEventArgs(0, row.Index) });
+                            if (tick == null || tick(row.Index))
+                                ClickCell(grid, 0, row.Index);
+                        btnStart.Focus();
                         btnStart.PerformClick();
                     }
                     return;
@@ -132,7 +135,7 @@ namespace Tests
         /// </summary>
         internal static string[] RunTransfer(frmMain frm, string strMenu, string strItem, params string[] arrColumn)
         {
-            return Transfer(() => TransferMenu(frm, strMenu, strItem).PerformClick(), null, null, arrColumn);
+            return Transfer(() => TransferMenu(frm, strMenu, strItem).PerformClick(), null, null, null, arrColumn);
         }
 
         internal static string[] Received(frmMain frm)
@@ -159,18 +162,40 @@ namespace Tests
                 ShowMain().Dispose();
                 StoreScale(nPort1);
                 StoreScale(nPort2);
-                Sql("INSERT INTO PLU (DeptNo, PluNo, ItemCode, PluType, UnitPrice, Name1, GroupNo, TaxNo) VALUES (1, 11, 1011, 1, 2.5, 'Apple', 2, 1), (1, 12, 1012, 1, 3.75, 'Pear', 3, 2)");
+                Sql("INSERT INTO PLU (DeptNo, PluNo, ItemCode, PluType, UnitPrice, Name1, GroupNo, TaxNo) VALUES (1, 11, 1011, 1, 2.5, 'Apple', 2, 1), (2, 12, 1012, 1, 3.75, 'Pear', 3, 2)");
                 frmMain frm = ShowMain();
 
                 Assert.Equal(new[] { "Completed 2/2 100", "Completed 2/2 100" }, RunTransfer(frm, "PLU", "Download", "colState", "colCount", "colProgress"));
                 foreach (StandInScale scale in new[] { scale1, scale2 })
-                    Assert.True(scale.Logged("stored PLU dept 1 no 11") && scale.Logged("stored PLU dept 1 no 12"));
+                    Assert.True(scale.Logged("stored PLU dept 1 no 11") && scale.Logged("stored PLU dept 2 no 12"));
 
-                // An upload reads one scale: the last one ticked.
+                // An upload reads one scale, the last one ticked, and all its departments; the list
+                // scrolls sideways to the end of a record.
                 string[] arrRecv = Held(frm, "PLU");
                 Assert.Equal(2, arrRecv.Length);
+                ListBox lst = Find<ListBox>(frm, "lstRecvData");
+                Assert.True(((Control)typeof(ListBox).GetField("hscrollbar", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(lst)).Visible);
                 Assert.Contains(arrRecv, l => l.StartsWith("127.0.0.1_" + nPort2 + " Plu ") && l.Contains("strName1=Apple;") && l.Contains("nPLU=11; nDepart=1;") && l.Contains("nPLUType=1; nUnitPrice=250;") && l.Contains("nTaxNo=1; nGroup=2; nItemCode=1011;"));
-                Assert.Contains(arrRecv, l => l.StartsWith("127.0.0.1_" + nPort2 + " Plu ") && l.Contains("strName1=Pear;") && l.Contains("nPLU=12; nDepart=1;") && l.Contains("nPLUType=1; nUnitPrice=375;") && l.Contains("nTaxNo=2; nGroup=3; nItemCode=1012;"));
+                Assert.Contains(arrRecv, l => l.StartsWith("127.0.0.1_" + nPort2 + " Plu ") && l.Contains("strName1=Pear;") && l.Contains("nPLU=12; nDepart=2;") && l.Contains("nPLUType=1; nUnitPrice=375;") && l.Contains("nTaxNo=2; nGroup=3; nItemCode=1012;"));
+            }
+        }
+
+        [Fact]
+        public void OnlyTheTickedScaleGetsTheData()
+        {
+            int nPort1 = FreeUdpPort(), nPort2 = FreeUdpPort();
+            using (StandInScale scale1 = new StandInScale(nPort1))
+            using (StandInScale scale2 = new StandInScale(nPort2))
+            {
+                ShowMain().Dispose();
+                StoreScale(nPort1);
+                StoreScale(nPort2);
+                Sql("INSERT INTO Department (Code, Speedkey, DeptName) VALUES (1, 1, 'Meat')");
+                frmMain frm = ShowMain();
+
+                Assert.Equal(new[] { "S" + nPort2 + " Completed" }, Transfer(() => TransferMenu(frm, "DEPARTMENT", "Download").PerformClick(), null, null, nRow => nRow == 1, "colName", "colState"));
+                Assert.True(scale2.Logged("stored W20F01 record 1"));
+                Assert.False(scale1.Logged("stored W20F01"));
             }
         }
 
@@ -226,11 +251,11 @@ namespace Tests
                 Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "PLU", "DeleteOne"));
                 Assert.Equal(new[] { "nPLU=13;" }, Held(frm, "PLU").Select(l => l.Split(' ').First(f => f.StartsWith("nPLU="))));
 
-                // Delete all empties them: the upload ends on an empty record.
+                // Delete all empties them: an empty table uploads as no records.
                 Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "DEPARTMENT", "DeleteAll"));
-                Assert.Equal(new[] { "strName=" }, Held(frm, "DEPARTMENT").Select(l => l.Substring(l.LastIndexOf(' ') + 1)));
+                Assert.Empty(Held(frm, "DEPARTMENT"));
                 Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "PLU", "DeleteAll"));
-                Assert.Equal(new[] { "nPLU=0;" }, Held(frm, "PLU").Select(l => l.Split(' ').First(f => f.StartsWith("nPLU="))));
+                Assert.Empty(Held(frm, "PLU"));
                 Assert.True(scale.Logged("deleted all of W20F01") && scale.Logged("deleted all PLUs"));
             }
         }

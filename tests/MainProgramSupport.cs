@@ -56,6 +56,30 @@ namespace Tests
             control.GetType().GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
         }
 
+        /// <summary>
+        /// A mouse click in the middle of a grid cell: the grid takes the focus, the button goes down and up there.
+        /// </summary>
+        public static void ClickCell(DataGridView grid, int nColumn, int nRow)
+        {
+            System.Drawing.Rectangle rect = grid.GetCellDisplayRectangle(nColumn, nRow, false);
+            MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, rect.X + rect.Width / 2, rect.Y + rect.Height / 2, 0);
+            grid.Focus();
+            foreach (string strMethod in new[] { "OnMouseDown", "OnMouseUp" })
+                typeof(DataGridView).GetMethod(strMethod, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(grid, new object[] { e });
+            Application.DoEvents();
+        }
+
+        /// <summary>
+        /// Clicks a combo cell and picks the item from the list it opens.
+        /// </summary>
+        public static void PickInCell(DataGridView grid, int nColumn, int nRow, string strItem)
+        {
+            ClickCell(grid, nColumn, nRow);
+            ComboBox combo = (ComboBox)grid.EditingControl;
+            combo.SelectedItem = strItem;
+            typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(combo, new object[] { EventArgs.Empty });
+        }
+
         public static void Save(frmMain frm)
         {
             Find<ToolStrip>(frm, "tsMain").Items["tsbSave"].PerformClick();
@@ -133,13 +157,13 @@ namespace Tests
         readonly List<string> m_lstLog = new List<string>();
         public readonly int TcpPort;
 
-        public StandInScale(int nTcpPort, int nUdpPort = 0, string strModel = "5200")
+        public StandInScale(int nTcpPort, int nUdpPort = 0, string strModel = "5200", string strMore = "")
         {
             TcpPort = nTcpPort;
             string strDir = Path.GetDirectoryName(typeof(StandInScale).Assembly.Location);
             while (!File.Exists(Path.Combine(strDir, "stubs", "scale.py")))
                 strDir = Path.GetDirectoryName(strDir);
-            string strArgs = string.Format("stubs/scale.py --host 127.0.0.1 --model {0} --port {1}", strModel, nTcpPort);
+            string strArgs = string.Format("stubs/scale.py --host 127.0.0.1 --model {0} --port {1} {2}", strModel, nTcpPort, strMore);
             if (nUdpPort != 0)
                 strArgs += " --udp-port " + nUdpPort;
             m_proc = new Process
@@ -157,7 +181,7 @@ namespace Tests
             m_proc.Start();
             m_proc.BeginOutputReadLine();
             m_proc.BeginErrorReadLine();
-            if (!IOLibSupport.WaitFor(() => Logged("listening on") && (nUdpPort == 0 || Logged("answering discovery"))))
+            if (!IOLibSupport.WaitFor(() => (Logged("listening on") || Logged("serving the serial line")) && (nUdpPort == 0 || Logged("answering discovery"))))
                 throw new InvalidOperationException("stand-in scale did not start: " + string.Join("\n", Log()));
         }
 

@@ -141,6 +141,78 @@ namespace Tests
         }
 
         [Fact]
+        public void ANewRowGetsItsModelAndTypeFromTheGridsChoicesAndIsSaved()
+        {
+            using (frmMain frm = ShowMain())
+            {
+                Find<Button>(frm, "btnAddScale").PerformClick();
+                DataGridView grid = Grid(frm);
+                grid.Rows[0].Cells[IP].Value = "127.0.0.1";
+                grid.Rows[0].Cells[PORT].Value = 20304;
+                PickInCell(grid, MODEL, 0, "CL5200");
+                PickInCell(grid, TYPE, 0, "Bench");
+                ClickCell(grid, NAME, 0);
+                grid.EditingControl.Text = "Deli 1";
+                ClickCell(grid, STATE, 0);
+                Save(frm);
+                Assert.Equal("Saved", Status(frm));
+                frm.Close();
+            }
+            using (frmMain frm = ShowMain())
+                Assert.Equal(new[] { "127.0.0.1", "20304", "CL5200", "Bench", "Deli 1" }, Row(Grid(frm), 0).Skip(IP).Take(5));
+        }
+
+        [Fact]
+        public void ASerialScaleOnThePtyOfTheReadmeIsPickedSavedAndTested()
+        {
+            // The README's pty pair: the program's end is a /dev/ttyUSB name, which the Port column lists.
+            string strTty = "/dev/ttyUSB" + (5000 + new Random().Next(4000));
+            string strScaleEnd = Path.Combine(Path.GetTempPath(), "scale-" + Guid.NewGuid().ToString("N"));
+            using (System.Diagnostics.Process socat = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/socat",
+                string.Format("pty,raw,echo=0,link={0} pty,raw,echo=0,link={1}", strScaleEnd, strTty)) { UseShellExecute = false }))
+            {
+                try
+                {
+                    Assert.True(IOLibSupport.WaitFor(() => File.Exists(strTty) && File.Exists(strScaleEnd)));
+                    // The port list is read once per run, as at a new start of the program.
+                    ((System.Collections.IDictionary)typeof(AlteVik.AppScale.ScaleManager).GetField("m_dicStrPortToValue", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
+                    using (StandInScale scale = new StandInScale(0, 0, "5200", "--serial " + strScaleEnd))
+                    {
+                        using (frmMain frm = ShowMain())
+                        {
+                            Find<RadioButton>(frm, "rdoUART").PerformClick();
+                            Find<Button>(frm, "btnAddScale").PerformClick();
+                            DataGridView grid = Grid(frm);
+                            PickInCell(grid, IP, 0, strTty);
+                            PickInCell(grid, PORT, 0, "57600");
+                            PickInCell(grid, MODEL, 0, "CL5200");
+                            PickInCell(grid, TYPE, 0, "Bench");
+                            ClickCell(grid, NAME, 0);
+                            grid.EditingControl.Text = "Bakery";
+                            ClickCell(grid, STATE, 0);
+                            Save(frm);
+                            Assert.Equal("Saved", Status(frm));
+                            frm.Close();
+                        }
+                        using (frmMain frm = ShowMain())
+                        {
+                            DataGridView grid = Grid(frm);
+                            Assert.Equal(new[] { strTty, "57600", "CL5200", "Bench", "Bakery" }, Row(grid, 0).Skip(IP).Take(5));
+                            grid.Rows[0].Cells[0].Value = true;
+                            Find<Button>(frm, "btnConnectTest").PerformClick();
+                            Assert.True(Pump(() => "Connected".Equals(grid.Rows[0].Cells[STATE].Value)), string.Join("|", Row(grid, 0)) + "\n" + string.Join("\n", scale.Log()));
+                        }
+                    }
+                }
+                finally
+                {
+                    socat.Kill();
+                    socat.WaitForExit(5000);
+                }
+            }
+        }
+
+        [Fact]
         public void ClosingWithUnsavedRowsAsksAndYesSavesThem()
         {
             using (frmMain frm = ShowMain())

@@ -1501,6 +1501,12 @@ namespace Zaldetor.ZaldetorIOLib
                             {
                                 clData.CommState = (int)ProtocolState.PROTOCOL_SYNC_STATE_SUCCESS;
                             }
+                            // An upload-all whose first answer is its end read an empty table: the
+                            // record carries no data (it keeps only the reply's kind).
+                            else if (scale.WorkType == (int)WORK.UPLOAD_ALL)
+                            {
+                                clData.CommState = STATE.SCALE_ERR_EMPTY;
+                            }
                         }
                         clData.WorkType = scale.WorkType;
 

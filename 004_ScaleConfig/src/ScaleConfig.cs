@@ -1908,6 +1908,8 @@ namespace ScaleConfig
 
                 ((ComboBox)dgvComboBox).MouseWheel -= new MouseEventHandler(DGVCombo_MouseWheel);
                 ((ComboBox)dgvComboBox).MouseWheel += new MouseEventHandler(DGVCombo_MouseWheel);
+                // Mono shows the control before it names its grid; the handlers below read it.
+                dgvComboBox.EditingControlDataGridView = dataGridView;
 
                 if (dgvComboBox.EditingControlDataGridView.CurrentCell != null && dataGridView.Columns[dgvComboBox.EditingControlDataGridView.CurrentCell.ColumnIndex].Tag != null)
                 {

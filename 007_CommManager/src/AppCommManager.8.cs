@@ -46,7 +46,7 @@ namespace CommManager
                 case CResult.S_SUCCESS:
                     switch (nWorkType)
                     {
-                        case (int)TransType.Upload:
+                        case (int)TransType.Download:
                         case (int)TransType.SDUpload:
                             {
                                 // Only the last index counts as Complete. With 5 items, indices 0
@@ -63,7 +63,7 @@ namespace CommManager
 
                                 break;
                             }
-                        case (int)TransType.Download:
+                        case (int)TransType.Upload:
                         case (int)TransType.UploadAll:
                             {
                                 SlideShow.UploadSendStep step;

@@ -556,7 +556,9 @@ namespace CommManager
             {
                 m_isWorking = false;
                 btnStart.Text = AppFunctions.GetCaption(AppCaptionCategory.MENU_DATA_TRANSFER, "START", "Start");
-                grdList.Columns["colCheck"].ReadOnly = false;
+                // grdList_CellClick sets the ticks: a tick cell in edit of its own writes its old
+                // value back under mono when the edit ends.
+                grdList.Columns["colCheck"].ReadOnly = true;
 
                 if (m_curTrasnType == TransType.UploadAll || m_curTrasnType == TransType.Upload)
                 {
