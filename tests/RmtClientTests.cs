@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Windows.Forms;
 using RmtClient;
 using Xunit;
@@ -129,6 +133,24 @@ namespace Tests
             doc.PrintController = preview;
             doc.Print();
             Assert.Single(preview.GetPreviewPageInfo());
+            // Each printed line's width: the header, then rows 0-2 with 8 keys and rows 3-8 with 14.
+            Bitmap page = new Bitmap(preview.GetPreviewPageInfo()[0].Image);
+            List<int> lstWidths = new List<int>();
+            for (int y = 0, nLastInk = -2; y < page.Height; y++)
+            {
+                int[] arrInk = Enumerable.Range(0, page.Width).Where(x => page.GetPixel(x, y).GetBrightness() < 0.5f).ToArray();
+                if (arrInk.Length > 0)
+                {
+                    if (nLastInk < y - 1)
+                    {
+                        lstWidths.Add(0);
+                    }
+                    lstWidths[lstWidths.Count - 1] = Math.Max(lstWidths.Last(), arrInk.Last() - arrInk.First());
+                    nLastInk = y;
+                }
+            }
+            Assert.Equal(10, lstWidths.Count);
+            Assert.True(lstWidths.GetRange(1, 3).Max() < lstWidths.GetRange(4, 6).Min() * 0.7, String.Join(" ", lstWidths));
         }
 
         [Fact]
@@ -148,6 +170,67 @@ namespace Tests
             {
                 Find<Button>(frm, "btnKey27").PerformClick();
                 Assert.StartsWith("127.0.0.1:" + nPort + " does not answer", Find<Label>(frm, "lblStatus").Text);
+            }
+        }
+
+        [Fact]
+        public void KeysGoToTheChosenScaleAfterADeleteInTheList()
+        {
+            CfgManger cfg = new CfgManger();
+            TcpListener[] arrScales = new TcpListener[3];
+            for (int i = 0; i < 3; i++)
+            {
+                arrScales[i] = new TcpListener(IPAddress.Loopback, 0);
+                arrScales[i].Start();
+                cfg.m_lstScales.Add(new CfgScale { ScaleIP = "127.0.0.1", ScalePort = ((IPEndPoint)arrScales[i].LocalEndpoint).Port, ScaleName = "S" + "ABC"[i] });
+            }
+            cfg.m_clCommon.DispScale = 1;
+            cfg.SaveConfigFile();
+            using (frmMain frm = ShowMain())
+            {
+                // SB is chosen; delete SA in the list and press a key.
+                Find<ListBox>(frm, "lstScales").SelectedIndex = 0;
+                Find<Button>(frm, "btnDel").PerformClick();
+                Find<Button>(frm, "btnKey27").PerformClick();
+                Assert.StartsWith("SB ", Find<ComboBox>(frm, "cmbScale").Text);
+                Assert.EndsWith("127.0.0.1:" + cfg.m_lstScales[1].ScalePort, Find<Label>(frm, "lblStatus").Text);
+            }
+            Array.ForEach(arrScales, l => l.Stop());
+        }
+
+        [Fact]
+        public void ScaleChoiceOpensOnTheFirstClickAfterAScaleIsAdded()
+        {
+            using (frmMain frm = ShowMain())
+            {
+                Find<TextBox>(frm, "txtIP").Text = "127.0.0.1";
+                Find<TextBox>(frm, "txtPort").Text = "20304";
+                Find<TextBox>(frm, "txtName").Text = "Deli 1";
+                Find<Button>(frm, "btnAdd").PerformClick();
+                // A click on the scale choice: mouse down and up.
+                ComboBox cmbScale = Find<ComboBox>(frm, "cmbScale");
+                MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, 10, 5, 0);
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cmbScale, new object[] { click });
+                typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cmbScale, new object[] { click });
+                Application.DoEvents();
+                Assert.True(cmbScale.DroppedDown);
+                cmbScale.DroppedDown = false;
+                Assert.Equal("Deli 1 (127.0.0.1:20304)", cmbScale.Text);
+            }
+        }
+
+        [Fact]
+        public void WholeKeypadAndPrintViewShowAtTheStartSize()
+        {
+            using (frmMain frm = ShowMain())
+            {
+                Panel pnlKey = Find<Panel>(frm, "pnlKey");
+                Rectangle rcShown = Rectangle.Intersect(pnlKey.RectangleToScreen(pnlKey.ClientRectangle), frm.RectangleToScreen(frm.ClientRectangle));
+                foreach (string strKey in new[] { "btnKey80", "btnKey8D", "PRT_View" })
+                {
+                    Button btn = Find<Button>(frm, strKey);
+                    Assert.True(rcShown.Contains(btn.RectangleToScreen(btn.ClientRectangle)), strKey);
+                }
             }
         }
     }

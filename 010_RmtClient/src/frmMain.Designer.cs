@@ -48,7 +48,6 @@ namespace RmtClient
             this.cmbScale.Location = new System.Drawing.Point(60, 5);
             this.cmbScale.Name = "cmbScale";
             this.cmbScale.Size = new System.Drawing.Size(260, 20);
-            this.cmbScale.DropDown += new System.EventHandler(this.cmbScale_DropDown);
             this.cmbScale.SelectedIndexChanged += new System.EventHandler(this.cmbScale_SelectedIndexChanged);
             // 
             // lblStatus

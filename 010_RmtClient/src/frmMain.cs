@@ -15,6 +15,7 @@ namespace RmtClient
         CfgManger m_clCfgMan;
         frmScale m_frmScale;
         frmKey m_frmKey;
+        CfgScale m_clDispScale;
 
         public frmMain()
         {
@@ -23,9 +24,11 @@ namespace RmtClient
             m_clCfgMan.LoadConfigFile();
             m_frmScale = new frmScale();
             m_frmScale.SetConfig(m_clCfgMan);
+            m_frmScale.ScaleListChanged += frmScale_ScaleListChanged;
             m_frmKey = new frmKey();
             m_frmKey.SetForm(this);
             ShowEmbedded(m_frmKey, pnlKey);
+            pnlKey.Height = m_frmKey.Height;
             ShowEmbedded(m_frmScale, pnlScale);
             ShowScaleList();
         }
@@ -68,9 +71,16 @@ namespace RmtClient
             return m_clCfgMan.m_lstScales[nDispScale];
         }
 
-        private void cmbScale_DropDown(object sender, EventArgs e)
+        /// <summary>
+        /// Keeps the chosen scale chosen wherever Add or Del moved it in the list, and refills the choice.
+        /// </summary>
+        private void frmScale_ScaleListChanged(object sender, EventArgs e)
         {
-            // The list may have changed in frmScale since it was filled.
+            int nIdx = m_clCfgMan.m_lstScales.IndexOf(m_clDispScale);
+            if (nIdx >= 0)
+            {
+                m_clCfgMan.m_clCommon.DispScale = nIdx;
+            }
             ShowScaleList();
         }
 
@@ -79,6 +89,7 @@ namespace RmtClient
             if (cmbScale.SelectedIndex >= 0)
             {
                 m_clCfgMan.m_clCommon.DispScale = cmbScale.SelectedIndex;
+                m_clDispScale = GetDispScale();
             }
         }
 
@@ -156,7 +167,7 @@ namespace RmtClient
             {
                 y += h;
                 string strRow = "";
-                for (int c = 0; c < 14; c++)
+                for (int c = 0; c < (r < 3 ? 8 : 14); c++)
                 {
                     strRow += String.Format("0x{0:X2} ", cs.GetKeyset(r, c));
                 }

@@ -11,6 +11,10 @@ namespace RmtClient
         /// those read this field directly.
         /// </summary>
         CfgManger m_clCfgMan;
+        /// <summary>
+        /// Raised after Add or Del changed m_lstScales.
+        /// </summary>
+        public event EventHandler ScaleListChanged;
         public frmScale()
         {
             InitializeComponent();
@@ -387,7 +391,7 @@ namespace RmtClient
                     
                     lstScales.Items.Add(str);
                 }
-
+                ScaleListChanged?.Invoke(this, e);
             }
         }
 
@@ -411,7 +415,7 @@ namespace RmtClient
             }
             // The list line is removed whether or not a matching entry was found.
             lstScales.Items.RemoveAt(lstScales.SelectedIndex);
-
+            ScaleListChanged?.Invoke(this, e);
         }
 
         private void lstScales_SelectedIndexChanged(object sender, EventArgs e)
