@@ -208,6 +208,7 @@ namespace Tests
                 {
                     socat.Kill();
                     socat.WaitForExit(5000);
+                    File.Delete(strTty);
                 }
             }
         }
