@@ -68,6 +68,7 @@ namespace CASUC
                     tsdTransfer.DropDownItems.Add(MakeTransferMenu(menu.Key.ToString(), menu.Value, m_dicTransferItem[menu.Key]));
                 }
             }
+            InitScaleWorkMenu();
             tsMain.Items.Add(tsdTransfer);
 
             lstRecvData = new ListBox { Name = "lstRecvData", Dock = DockStyle.Bottom, Height = 120 };

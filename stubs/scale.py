@@ -136,6 +136,30 @@ class Memory:
         self.raw = {}        # other W frames: header text -> data bytes
         self.plu = {}        # (dept, plu) -> {field id: (type text, value bytes)}  (3000-7200)
         self.plu_body = {}   # (dept, plu) -> body bytes                            (5010)
+        self.sales = []      # the sales made on the scale (--sale), each a Sale
+        self.reset = time.localtime()   # when the sales were last cleared (start: the scale's start)
+        self.clock = None    # the date and time the PC last set, as the scale got it
+
+
+class Sale:
+    """One sale the scale made: --sale plu=11,dept=1,weight=500,qty=0,amount=1250,clerk=2,group=3,tax=1,hour=9
+    (weight in g, amount in the smallest unit; missing keys: dept 1, hour the start's hour, the rest 0)."""
+
+    KEYS = ("plu", "dept", "weight", "qty", "amount", "clerk", "group", "tax", "hour")
+
+    def __init__(self, text):
+        given = dict(part.split("=", 1) for part in text.split(",") if part)
+        unknown = set(given) - set(self.KEYS)
+        if unknown:
+            raise ValueError("unknown sale keys %s" % ", ".join(sorted(unknown)))
+        defaults = {"dept": 1, "hour": time.localtime().tm_hour}
+        for key in self.KEYS:
+            setattr(self, key, int(given.get(key, defaults.get(key, 0))))
+
+
+def totals(sales):
+    """count, weight, quantity and amount of the sales."""
+    return (len(sales), sum(s.weight for s in sales), sum(s.qty for s in sales), sum(s.amount for s in sales))
 
 
 # Upload reply layout per table where the download order or width is not what the parser reads:
@@ -279,6 +303,8 @@ class AsciiScale:
         if xor_bcc(data) != bcc:
             log("BCC mismatch (got %02X, computed %02X): answering E FE" % (bcc, xor_bcc(data)))
             return (ack_head + ":EFE\n").encode("latin-1")
+        if head.startswith("W45F01"):                         # the PC sets the clock: Y=..M=..D=..h=..m=..s=..
+            return self.set_clock(data)
         with self.mem.lock:
             if head.startswith("W02A"):                      # W02A<plu:X5>,<dept:X2>L<len>
                 plu, dept = int(head[4:9], 16), int(head[10:12], 16)
@@ -300,6 +326,14 @@ class AsciiScale:
                 self.mem.raw[head] = data
                 log("stored %s (kept raw)" % head)
         return (ack_head + ":O0001\n").encode("latin-1")
+
+    def set_clock(self, data):
+        """W45F01,00L<len>:Y=YY.M=MM.D=DD.h=hh.m=mm.s=ss. (hex): the scale keeps the time it was sent."""
+        fields = dict((part[:1], int(part[2:], 16)) for part in data.decode("latin-1").split(".") if part[1:2] == "=")
+        with self.mem.lock:
+            self.mem.clock = (2000 + fields["Y"], fields["M"], fields["D"], fields["h"], fields["m"], fields["s"])
+        log("clock set to %04d-%02d-%02d %02d:%02d:%02d" % self.mem.clock)
+        return b"C45F01:O01\n"
 
     def read(self, text):                                   # R<rr>F<tt>,<no>
         rr = int(text[1:3])
@@ -345,18 +379,40 @@ class AsciiScale:
             return self.plu_reply(key[0], key[1], list(self.mem.plu[key].items()))
 
     def report(self, period, kind, no):
-        """R43F<period><kind>,<no>: record <no> of a sales report, nothing sold. The PLU report (kind
-        03) numbers the PLUs held 1.. in department order (D=, P=, n= count 0); past the last one
-        the record carries E=1 (end). Other kinds answer the record asked for with no fields."""
-        body = b""
+        """R43F<period><kind>,<no>: record <no> of a sales report, from the sales the scale holds
+        (--sale) since its last clear; every record ends with that clear's date and time (y=, h=).
+        Kind 03 (PLU) numbers the PLUs sold 1.. in department order (D=, P=, n= count, V1= amount,
+        W1= weight, Q1= quantity, C1= count), past the last one E=1. (end). 01 (scale): record 1 with
+        ?=3 (a scale on its own, which ends the report) and N01=count,amount. W01=weight Q01=qty;
+        02 (clerk <no>): the same fields for the clerk's sales. 05/06/07 (group, department, hour
+        <no>): M=count,amount. W=weight Q=qty. 08 (tax <no>): Y<no>=<type><rate>,<amount>. with the
+        type and rate of the tax record <no> the scale holds (W20F06), the amount of its sales."""
+        with self.mem.lock:
+            sales, reset = list(self.mem.sales), self.mem.reset
+            tax = self.mem.tables.get(("20", "06"), {}).get(no)
         if kind == 3:
-            with self.mem.lock:
-                keys = sorted(self.mem.plu)
+            keys = sorted({(s.dept, s.plu) for s in sales})
             no = max(no, 1)
             if no <= len(keys):
-                body = b"D=%02X.P=%06X.n=0." % keys[no - 1]
+                count, weight, qty, amount = totals([s for s in sales if (s.dept, s.plu) == keys[no - 1]])
+                body = "D=%02X.P=%06X.n=%X.V1=%X.W1=%X.Q1=%X.C1=%X." % (keys[no - 1] + (count, amount, weight, qty, count))
             else:
-                body = b"E=1."
+                body = "E=1."
+        elif kind in (1, 2):
+            count, weight, qty, amount = totals([s for s in sales if kind == 1 or s.clerk == no])
+            body = ("?=3" if kind == 1 else "") + "N01=%X,%X.W01=%08X.Q01=%08X." % (count, amount, weight, qty)
+        elif kind in (5, 6, 7):
+            field = {5: "group", 6: "dept", 7: "hour"}[kind]
+            count, weight, qty, amount = totals([s for s in sales if getattr(s, field) == no])
+            body = "M=%X,%X.W=%08X.Q=%08X." % (count, amount, weight, qty)
+        elif kind == 8:
+            held = split_fields(tax, SHAPES[("20", "06")]) if tax else {}
+            amount = totals([s for s in sales if s.tax == no])[3]
+            body = "Y%02X=%X%X,%X." % (no, int(held.get("T", b"0"), 16) & 0xF, int(held.get("V", b"0"), 16), amount)
+        else:
+            body = ""
+        body = (body + "y=%02X%02X%02X.h=%02X%02X%02X." % (reset.tm_year % 100, reset.tm_mon, reset.tm_mday,
+                                                           reset.tm_hour, reset.tm_min, reset.tm_sec)).encode("ascii")
         head = "W43F%02X%02X,%06XL%04X:" % (period, kind, no, len(body))
         return head.encode("ascii") + body + bytes([xor_bcc(body)])
 
@@ -364,6 +420,10 @@ class AsciiScale:
         cmd = text.split(",")[0]
         arg = text[len(cmd) + 1:]
         with self.mem.lock:
+            if cmd == "C00F43":                              # clear the sales: <period:X2><part:X2>
+                log("cleared %d sales (period %s, part %s)" % (len(self.mem.sales), arg[0:2], arg[2:4]))
+                self.mem.sales, self.mem.reset = [], time.localtime()
+                return (cmd + ":O01\n").encode("latin-1")
             if cmd == "C43F13":                              # one PLU: <dept:X2><plu:X6>
                 self.mem.plu.pop((int(arg[0:2], 16), int(arg[2:], 16)), None)
                 log("deleted PLU dept %d no %d" % (int(arg[0:2], 16), int(arg[2:], 16)))
@@ -634,6 +694,9 @@ def main():
     ap.add_argument("--push-plu", type=int, default=1)
     ap.add_argument("--push-dept", type=int, default=1)
     ap.add_argument("--scale-id", type=int, default=1)
+    ap.add_argument("--sale", action="append", default=[], type=Sale, metavar="plu=11,dept=1,...",
+                    help="a sale the scale has made (repeat for more): plu, dept, weight, qty, amount, "
+                         "clerk, group, tax, hour")
     args = ap.parse_args()
     if args.version is None:
         args.version = DEFAULT_VERSION.get(args.model, "1.89.1,1.8,3")
@@ -643,6 +706,7 @@ def main():
         push_sales(args)
         return
     memory = Memory()
+    memory.sales = list(args.sale)
     workers = []
     if args.udp_port:
         workers.append(threading.Thread(target=serve_udp, args=(args,), daemon=True))

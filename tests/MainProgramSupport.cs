@@ -133,7 +133,7 @@ namespace Tests
         readonly List<string> m_lstLog = new List<string>();
         public readonly int TcpPort;
 
-        public StandInScale(int nTcpPort, int nUdpPort = 0, string strModel = "5200")
+        public StandInScale(int nTcpPort, int nUdpPort = 0, string strModel = "5200", string strMore = "")
         {
             TcpPort = nTcpPort;
             string strDir = Path.GetDirectoryName(typeof(StandInScale).Assembly.Location);
@@ -142,6 +142,7 @@ namespace Tests
             string strArgs = string.Format("stubs/scale.py --host 127.0.0.1 --model {0} --port {1}", strModel, nTcpPort);
             if (nUdpPort != 0)
                 strArgs += " --udp-port " + nUdpPort;
+            strArgs += " " + strMore;
             m_proc = new Process
             {
                 StartInfo = new ProcessStartInfo("/usr/bin/python3", "-u " + strArgs)

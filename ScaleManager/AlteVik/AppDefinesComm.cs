@@ -13,7 +13,7 @@ namespace AlteVik.AppDefines
         UploadAll = Zaldetor.WORK.UPLOAD_ALL,
         DeleteOne = Zaldetor.WORK.DELETE_ONE,
         DeleteAll = Zaldetor.WORK.DELETE_ALL,
-        InfoTrans = Zaldetor.WORK.DOWNLOAD,
+        InfoTrans = Zaldetor.WORK.DELETE_ONE,
         ManualPopUpDown = 9001,
         SDUpload = 9002,
     }

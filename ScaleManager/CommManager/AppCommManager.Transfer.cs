@@ -133,7 +133,7 @@ namespace CommManager
         private IData GetDateTimeSyncData(string strScaleKey, TransType nTransType)
         {
             DateTime now = DateTime.Now;
-            DateInfo info = new DateInfo();
+            DateInfo info = new DateInfo() { nNo = 1 };
             info.arrSystemDate = new byte[] { (byte)(now.Year % 100), (byte)now.Month, (byte)now.Day, (byte)now.Hour, (byte)now.Minute, (byte)now.Second };
             return info;
         }
