@@ -29,8 +29,16 @@ namespace CASUC
             { "Hourly", REPORT_DATA_TYPE.REPORT_TYPE_HOURLY_DATA },
         };
 
+        /// <summary>
+        /// The parameters an upload asks for: those the interpreter of the 3000-7200 family converts
+        /// (label, ticket and calibration label sizes and gaps, print intensity, pre-print length,
+        /// the scale's network addresses).
+        /// </summary>
+        static readonly uint[] m_arrParameterNo = { 1753, 1754, 1755, 1756, 1757, 1758, 1759, 1760, 1761, 1774, 1777, 1910, 1911, 1912, 1914, 1916, 1920, 1921 };
+
         void InitScaleWorkMenu()
         {
+            m_clCommManager.OnReceiveDataFromScale += OnReceiveScaleWork;
             ToolStripMenuItem menu = MakeWorkMenu("REPORT", AppInformation.GetDataSubMenuList()[DataSubMenuCode.REPORT]);
             foreach (KeyValuePair<string, REPORT_DATA_TYPE> kind in m_dicReportKind)
             {
@@ -42,6 +50,68 @@ namespace CASUC
 
             menu = MakeWorkMenu("DATETIMESYNC", "Date and Time");
             AddWorkItem(menu, "Download", "Set to this PC's clock", TransType.Download, DataType.DATETIMESYNC, () => null);
+
+            menu = MakeWorkMenu("LABEL", AppInformation.GetStoreSubMenuList()[StoreSubMenuCode.LABELFORMAT]);
+            AddWorkItem(menu, "Upload", "Upload", TransType.Upload, DataType.LABEL, () => null);
+            menu.DropDownItems.Add(new ToolStripMenuItem("Delete all", null, (s, e) => SendScaleWork(TransType.Download, DataType.LABELDELETE,
+                new IData[] { new Label_Deletion_Info() { blAllDelete = true } })) { Name = "tsmiLABELDeleteAll" });
+
+            menu = MakeWorkMenu("KEY", "Key");
+            AddWorkItem(menu, "Upload", "Upload", TransType.Upload, DataType.KEY, () => null);
+            menu = MakeWorkMenu("KEYV2", "Key (CL7200)");
+            AddWorkItem(menu, "Upload", "Upload", TransType.Upload, DataType.KEYV2, () => new KeyV2RecvData());
+
+            menu = MakeWorkMenu("PARAMETER", "Parameter");
+            AddWorkItem(menu, "Upload", "Upload", TransType.Upload, DataType.PARAMETER, () => m_arrParameterNo.Select(n => (IData)new Parameter_and_menu() { nNo = n }).ToArray());
+        }
+
+        /// <summary>
+        /// What the record lines leave out, as lines of the same form: the keys of an uploaded key
+        /// table (function keys as hex codes, PLU keys as PLU numbers, each after its key number;
+        /// pages without keys left out) and the rate and amount of a tax report record.
+        /// </summary>
+        void OnReceiveScaleWork(StRecvDataFromScale stRecvData)
+        {
+            List<IData> lstData = stRecvData.objRecvData as List<IData>;
+            if (lstData == null)
+            {
+                return;
+            }
+            foreach (IData data in lstData)
+            {
+                Key key = data as Key;
+                Report_tax tax = data as Report_tax;
+                if (key != null)
+                {
+                    for (int i = 0; i < key.arrFunctionPage.Length; i++)
+                    {
+                        AddKeyLine(stRecvData.strScaleKey, "KeyFunctionPage", string.Format("nPage={0}; arrFunction=", i + 1),
+                            key.arrFunctionPage[i].arrFunction.Select(f => f == 0xFFFF ? 0 : (uint)f), "X4");
+                    }
+                    for (int c = 0; c < key.arrPLUCategory.Length; c++)
+                    {
+                        for (int i = 0; i < key.arrPLUCategory[c].arrPLUPage.Length; i++)
+                        {
+                            AddKeyLine(stRecvData.strScaleKey, "KeyPLUPage", string.Format("nCategory={0}; nPage={1}; arrPlu=", c + 1, i + 1),
+                                key.arrPLUCategory[c].arrPLUPage[i].arrPlu, "D");
+                        }
+                    }
+                }
+                else if (tax != null && tax.nNo >= 1 && tax.nNo <= tax.arrTaxRate.Length)
+                {
+                    lstRecvData.Items.Add(string.Format("{0} Report_tax nNo={1}; nTaxType={2}; nTaxRate={3}; nTaxPrice={4}",
+                        stRecvData.strScaleKey, tax.nNo, tax.arrTaxType[tax.nNo - 1], tax.arrTaxRate[tax.nNo - 1], tax.arrTaxPrice[tax.nNo - 1]));
+                }
+            }
+        }
+
+        void AddKeyLine(string strScaleKey, string strClass, string strHead, IEnumerable<uint> values, string strFormat)
+        {
+            string[] arrKey = values.Select((v, i) => v == 0 ? null : string.Format("{0}:{1}", i + 1, v.ToString(strFormat))).Where(k => k != null).ToArray();
+            if (arrKey.Length > 0)
+            {
+                lstRecvData.Items.Add(string.Format("{0} {1} {2}{3}", strScaleKey, strClass, strHead, string.Join(",", arrKey)));
+            }
         }
 
         ToolStripMenuItem MakeWorkMenu(string strName, string strCaption)
@@ -53,11 +123,13 @@ namespace CASUC
 
         void AddWorkItem(ToolStripMenuItem menu, string strName, string strCaption, TransType transType, DataType dataType, Func<object> data)
         {
-            menu.DropDownItems.Add(new ToolStripMenuItem(strCaption, null, (s, e) =>
-            {
-                lstRecvData.Items.Clear();
-                m_clCommManager.SendTransData(transType, dataType, data());
-            }) { Name = menu.Name + strName });
+            menu.DropDownItems.Add(new ToolStripMenuItem(strCaption, null, (s, e) => SendScaleWork(transType, dataType, data())) { Name = menu.Name + strName });
+        }
+
+        void SendScaleWork(TransType transType, DataType dataType, object data)
+        {
+            lstRecvData.Items.Clear();
+            m_clCommManager.SendTransData(transType, dataType, data);
         }
     }
 }

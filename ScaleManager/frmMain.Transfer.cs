@@ -68,7 +68,6 @@ namespace CASUC
                     tsdTransfer.DropDownItems.Add(MakeTransferMenu(menu.Key.ToString(), menu.Value, m_dicTransferItem[menu.Key]));
                 }
             }
-            InitScaleWorkMenu();
             tsMain.Items.Add(tsdTransfer);
 
             lstRecvData = new ListBox { Name = "lstRecvData", Dock = DockStyle.Bottom, Height = 120 };
@@ -79,6 +78,7 @@ namespace CASUC
             m_clCommManager = new AppCommManager();
             m_clCommManager.InitCommLibrary(0, AppPath.AppPLUSchemaFile);
             m_clCommManager.OnReceiveDataFromScale += OnReceiveDataFromScale;
+            InitScaleWorkMenu();
         }
 
         ToolStripMenuItem MakeTransferMenu(string strName, string strCaption, TransferItem item)

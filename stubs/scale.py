@@ -139,6 +139,10 @@ class Memory:
         self.sales = []      # the sales made on the scale (--sale), each a Sale
         self.reset = time.localtime()   # when the sales were last cleared (start: the scale's start)
         self.clock = None    # the date and time the PC last set, as the scale got it
+        self.labels = {}     # label form number -> Label (--label)
+        self.params = {}     # parameter number -> value text (defaults, --param, W85A downloads)
+        self.key_type = 1    # the key pad: 1 bench (48 keys a page)
+        self.keys = {}       # key table (0B function keys, 15.. PLU keys of category 1..) -> bytes
 
 
 class Sale:
@@ -155,6 +159,23 @@ class Sale:
         defaults = {"dept": 1, "hour": time.localtime().tm_hour}
         for key in self.KEYS:
             setattr(self, key, int(given.get(key, defaults.get(key, 0))))
+
+
+class Label:
+    """A label form the scale holds: --label no=1,name=FORM1,width=320,height=200,form=TEXT
+    (width and height in dots; the form's bytes are the text)."""
+
+    def __init__(self, text):
+        given = dict(part.split("=", 1) for part in text.split(",") if part)
+        self.no, self.name = int(given.get("no", 1)), given.get("name", "FORM%s" % given.get("no", 1))
+        self.width, self.height = int(given.get("width", 320)), int(given.get("height", 200))
+        self.form = given.get("form", "").encode("latin-1")
+
+
+def parameter(text):
+    """--param NO=VALUE: a scale parameter and its value as the scale sends it (text)."""
+    no, value = text.split("=", 1)
+    return int(no), value
 
 
 def totals(sales):
@@ -278,6 +299,14 @@ class AsciiScale:
             return self.plu_by_index(int(text[4:6], 16), int(text[6:12], 16)), False
         if text.startswith("R43F"):
             return self.report(int(text[4:6], 16), int(text[6:8], 16), int(text[9:], 16)), False
+        if text.startswith("R57F"):
+            return self.label(int(text[4:6], 16), int(text[7:9], 16), int(text[9:11], 16)), False
+        if text.startswith("R85A"):
+            return self.parameter(int(text[4:8], 16)), False
+        if text.startswith("R04F"):
+            return self.key_table(int(text[4:6], 16)), False
+        if text.startswith("C41F06") or text.startswith("C41F07"):
+            return self.delete_label(text), False
         if text[:1] == "R" and text[3:4] == "F" and "," in text:
             return self.read(text), False
         if text.startswith("C"):
@@ -317,6 +346,10 @@ class AsciiScale:
                 for fid, ftype, value in fields:
                     held[fid] = (ftype, value)
                 log("stored PLU dept %d no %d (%d fields)" % (dept, plu, len(fields)))
+            elif head.startswith("W85A"):                    # W85A<no:X4>,0001L<len>:D=<n:X2>.<value>
+                no = int(head[4:8], 16)
+                self.mem.params[no] = data[5:5 + int(data[2:4], 16)].decode("latin-1")
+                log("stored parameter %d = %s" % (no, self.mem.params[no]))
             elif head[3:4] == "F" and head[6:7] == ",":      # W<cc>F<tt>,<no>L<len>
                 table = (head[1:3], head[4:6])
                 no = int(head[7:head.rindex("L")], 16)
@@ -326,6 +359,58 @@ class AsciiScale:
                 self.mem.raw[head] = data
                 log("stored %s (kept raw)" % head)
         return (ack_head + ":O0001\n").encode("latin-1")
+
+    def label(self, no, section, block):
+        """R57F<no:X2>,<section:X2><block:X2>: section 01 the header (60 bytes: form number at 36,
+        width 38, height 40, name 42, form size 58), 02 block <block> of the form:
+        N=<block>.D=<size>:<up to 512 bytes>, a shorter block is the last. R57F..:E99 when the
+        scale holds no such label."""
+        with self.mem.lock:
+            held = self.mem.labels.get(no)
+        if held is None:
+            return b"R57F%02X:E99\n" % no
+        if section == 1:
+            data = bytearray(60)
+            struct.pack_into("<hhh", data, 36, held.no, held.width, held.height)
+            data[42:42 + 16] = held.name.encode("latin-1")[:16].ljust(16, b"\0")
+            struct.pack_into("<h", data, 58, len(held.form))
+            data = bytes(data)
+        else:
+            part = held.form[(block - 1) * 512:block * 512]
+            data = b"N=%04X.D=%04X:" % (block, len(part)) + part
+        log("label %d (%s) section %d block %d sent" % (no, held.name, section, block))
+        return b"W57F%04X,%02X%02XL%04X:" % (no, section, block, len(data)) + data + bytes([xor_bcc(data)])
+
+    def delete_label(self, text):
+        """C41F06,01: delete every label; C41F07,01<no:X4>: delete that one."""
+        with self.mem.lock:
+            if text.startswith("C41F06"):
+                self.mem.labels.clear()
+                log("deleted all labels")
+            else:
+                self.mem.labels.pop(int(text[9:13], 16), None)
+                log("deleted label %d" % int(text[9:13], 16))
+        return (text[:6] + ":O01\n").encode("latin-1")
+
+    def parameter(self, no):
+        """R85A<no:X4>: W85A<no:X4>,01L<len>:D=<n:X2>.<value> BCC (the length at 12-15, as 005
+        Parameter.cs reads it); R85A<no:X4>:00 for one it lacks."""
+        with self.mem.lock:
+            value = self.mem.params.get(no)
+        if value is None:
+            return b"R85A%04X:00\n" % no
+        data = b"D=%02X.%s" % (len(value), value.encode("latin-1"))
+        return b"W85A%04X,01L%04X:" % (no, len(data)) + data + bytes([xor_bcc(data)])
+
+    def key_table(self, table):
+        """R04F<table:X2>,0000: W04F<type:X2><table:X2>,0000L<len>:<data> BCC. Table 0B holds the
+        function keys of both pages (256 words, FFFF = none), 15.. the PLU keys of category 1..
+        (two pages of u32 PLU numbers, 48 a page on a bench key pad)."""
+        with self.mem.lock:
+            key_type, data = self.mem.key_type, self.mem.keys.get(table)
+        if data is None:
+            data = b"\xff" * 512 if table == 0x0B else bytes(2 * 48 * 4)
+        return b"W04F%02X%02X,0000L%04X:" % (key_type, table, len(data)) + data + bytes([xor_bcc(data)])
 
     def set_clock(self, data):
         """W45F01,00L<len>:Y=YY.M=MM.D=DD.h=hh.m=mm.s=ss. (hex): the scale keeps the time it was sent."""
@@ -678,6 +763,21 @@ def push_sales(args):
                 time.sleep(args.push_interval)
 
 
+def default_parameters(args):
+    """The parameters the scale starts with: its network addresses (1910 address, 1911 gateway,
+    1912 netmask, 1914/1916 remote, 1920/1921 DNS, as decimal numbers of the address bytes read
+    little-endian) and its print sizes (1753-1761 label, ticket and calibration width, height and
+    gap, 1774 intensity, 1777 pre-print length)."""
+    def number(ip):
+        return str(struct.unpack("<I", socket.inet_aton(ip))[0])
+    host = args.host if args.host != "0.0.0.0" else "127.0.0.1"
+    params = {1910: number(host), 1911: number(host), 1912: number("255.0.0.0"), 1914: "0",
+              1916: "0", 1920: "0", 1921: "0", 1774: "10", 1777: "0"}
+    for no, value in zip(range(1753, 1762), ("60", "40", "2", "58", "80", "3", "60", "40", "2")):
+        params[no] = value
+    return params
+
+
 def main():
     ap = argparse.ArgumentParser(description="stand-in label scale (see the module text)")
     ap.add_argument("--model", type=int, default=5200, choices=MODELS)
@@ -694,6 +794,12 @@ def main():
     ap.add_argument("--push-plu", type=int, default=1)
     ap.add_argument("--push-dept", type=int, default=1)
     ap.add_argument("--scale-id", type=int, default=1)
+    ap.add_argument("--label", action="append", default=[], type=Label, metavar="no=1,name=FORM1,...",
+                    help="a label form the scale holds (repeat for more): no, name, width, height, form")
+    ap.add_argument("--param", action="append", default=[], type=parameter, metavar="NO=VALUE",
+                    help="a scale parameter's value (repeat for more)")
+    ap.add_argument("--plu-key", action="append", default=[], metavar="KEY=PLU",
+                    help="a PLU key of category 1, page 1 (keys 1..48 of the bench key pad)")
     ap.add_argument("--sale", action="append", default=[], type=Sale, metavar="plu=11,dept=1,...",
                     help="a sale the scale has made (repeat for more): plu, dept, weight, qty, amount, "
                          "clerk, group, tax, hour")
@@ -707,6 +813,13 @@ def main():
         return
     memory = Memory()
     memory.sales = list(args.sale)
+    memory.labels = dict((label.no, label) for label in args.label)
+    memory.params = default_parameters(args)
+    memory.params.update(args.param)
+    for key in args.plu_key:
+        plus = bytearray(memory.keys.get(0x15, bytes(2 * 48 * 4)))
+        struct.pack_into("<I", plus, (int(key.split("=")[0]) - 1) * 4, int(key.split("=")[1]))
+        memory.keys[0x15] = bytes(plus)
     workers = []
     if args.udp_port:
         workers.append(threading.Thread(target=serve_udp, args=(args,), daemon=True))

@@ -828,7 +828,8 @@ namespace Zaldetor.ZaldetorIOLib
                         if (
                             ((clData.WorkType == (int)WORK.STEP_WORK) ||
                              (clData.WorkType == (int)WORK.RECEIVE) ||
-                             (clData.WorkType == (int)WORK.RECEIVE_EX))
+                             (clData.WorkType == (int)WORK.RECEIVE_EX) ||
+                             (clData.WorkType == (int)WORK.UPLOAD))
                              && (clData.arrData.Count > 1)
                            )
                         {

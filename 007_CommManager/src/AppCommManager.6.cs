@@ -746,9 +746,9 @@ namespace CommManager
                             nResStatus = TransStatus.Complete;
                             break;
                         case (int)DefCommErrCode.ZALDETOR_TRANS_DOWNLOAD_DATA:
-                            // The download reply is stored per scale key along with its record
-                            // count, so the received records can be picked up after the transfer
-                            // completes.
+                        case (int)DefCommErrCode.ZALDETOR_TRANS_UPLOAD_DATA:
+                            // The reply is stored per scale key along with its record count, so
+                            // the received records can be picked up after the transfer completes.
                             StRecvDataFromScale tmp = new StRecvDataFromScale();
                             tmp.strScaleKey = strScaleKey;
                             tmp.DataType = tmpData.GetDataType();

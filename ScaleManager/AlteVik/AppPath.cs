@@ -36,6 +36,14 @@ namespace AlteVik
             get { return Path.Combine(AppStartPath, AppDirectoryNames.Image); }
         }
 
+        /// <summary>
+        /// Label forms uploaded from the scales.
+        /// </summary>
+        public static string AppLabelPath
+        {
+            get { return Path.Combine(AppStartPath, AppDirectoryNames.Label); }
+        }
+
         public static string AppConfigFilePath
         {
             get { return Path.Combine(AppConfigPath, AppFileNames.ConfigFile); }

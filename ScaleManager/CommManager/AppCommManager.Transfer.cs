@@ -81,9 +81,13 @@ namespace CommManager
             return dicValue;
         }
 
+        /// <summary>
+        /// An upload reads label 1 into the label folder, as "&lt;scale key&gt;_1.lbl".
+        /// </summary>
         private IData[] GetLabelData(string strScaleKey, TransType nTransType)
         {
-            return GetItemAtIndex(strScaleKey, nTransType, new Label_info() { nNo = 1 });
+            System.IO.Directory.CreateDirectory(AppPath.AppLabelPath);
+            return GetItemAtIndex(strScaleKey, nTransType, new Label_info() { nNo = 1, strName = System.IO.Path.Combine(AppPath.AppLabelPath, strScaleKey + "_1.lbl") });
         }
 
         private IData[] GetLabelDeleteData(string strScaleKey, TransType nTransType)
@@ -91,9 +95,14 @@ namespace CommManager
             return GetItemAtIndex(strScaleKey, nTransType, null);
         }
 
+        /// <summary>
+        /// An upload reads the function keys and the PLU keys of the first category.
+        /// </summary>
         private IData[] GetKeyData(string strScaleKey, TransType nTransType)
         {
-            return GetItemAtIndex(strScaleKey, nTransType, new Key() { nNo = 1 });
+            Key key = new Key() { nNo = 1, m_blSendFunction = true, m_blSendPlu = true };
+            key.arrPLUCategory[0].blUseCategory = true;
+            return GetItemAtIndex(strScaleKey, nTransType, key);
         }
 
         /// <summary>
@@ -282,12 +291,13 @@ namespace CommManager
 
         /// <summary>
         /// Reply check of the step-wise transfers (labels, keys): success sends the next item until
-        /// the last, stores what an upload read; a reply in progress waits; any other state fails.
+        /// the last, stores what an upload read; a reply in progress (also a label's part that
+        /// Scales passes on while it asks for the next) waits; any other state fails.
         /// </summary>
         private TransStatus CheckRecvStepDataFromScale(string strScaleKey, int nWorkType, SendData recvData, out int nErrorCode)
         {
             nErrorCode = recvData.CommState;
-            if (recvData.CommState == (int)ProtocolState.PROTOCOL_SYNC_STATE_WAIT_RESPONSE)
+            if (recvData.CommState == (int)ProtocolState.PROTOCOL_SYNC_STATE_WAIT_RESPONSE || recvData.CommState == STATE.SOCK_SEND_REMAIN)
             {
                 return TransStatus.Processing;
             }

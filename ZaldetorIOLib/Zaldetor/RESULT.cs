@@ -19,7 +19,7 @@ namespace Zaldetor
         public const int RECEIVE = STATE.SOCK_NEED_MORE_PACKET;
         public const int COMM_REPEAT = STATE.SOCK_NEED_MORE_PACKET;
         public const int COMM_EXPECT_COUNT_REPEAT = STATE.SOCK_NEED_MORE_PACKET;
-        public const int SUCCESS_ONLY_SELFMETRIC = STATE.SUCCESS_INCLUDE;
+        public const int SUCCESS_ONLY_SELFMETRIC = STATE.SOCK_RECV_REMAIN;     // a key upload's step done, the next one to ask
         public const int ACK_BUSY = STATE.SCALE_ERR_PROCESS_ING;
         public const int ERROR_ABNORMAL_OPERATION = STATE.SCALE_ERR_DEFAULT;
         public const int ERROR_INSUFFICIENT_CONDITION_OTHER1 = STATE.SCALE_ERR_DEFAULT;
