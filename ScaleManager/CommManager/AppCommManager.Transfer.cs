@@ -107,7 +107,8 @@ namespace CommManager
 
         /// <summary>
         /// CL7200 keys: a KeyV2SendData sends its part of the current step (SendType), an object
-        /// array its key records (element 0) at step 0; an upload asks for the part of the step.
+        /// array its key records (element 0) at step 0; an upload sends the caller's KeyV2RecvData
+        /// with the step as its current part, nothing when it holds no part for the step.
         /// </summary>
         private IData[] GetCL7200KeyData(string strScaleKey, TransType nTransType)
         {
@@ -119,7 +120,12 @@ namespace CommManager
             }
             if (nTransType == TransType.UploadAll || nTransType == TransType.Upload)
             {
-                lstData.Add(new KeyV2RecvData() { CurrentDataType = (KeyV2RecvData.ReceiveType)obSend.nCurrentDataIndex });
+                KeyV2RecvData recv = m_CommTransInfo.Data as KeyV2RecvData ?? new KeyV2RecvData();
+                recv.CurrentDataType = (KeyV2RecvData.ReceiveType)obSend.nCurrentDataIndex;
+                if (recv.GetData() != null)
+                {
+                    lstData.Add(recv);
+                }
             }
             else if (m_CommTransInfo.Data is KeyV2SendData)
             {

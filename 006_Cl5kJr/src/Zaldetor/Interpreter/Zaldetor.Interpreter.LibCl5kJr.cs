@@ -71,7 +71,8 @@ namespace Zaldetor.Interpreter
         #region method
         /// <summary>
         /// Returns the packet for the current WorkData of the connection, or null when WorkData
-        /// matches no case; nResult is set only by the chosen builder.
+        /// matches no case (nResult then says the model does not support it); otherwise nResult
+        /// is set by the chosen builder.
         /// </summary>
         public Byte[] GenerateSendData(Int32 nLanguage, IConnect scaleConnect, GaltaVia.Data.IData sendData, ref Int32 nResult)
         {
@@ -190,8 +191,10 @@ namespace Zaldetor.Interpreter
                         nLanguage, scaleConnect, sendData,
                         ref nResult);
                     break;
-                // Unknown WorkData returns null and leaves nResult as the caller passed it.
+                // Data this family has no builder for (date, parameters, label deletion, ...)
+                // returns null and says so in nResult.
                 default:
+                    nResult = STATE.LIB_ERR_NOTSUPPORT_IN_THISMODEL;
                     break;
             }
 
