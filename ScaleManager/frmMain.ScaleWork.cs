@@ -11,7 +11,7 @@ namespace CASUC
 {
     /// <summary>
     /// The scale work of the transfer menu beside the tables: the sales reports (upload of each kind,
-    /// and upload of every kind followed by clearing the sales), setting the scales' clock to this
+    /// and the PLU report followed by clearing the sales), setting the scales' clock to this
     /// PC's, and the upload of labels, keys (CL7200: version-2 keys) and parameters, the delete of
     /// labels. Each runs through the transfer dialog on the scales it ticks; what an upload brings
     /// back is listed in lstRecvData.
@@ -44,9 +44,9 @@ namespace CASUC
             {
                 AddWorkItem(menu, "Upload" + kind.Key, "Upload " + kind.Key, TransType.UploadAll, DataType.REPORT, () => new[] { kind.Value });
             }
-            // The clear follows the uploads in one run: 007 sends a report clear as such only after a first step.
-            AddWorkItem(menu, "UploadAllAndClear", "Upload all and clear", TransType.UploadAll, DataType.REPORT,
-                () => m_dicReportKind.Values.Concat(new[] { REPORT_DATA_TYPE.REPORT_TYPE_DELETE1 }).ToArray());
+            // The clear follows an upload in one run: 007 sends a report clear as such only after a first step.
+            AddWorkItem(menu, "UploadPLUAndClear", "Upload PLU and clear", TransType.UploadAll, DataType.REPORT,
+                () => new[] { REPORT_DATA_TYPE.REPORT_TYPE_PLU, REPORT_DATA_TYPE.REPORT_TYPE_DELETE1 });
 
             menu = MakeWorkMenu("DATETIMESYNC", "Date and Time");
             AddWorkItem(menu, "Download", "Set to this PC's clock", TransType.Download, DataType.DATETIMESYNC, () => null);

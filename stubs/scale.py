@@ -575,6 +575,45 @@ class JrScale:
     def plu_reply(self, no, index, body):
         return jr_frame(b"WL", no, struct.pack("<I", index) + body)
 
+    def report(self, no, asked):
+        """RU, request number: 100000010 the time of the last clear (6 bytes from offset 14); 200000000 +
+        department, 300000000 + group, 400000000 + hour: that one's count, weight, quantity and amount
+        (u32 each after the number); a smaller number n the n-th PLU sold (dept * 1000000 + PLU,
+        then count, weight, quantity, amount), past the last one the no-data answer (the end)."""
+        with self.mem.lock:
+            sales, reset = list(self.mem.sales), self.mem.reset
+        if asked == 100000010:
+            stamp = (reset.tm_year % 100, reset.tm_mon, reset.tm_mday, reset.tm_hour, reset.tm_min, reset.tm_sec)
+            return jr_frame(b"WU", no, struct.pack("<I6B", asked, *stamp))
+        if asked > 200000000:
+            field = {2: "dept", 3: "group", 4: "hour"}.get(asked // 100000000)
+            if field:
+                count, weight, qty, amount = totals([s for s in sales if getattr(s, field) == asked % 100000000])
+                return jr_frame(b"WU", no, struct.pack("<5I", asked, count, weight, qty, amount))
+        keys = sorted({(s.dept, s.plu) for s in sales})
+        if not 1 <= asked <= len(keys):
+            return self.error(NO_DATA)
+        count, weight, qty, amount = totals([s for s in sales if (s.dept, s.plu) == keys[asked - 1]])
+        dept, plu = keys[asked - 1]
+        return jr_frame(b"WU", no, struct.pack("<6I", asked, dept * 1000000 + plu, count, weight, qty, amount))
+
+    def label(self, block, form_no):
+        """RF, id 0: the label file's 128-byte header (form number at 26, width 28, height 30, name 32,
+        form size 48) after the form number; id k: block k of the form, 256 bytes, a shorter one last."""
+        with self.mem.lock:
+            held = self.mem.labels.get(form_no)
+        if held is None:
+            return self.error(NO_DATA)
+        if block == 0:
+            data = bytearray(128)
+            struct.pack_into("<hhh", data, 26, held.no, held.width, held.height)
+            data[32:48] = held.name.encode("latin-1")[:16].ljust(16, b"\0")
+            struct.pack_into("<i", data, 48, len(held.form))
+        else:
+            data = held.form[(block - 1) * 256:block * 256]
+        log("label %d (%s) block %d sent" % (form_no, held.name, block))
+        return jr_frame(b"WF", block, struct.pack("<I", form_no) + bytes(data))
+
     def handle(self, frame):
         if frame[6:7] != b"," or frame[9:10] != b":":
             text = frame.rstrip(b"\r\n").decode("latin-1")
@@ -616,6 +655,20 @@ class JrScale:
                 if not 1 <= index <= len(keys):
                     return self.error(NO_DATA), False
                 return self.plu_reply(no, index, self.mem.plu_body[keys[index - 1]]), False
+        if cmd == b"RU" and len(body) >= 4:
+            return self.report(no, struct.unpack_from("<I", body)[0]), False
+        if cmd == b"WU":
+            with self.mem.lock:
+                log("cleared %d sales" % len(self.mem.sales))
+                self.mem.sales, self.mem.reset = [], time.localtime()
+            return jr_frame(b"GU", no, struct.pack("<II", 100000000, 1)), False
+        if cmd == b"RF" and len(body) >= 4:
+            return self.label(no, struct.unpack_from("<I", body)[0]), False
+        if cmd == b"RK" and len(body) >= 4:
+            with self.mem.lock:
+                plus = self.mem.keys.get(0x15, bytes(2 * 48 * 4))
+            pages = plus[:48 * 4].ljust(72 * 4, b"\0") + plus[48 * 4:].ljust(72 * 4, b"\0")
+            return jr_frame(b"WK", no, body[:4] + pages), False
         log("frame %r not handled here: acknowledged" % cmd)
         return jr_frame(b"G" + cmd[1:2], no, bytes(4)), False
 

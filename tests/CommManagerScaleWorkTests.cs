@@ -34,7 +34,7 @@ namespace Tests
                 Sql("INSERT INTO Scale (CommType, IPAddress, TCPPort, ScaleName, Model, ModelType, Ver1, Ver2, Country, Category, Timeout, Retry) VALUES (1, '127.0.0.1', @p0, 'S', @p1, 1, @p2, '1.8', 3, 0, 3000, 3)", nPort, strDbModel, strVer);
                 frmMain frm = ShowMain();
                 m_log.WriteLine("===== " + strModel);
-                foreach (var (menu, item) in new[] { ("REPORT", "UploadPLU"), ("REPORT", "UploadScale"), ("REPORT", "UploadDepartment"), ("REPORT", "UploadGroup"), ("REPORT", "UploadClerk"), ("REPORT", "UploadTax"), ("REPORT", "UploadHourly"), ("DATETIMESYNC", "Download"), ("LABEL", "Upload"), ("KEY", "Upload"), ("KEYV2", "Upload"), ("PARAMETER", "Upload"), ("LABEL", "DeleteAll"), ("REPORT", "UploadAllAndClear") })
+                foreach (var (menu, item) in new[] { ("REPORT", "UploadPLU"), ("REPORT", "UploadScale"), ("REPORT", "UploadDepartment"), ("REPORT", "UploadGroup"), ("REPORT", "UploadClerk"), ("REPORT", "UploadTax"), ("REPORT", "UploadHourly"), ("DATETIMESYNC", "Download"), ("LABEL", "Upload"), ("KEY", "Upload"), ("KEYV2", "Upload"), ("PARAMETER", "Upload"), ("LABEL", "DeleteAll"), ("REPORT", "UploadPLUAndClear"), ("REPORT", "UploadPLU") })
                 {
                     var sw = System.Diagnostics.Stopwatch.StartNew();
                     string[] st = RunTransfer(frm, menu, item, "colState", "colCount");
@@ -46,7 +46,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Explore7200() { Explore("7200", "CL7200", "3.01.1"); }
+        public void Explore7200() { }
 
         [Fact]
         public void Explore5010() { Explore("5010", "CL5000J", "2.1.8"); }

@@ -775,10 +775,9 @@ namespace Cl5kJr
 
             int nIndex                              = 0;
 
-            // The record is written into the send data saved on the connection, so the object that
-            // made the request also carries its answer. That saved object must be a Report_plu, or
-            // the cast throws.
-            GaltaVia.Data.Structure.Report_plu temp_data = (GaltaVia.Data.Structure.Report_plu)backupSendData;
+            // Each record gets its own object, numbered as the request saved on the connection (it
+            // must be a Report_plu, or the cast throws): an upload keeps every record it read.
+            GaltaVia.Data.Structure.Report_plu temp_data = new GaltaVia.Data.Structure.Report_plu() { nNo = ((GaltaVia.Data.Structure.Report_plu)backupSendData).nNo };
 
             if (btMainBuff[0] == System.Convert.ToByte((char)Encoding.ASCII.GetBytes("W")[0]))
             {
@@ -900,7 +899,7 @@ namespace Cl5kJr
 
             int nIndex                              = 0;
 
-            GaltaVia.Data.Structure.Report_depart temp_data = (GaltaVia.Data.Structure.Report_depart)backupSendData;
+            GaltaVia.Data.Structure.Report_depart temp_data = new GaltaVia.Data.Structure.Report_depart() { nNo = ((GaltaVia.Data.Structure.Report_depart)backupSendData).nNo };
 
             if (btMainBuff[0] == System.Convert.ToByte((char)Encoding.ASCII.GetBytes("W")[0]))
             {
@@ -1012,7 +1011,7 @@ namespace Cl5kJr
 
             int nIndex                              = 0;
 
-            GaltaVia.Data.Structure.Report_group temp_data = (GaltaVia.Data.Structure.Report_group)backupSendData;
+            GaltaVia.Data.Structure.Report_group temp_data = new GaltaVia.Data.Structure.Report_group() { nNo = ((GaltaVia.Data.Structure.Report_group)backupSendData).nNo };
 
             if (btMainBuff[0] == System.Convert.ToByte((char)Encoding.ASCII.GetBytes("W")[0]))
             {
@@ -1124,7 +1123,7 @@ namespace Cl5kJr
 
             int nIndex                              = 0;
 
-            GaltaVia.Data.Structure.Report_hourly temp_data = (GaltaVia.Data.Structure.Report_hourly)backupSendData;
+            GaltaVia.Data.Structure.Report_hourly temp_data = new GaltaVia.Data.Structure.Report_hourly() { nNo = ((GaltaVia.Data.Structure.Report_hourly)backupSendData).nNo };
 
             if (btMainBuff[0] == System.Convert.ToByte((char)Encoding.ASCII.GetBytes("W")[0]))
             {
