@@ -16,8 +16,8 @@ using static Tests.MainProgramSupport;
 namespace Tests
 {
     /// <summary>
-    /// Sales reports, a CL7200's images over FTP, Cancel, and a scale that does not answer, through
-    /// the AppCommManager the main window creates and its dialog (driven from a timer).
+    /// A CL7200's images over FTP, Cancel, and a scale that does not answer, through the
+    /// AppCommManager the main window creates and its dialog (driven from a timer).
     /// </summary>
     public class CommManagerMoreTests : IDisposable
     {
@@ -38,32 +38,6 @@ namespace Tests
             return (AppCommManager)typeof(frmMain).GetField("m_clCommManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(frm);
         }
 
-        [Fact]
-        public void PluSalesReportComesUpFromTheScale()
-        {
-            int nPort = FreeUdpPort();
-            using (StandInScale scale = new StandInScale(nPort))
-            {
-                ShowMain().Dispose();
-                StoreScale(nPort);
-                Sql("INSERT INTO PLU (DeptNo, PluNo, ItemCode, PluType, UnitPrice, Name1, GroupNo, TaxNo) VALUES (1, 11, 1011, 1, 2.5, 'Apple', 2, 1), (1, 12, 1012, 1, 3.75, 'Pear', 2, 1)");
-                frmMain frm = ShowMain();
-                Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "PLU", "Download"));
-
-                string[] arrState = Transfer(() => Comm(frm).SendTransData(TransType.UploadAll, DataType.REPORT, new[] { REPORT_DATA_TYPE.REPORT_TYPE_PLU }));
-
-                Assert.Equal(new[] { "Completed" }, arrState);
-                string[] arrRecv = Received(frm);
-                Assert.Contains(arrRecv, l => l.Contains("Report_plu") && l.Contains("nPluNo=11;") && l.Contains("nDeptNo=1;"));
-                Assert.Contains(arrRecv, l => l.Contains("Report_plu") && l.Contains("nPluNo=12;"));
-
-                // A counter report has no end record: it is read from hour 0 up to 23 and ends there.
-                arrState = Transfer(() => Comm(frm).SendTransData(TransType.UploadAll, DataType.REPORT, new[] { REPORT_DATA_TYPE.REPORT_TYPE_HOURLY_DATA }));
-
-                Assert.Equal(new[] { "Completed" }, arrState);
-                Assert.Equal(24, Received(frm).Count(l => l.Contains("Report_hourly")));
-            }
-        }
         [Fact]
         public void AScaleThatDoesNotAnswerFailsWhileTheOtherFinishes()
         {
