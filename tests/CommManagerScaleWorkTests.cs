@@ -155,10 +155,10 @@ namespace Tests
         }
 
         [Fact]
-        public void A5010ListsEachReportRecordAndSaysWhatItDoesNotSupport()
+        public void A5010ListsEachRecordItReadsAndSaysWhatItDoesNotSupport()
         {
             int nPort = FreeUdpPort();
-            using (StandInScale scale = new StandInScale(nPort, 0, "5010", Sales))
+            using (StandInScale scale = new StandInScale(nPort, 0, "5010", Sales + " --plu-key 2=12 --label no=1,name=JR,form=ABCD"))
             {
                 ShowMain().Dispose();
                 StoreScale(nPort, "CL5000J");
@@ -167,6 +167,21 @@ namespace Tests
                 Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "REPORT", "UploadPLU"));
                 Assert.Single(Lines(frm, "Report_plu", "nPluNo=11", "nDeptNo=1", "nSaleCount=2", "nSalePrice=1500"));
                 Assert.Single(Lines(frm, "Report_plu", "nPluNo=12", "nDeptNo=2", "nSaleCount=1", "nSalePrice=300"));
+                var totals = new[]
+                {
+                    new { Item = "UploadDepartment", Fields = new[] { "Report_depart", "nDeptNo=1", "nAmountCount=2", "nAmount=1500" } },
+                    new { Item = "UploadGroup", Fields = new[] { "Report_group", "nGroupNo=3", "nAmountCount=2", "nAmount=1550" } },
+                    new { Item = "UploadHourly", Fields = new[] { "Report_hourly", "nHour=10", "nAmountCount=1", "nAmount=300" } },
+                };
+                foreach (var report in totals)
+                {
+                    RunTransfer(frm, "REPORT", report.Item);
+                    Assert.Single(Lines(frm, report.Fields));
+                }
+                RunTransfer(frm, "KEY", "Upload");
+                Assert.Single(Lines(frm, "KeyPLUPage", "nCategory=1", "nPage=1", "arrPlu=2:12"));
+                RunTransfer(frm, "LABEL", "Upload");
+                Assert.Single(Lines(frm, "Label_info", "strFormName=JR", "nFormSize=4"));
 
                 Assert.Equal(new[] { "Not support in this model (-1007)" }, RunTransfer(frm, "DATETIMESYNC", "Download"));
             }
