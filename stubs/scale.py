@@ -9,8 +9,15 @@ it uses none of the project's packet builders or parsers. Every byte it receives
     python3 stubs/scale.py [--model 5200] [--version 1.89.1,1.8,3] [--host 127.0.0.1]
                            [--port 20304] [--udp-port N] [--serial /dev/pts/X | /tmp/x]
                            [--push HOST:PORT [--push-count N]]
+                           [--sale plu=11,dept=1,weight=500,amount=1250,... ...]
+                           [--label no=1,name=FORM1,width=320,height=200,form=TEXT ...]
+                           [--plu-key KEY=PLU ...] [--param NO=VALUE ...]
 
-What it holds: one memory per run (the scale's database), shared by the TCP and serial links.
+What it holds: one memory per run (the scale's database), shared by the TCP and serial links:
+the tables and PLUs downloaded to it, the sales it has made (--sale: PLU, department, weight,
+quantity, amount, clerk, group, tax, hour) and when they were last cleared, the clock the PC set,
+its label forms (--label), its key table (bench key pad; --plu-key puts PLUs on the keys of
+category 1, page 1) and its parameters (its network addresses and print sizes, --param, W85A).
 
 3000-7200 family (ASCII frames, every model but 5010):
   R88A\\n                           version: W8L<total>:V=..S=..W=..C=..M=<letters>.
@@ -31,9 +38,17 @@ What it holds: one memory per run (the scale's database), shared by the TCP and 
   R02F<dept><idx6>,00\\n            upload by index: the idx-th PLU of that department, N=0000 past
                                    the last one (end of the list)
   C43F13,<dept><plu6>\\n / C43A02\\n delete one PLU / all PLUs
-  R43F<pp><tt>,<no>\\n              sales report record <no> (period pp, kind tt), nothing sold:
-                                   W43F<pp><tt>,<no6>L<len>:<fields> BCC; kind 03 (PLU) lists the
-                                   PLUs held, numbered 1.. (D=dept.P=plu.n=0.), then E=1. (end)
+  R43F<pp><tt>,<no>\\n              sales report record <no> (period pp, kind tt) from the sales:
+                                   W43F<pp><tt>,<no6>L<len>:<fields> BCC (see report()); kind 03
+                                   (PLU) numbers the PLUs sold 1.., then E=1. (end)
+  C00F43,<pp><part>\\n             clears the sales (the report's reset time is now); C00F43:O01
+  W45F01,00L<len>:Y=..M=..D=..h=..m=..s=.. the clock is set and logged; C45F01:O01\\n
+  R57F<no>,<ss><bb>\\n             label <no>: section 01 its header, 02 block <bb> of its form
+  C41F06,01\\n / C41F07,01<no4>\\n   delete all labels / label <no>; C41F06:O01\\n
+  R04F<table>,0000\\n              key table: 0B function keys (FFFF, none held), 15 PLU keys
+                                   of category 1 (W04F<type><table>,0000L<len>:<data> BCC)
+  R85A<no4>\\n                     parameter: W85A<no4>,01L<len>:D=<n>.<value> BCC
+  W85A<no4>,0001L<len>:D=<n>.<value> a parameter downloaded: its value is kept
   other W / C: acknowledged (W frames are kept raw); other R: R..:E99\\n
   a W frame whose BCC (XOR of the data) does not match is answered C..:EFE\\n and not stored
 5010 (binary frames: cmd(2) no(4) ',' len(2 LE) ':' body ':' sum CR, total len+13):
@@ -44,6 +59,11 @@ What it holds: one memory per run (the scale's database), shared by the TCP and 
                                    department and PLU); past the last the no-data answer: an
                                    error frame NL.. with code 99 at byte 14 (read as -99, end)
   R13F<dept><plu6>,00\\n            WL reply with that PLU, the no-data answer if not held
+  RU, body request no.             sales report: 100000010 the last clear's time, 2/3/4xxxxxxxx
+                                   department/group/hour totals, n the n-th PLU sold, past the
+                                   last the no-data answer; WU clears the sales (GU ack)
+  RF, id k, body form no.          label: id 0 its 128-byte file header, k block k of its form
+  RK, body dept                    WK: dept, key type, the PLU keys of pages 1 and 2 (72 u32 each)
 UDP (--udp-port): any datagram is answered with the 37-byte discovery reply 'S' 04 ... carrying
   this scale's address (--host) and TCP port (--port, big-endian at 22-23).
 Serial (--serial PATH): the same protocol on a tty, e.g. one end of a socat pty pair
