@@ -53,8 +53,7 @@ namespace CASUC
 
             menu = MakeWorkMenu("LABEL", AppInformation.GetStoreSubMenuList()[StoreSubMenuCode.LABELFORMAT]);
             AddWorkItem(menu, "Upload", "Upload", TransType.Upload, DataType.LABEL, () => null);
-            menu.DropDownItems.Add(new ToolStripMenuItem("Delete all", null, (s, e) => SendScaleWork(TransType.Download, DataType.LABELDELETE,
-                new IData[] { new Label_Deletion_Info() { blAllDelete = true } })) { Name = "tsmiLABELDeleteAll" });
+            AddWorkItem(menu, "DeleteAll", "Delete all", TransType.Download, DataType.LABELDELETE, () => new IData[] { new Label_Deletion_Info() { blAllDelete = true } });
 
             menu = MakeWorkMenu("KEY", "Key");
             AddWorkItem(menu, "Upload", "Upload", TransType.Upload, DataType.KEY, () => null);
@@ -123,13 +122,11 @@ namespace CASUC
 
         void AddWorkItem(ToolStripMenuItem menu, string strName, string strCaption, TransType transType, DataType dataType, Func<object> data)
         {
-            menu.DropDownItems.Add(new ToolStripMenuItem(strCaption, null, (s, e) => SendScaleWork(transType, dataType, data())) { Name = menu.Name + strName });
-        }
-
-        void SendScaleWork(TransType transType, DataType dataType, object data)
-        {
-            lstRecvData.Items.Clear();
-            m_clCommManager.SendTransData(transType, dataType, data);
+            menu.DropDownItems.Add(new ToolStripMenuItem(strCaption, null, (s, e) =>
+            {
+                lstRecvData.Items.Clear();
+                m_clCommManager.SendTransData(transType, dataType, data());
+            }) { Name = menu.Name + strName });
         }
     }
 }
