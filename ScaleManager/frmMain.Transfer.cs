@@ -78,6 +78,7 @@ namespace CASUC
             m_clCommManager = new AppCommManager();
             m_clCommManager.InitCommLibrary(0, AppPath.AppPLUSchemaFile);
             m_clCommManager.OnReceiveDataFromScale += OnReceiveDataFromScale;
+            InitScaleWorkMenu();
         }
 
         ToolStripMenuItem MakeTransferMenu(string strName, string strCaption, TransferItem item)

@@ -9,8 +9,15 @@ it uses none of the project's packet builders or parsers. Every byte it receives
     python3 stubs/scale.py [--model 5200] [--version 1.89.1,1.8,3] [--host 127.0.0.1]
                            [--port 20304] [--udp-port N] [--serial /dev/pts/X | /tmp/x]
                            [--push HOST:PORT [--push-count N]]
+                           [--sale plu=11,dept=1,weight=500,amount=1250,... ...]
+                           [--label no=1,name=FORM1,width=320,height=200,form=TEXT ...]
+                           [--plu-key KEY=PLU ...] [--param NO=VALUE ...]
 
-What it holds: one memory per run (the scale's database), shared by the TCP and serial links.
+What it holds: one memory per run (the scale's database), shared by the TCP and serial links:
+the tables and PLUs downloaded to it, the sales it has made (--sale: PLU, department, weight,
+quantity, amount, clerk, group, tax, hour) and when they were last cleared, the clock the PC set,
+its label forms (--label), its key table (bench key pad; --plu-key puts PLUs on the keys of
+category 1, page 1) and its parameters (its network addresses and print sizes, --param, W85A).
 
 3000-7200 family (ASCII frames, every model but 5010):
   R88A\\n                           version: W8L<total>:V=..S=..W=..C=..M=<letters>.
@@ -31,9 +38,17 @@ What it holds: one memory per run (the scale's database), shared by the TCP and 
   R02F<dept><idx6>,00\\n            upload by index: the idx-th PLU of all held (ordered by department
                                    and PLU), N=0000 past the last one (end of the list)
   C43F13,<dept><plu6>\\n / C43A02\\n delete one PLU / all PLUs
-  R43F<pp><tt>,<no>\\n              sales report record <no> (period pp, kind tt), nothing sold:
-                                   W43F<pp><tt>,<no6>L<len>:<fields> BCC; kind 03 (PLU) lists the
-                                   PLUs held, numbered 1.. (D=dept.P=plu.n=0.), then E=1. (end)
+  R43F<pp><tt>,<no>\\n              sales report record <no> (period pp, kind tt) from the sales:
+                                   W43F<pp><tt>,<no6>L<len>:<fields> BCC (see report()); kind 03
+                                   (PLU) numbers the PLUs sold 1.., then E=1. (end)
+  C00F43,<pp><part>\\n             clears the sales (the report's reset time is now); C00F43:O01
+  W45F01,00L<len>:Y=..M=..D=..h=..m=..s=.. the clock is set and logged; C45F01:O01\\n
+  R57F<no>,<ss><bb>\\n             label <no>: section 01 its header, 02 block <bb> of its form
+  C41F06,01\\n / C41F07,01<no4>\\n   delete all labels / label <no>; C41F06:O01\\n
+  R04F<table>,0000\\n              key table: 0B function keys (FFFF, none held), 15 PLU keys
+                                   of category 1 (W04F<type><table>,0000L<len>:<data> BCC)
+  R85A<no4>\\n                     parameter: W85A<no4>,01L<len>:D=<n>.<value> BCC
+  W85A<no4>,0001L<len>:D=<n>.<value> a parameter downloaded: its value is kept
   other W / C: acknowledged (W frames are kept raw); other R: R..:E99\\n
   a W frame whose BCC (XOR of the data) does not match is answered C..:EFE\\n and not stored
 5010 (binary frames: cmd(2) no(4) ',' len(2 LE) ':' body ':' sum CR, total len+13):
@@ -44,6 +59,11 @@ What it holds: one memory per run (the scale's database), shared by the TCP and 
                                    department and PLU); past the last the no-data answer: an
                                    error frame NL.. with code 99 at byte 14 (read as -99, end)
   R13F<dept><plu6>,00\\n            WL reply with that PLU, the no-data answer if not held
+  RU, body request no.             sales report: 100000010 the last clear's time, 2/3/4xxxxxxxx
+                                   department/group/hour totals, n the n-th PLU sold, past the
+                                   last the no-data answer; WU clears the sales (GU ack)
+  RF, id k, body form no.          label: id 0 its 128-byte file header, k block k of its form
+  RK, body dept                    WK: dept, key type, the PLU keys of pages 1 and 2 (72 u32 each)
 UDP (--udp-port): any datagram is answered with the 37-byte discovery reply 'S' 04 ... carrying
   this scale's address (--host) and TCP port (--port, big-endian at 22-23).
 Serial (--serial PATH): the same protocol on a tty, e.g. one end of a socat pty pair
@@ -136,6 +156,51 @@ class Memory:
         self.raw = {}        # other W frames: header text -> data bytes
         self.plu = {}        # (dept, plu) -> {field id: (type text, value bytes)}  (3000-7200)
         self.plu_body = {}   # (dept, plu) -> body bytes                            (5010)
+        self.sales = []      # the sales made on the scale (--sale), each a Sale
+        self.reset = time.localtime()   # when the sales were last cleared (start: the scale's start)
+        self.clock = None    # the date and time the PC last set, as the scale got it
+        self.labels = {}     # label form number -> Label (--label)
+        self.params = {}     # parameter number -> value text (defaults, --param, W85A downloads)
+        self.key_type = 1    # the key pad: 1 bench (48 keys a page)
+        self.keys = {}       # key table (0B function keys, 15.. PLU keys of category 1..) -> bytes
+
+
+class Sale:
+    """One sale the scale made: --sale plu=11,dept=1,weight=500,qty=0,amount=1250,clerk=2,group=3,tax=1,hour=9
+    (weight in g, amount in the smallest unit; missing keys: dept 1, hour the start's hour, the rest 0)."""
+
+    KEYS = ("plu", "dept", "weight", "qty", "amount", "clerk", "group", "tax", "hour")
+
+    def __init__(self, text):
+        given = dict(part.split("=", 1) for part in text.split(",") if part)
+        unknown = set(given) - set(self.KEYS)
+        if unknown:
+            raise ValueError("unknown sale keys %s" % ", ".join(sorted(unknown)))
+        defaults = {"dept": 1, "hour": time.localtime().tm_hour}
+        for key in self.KEYS:
+            setattr(self, key, int(given.get(key, defaults.get(key, 0))))
+
+
+class Label:
+    """A label form the scale holds: --label no=1,name=FORM1,width=320,height=200,form=TEXT
+    (width and height in dots; the form's bytes are the text)."""
+
+    def __init__(self, text):
+        given = dict(part.split("=", 1) for part in text.split(",") if part)
+        self.no, self.name = int(given.get("no", 1)), given.get("name", "FORM%s" % given.get("no", 1))
+        self.width, self.height = int(given.get("width", 320)), int(given.get("height", 200))
+        self.form = given.get("form", "").encode("latin-1")
+
+
+def parameter(text):
+    """--param NO=VALUE: a scale parameter and its value as the scale sends it (text)."""
+    no, value = text.split("=", 1)
+    return int(no), value
+
+
+def totals(sales):
+    """count, weight, quantity and amount of the sales."""
+    return (len(sales), sum(s.weight for s in sales), sum(s.qty for s in sales), sum(s.amount for s in sales))
 
 
 # Upload reply layout per table where the download order or width is not what the parser reads:
@@ -254,6 +319,14 @@ class AsciiScale:
             return self.plu_by_index(int(text[4:6], 16), int(text[6:12], 16)), False
         if text.startswith("R43F"):
             return self.report(int(text[4:6], 16), int(text[6:8], 16), int(text[9:], 16)), False
+        if text.startswith("R57F"):
+            return self.label(int(text[4:6], 16), int(text[7:9], 16), int(text[9:11], 16)), False
+        if text.startswith("R85A"):
+            return self.parameter(int(text[4:8], 16)), False
+        if text.startswith("R04F"):
+            return self.key_table(int(text[4:6], 16)), False
+        if text.startswith("C41F06") or text.startswith("C41F07"):
+            return self.delete_label(text), False
         if text[:1] == "R" and text[3:4] == "F" and "," in text:
             return self.read(text), False
         if text.startswith("C"):
@@ -279,6 +352,8 @@ class AsciiScale:
         if xor_bcc(data) != bcc:
             log("BCC mismatch (got %02X, computed %02X): answering E FE" % (bcc, xor_bcc(data)))
             return (ack_head + ":EFE\n").encode("latin-1")
+        if head.startswith("W45F01"):                         # the PC sets the clock: Y=..M=..D=..h=..m=..s=..
+            return self.set_clock(data)
         with self.mem.lock:
             if head.startswith("W02A"):                      # W02A<plu:X5>,<dept:X2>L<len>
                 plu, dept = int(head[4:9], 16), int(head[10:12], 16)
@@ -291,6 +366,10 @@ class AsciiScale:
                 for fid, ftype, value in fields:
                     held[fid] = (ftype, value)
                 log("stored PLU dept %d no %d (%d fields)" % (dept, plu, len(fields)))
+            elif head.startswith("W85A"):                    # W85A<no:X4>,0001L<len>:D=<n:X2>.<value>
+                no = int(head[4:8], 16)
+                self.mem.params[no] = data[5:5 + int(data[2:4], 16)].decode("latin-1")
+                log("stored parameter %d = %s" % (no, self.mem.params[no]))
             elif head[3:4] == "F" and head[6:7] == ",":      # W<cc>F<tt>,<no>L<len>
                 table = (head[1:3], head[4:6])
                 no = int(head[7:head.rindex("L")], 16)
@@ -300,6 +379,66 @@ class AsciiScale:
                 self.mem.raw[head] = data
                 log("stored %s (kept raw)" % head)
         return (ack_head + ":O0001\n").encode("latin-1")
+
+    def label(self, no, section, block):
+        """R57F<no:X2>,<section:X2><block:X2>: section 01 the header (60 bytes: form number at 36,
+        width 38, height 40, name 42, form size 58), 02 block <block> of the form:
+        N=<block>.D=<size>:<up to 512 bytes>, a shorter block is the last. R57F..:E99 when the
+        scale holds no such label."""
+        with self.mem.lock:
+            held = self.mem.labels.get(no)
+        if held is None:
+            return b"R57F%02X:E99\n" % no
+        if section == 1:
+            data = bytearray(60)
+            struct.pack_into("<hhh", data, 36, held.no, held.width, held.height)
+            data[42:42 + 16] = held.name.encode("latin-1")[:16].ljust(16, b"\0")
+            struct.pack_into("<h", data, 58, len(held.form))
+            data = bytes(data)
+        else:
+            part = held.form[(block - 1) * 512:block * 512]
+            data = b"N=%04X.D=%04X:" % (block, len(part)) + part
+        log("label %d (%s) section %d block %d sent" % (no, held.name, section, block))
+        return b"W57F%04X,%02X%02XL%04X:" % (no, section, block, len(data)) + data + bytes([xor_bcc(data)])
+
+    def delete_label(self, text):
+        """C41F06,01: delete every label; C41F07,01<no:X4>: delete that one."""
+        with self.mem.lock:
+            if text.startswith("C41F06"):
+                self.mem.labels.clear()
+                log("deleted all labels")
+            else:
+                self.mem.labels.pop(int(text[9:13], 16), None)
+                log("deleted label %d" % int(text[9:13], 16))
+        return (text[:6] + ":O01\n").encode("latin-1")
+
+    def parameter(self, no):
+        """R85A<no:X4>: W85A<no:X4>,01L<len>:D=<n:X2>.<value> BCC (the length at 12-15, as 005
+        Parameter.cs reads it); R85A<no:X4>:00 for one it lacks."""
+        with self.mem.lock:
+            value = self.mem.params.get(no)
+        if value is None:
+            return b"R85A%04X:00\n" % no
+        data = b"D=%02X.%s" % (len(value), value.encode("latin-1"))
+        return b"W85A%04X,01L%04X:" % (no, len(data)) + data + bytes([xor_bcc(data)])
+
+    def key_table(self, table):
+        """R04F<table:X2>,0000: W04F<type:X2><table:X2>,0000L<len>:<data> BCC. Table 0B holds the
+        function keys of both pages (256 words, FFFF = none), 15.. the PLU keys of category 1..
+        (two pages of u32 PLU numbers, 48 a page on a bench key pad)."""
+        with self.mem.lock:
+            key_type, data = self.mem.key_type, self.mem.keys.get(table)
+        if data is None:
+            data = b"\xff" * 512 if table == 0x0B else bytes(2 * 48 * 4)
+        return b"W04F%02X%02X,0000L%04X:" % (key_type, table, len(data)) + data + bytes([xor_bcc(data)])
+
+    def set_clock(self, data):
+        """W45F01,00L<len>:Y=YY.M=MM.D=DD.h=hh.m=mm.s=ss. (hex): the scale keeps the time it was sent."""
+        fields = dict((part[:1], int(part[2:], 16)) for part in data.decode("latin-1").split(".") if part[1:2] == "=")
+        with self.mem.lock:
+            self.mem.clock = (2000 + fields["Y"], fields["M"], fields["D"], fields["h"], fields["m"], fields["s"])
+        log("clock set to %04d-%02d-%02d %02d:%02d:%02d" % self.mem.clock)
+        return b"C45F01:O01\n"
 
     def read(self, text):                                   # R<rr>F<tt>,<no>
         rr = int(text[1:3])
@@ -346,18 +485,40 @@ class AsciiScale:
             return self.plu_reply(key[0], key[1], list(self.mem.plu[key].items()))
 
     def report(self, period, kind, no):
-        """R43F<period><kind>,<no>: record <no> of a sales report, nothing sold. The PLU report (kind
-        03) numbers the PLUs held 1.. in department order (D=, P=, n= count 0); past the last one
-        the record carries E=1 (end). Other kinds answer the record asked for with no fields."""
-        body = b""
+        """R43F<period><kind>,<no>: record <no> of a sales report, from the sales the scale holds
+        (--sale) since its last clear; every record ends with that clear's date and time (y=, h=).
+        Kind 03 (PLU) numbers the PLUs sold 1.. in department order (D=, P=, n= count, V1= amount,
+        W1= weight, Q1= quantity, C1= count), past the last one E=1. (end). 01 (scale): record 1 with
+        ?=3 (a scale on its own, which ends the report) and N01=count,amount. W01=weight Q01=qty;
+        02 (clerk <no>): the same fields for the clerk's sales. 05/06/07 (group, department, hour
+        <no>): M=count,amount. W=weight Q=qty. 08 (tax <no>): Y<no>=<type><rate>,<amount>. with the
+        type and rate of the tax record <no> the scale holds (W20F06), the amount of its sales."""
+        with self.mem.lock:
+            sales, reset = list(self.mem.sales), self.mem.reset
+            tax = self.mem.tables.get(("20", "06"), {}).get(no)
         if kind == 3:
-            with self.mem.lock:
-                keys = sorted(self.mem.plu)
+            keys = sorted({(s.dept, s.plu) for s in sales})
             no = max(no, 1)
             if no <= len(keys):
-                body = b"D=%02X.P=%06X.n=0." % keys[no - 1]
+                count, weight, qty, amount = totals([s for s in sales if (s.dept, s.plu) == keys[no - 1]])
+                body = "D=%02X.P=%06X.n=%X.V1=%X.W1=%X.Q1=%X.C1=%X." % (keys[no - 1] + (count, amount, weight, qty, count))
             else:
-                body = b"E=1."
+                body = "E=1."
+        elif kind in (1, 2):
+            count, weight, qty, amount = totals([s for s in sales if kind == 1 or s.clerk == no])
+            body = ("?=3" if kind == 1 else "") + "N01=%X,%X.W01=%08X.Q01=%08X." % (count, amount, weight, qty)
+        elif kind in (5, 6, 7):
+            field = {5: "group", 6: "dept", 7: "hour"}[kind]
+            count, weight, qty, amount = totals([s for s in sales if getattr(s, field) == no])
+            body = "M=%X,%X.W=%08X.Q=%08X." % (count, amount, weight, qty)
+        elif kind == 8:
+            held = split_fields(tax, SHAPES[("20", "06")]) if tax else {}
+            amount = totals([s for s in sales if s.tax == no])[3]
+            body = "Y%02X=%X%X,%X." % (no, int(held.get("T", b"0"), 16) & 0xF, int(held.get("V", b"0"), 16), amount)
+        else:
+            body = ""
+        body = (body + "y=%02X%02X%02X.h=%02X%02X%02X." % (reset.tm_year % 100, reset.tm_mon, reset.tm_mday,
+                                                           reset.tm_hour, reset.tm_min, reset.tm_sec)).encode("ascii")
         head = "W43F%02X%02X,%06XL%04X:" % (period, kind, no, len(body))
         return head.encode("ascii") + body + bytes([xor_bcc(body)])
 
@@ -365,6 +526,10 @@ class AsciiScale:
         cmd = text.split(",")[0]
         arg = text[len(cmd) + 1:]
         with self.mem.lock:
+            if cmd == "C00F43":                              # clear the sales: <period:X2><part:X2>
+                log("cleared %d sales (period %s, part %s)" % (len(self.mem.sales), arg[0:2], arg[2:4]))
+                self.mem.sales, self.mem.reset = [], time.localtime()
+                return (cmd + ":O01\n").encode("latin-1")
             if cmd == "C43F13":                              # one PLU: <dept:X2><plu:X6>
                 self.mem.plu.pop((int(arg[0:2], 16), int(arg[2:], 16)), None)
                 log("deleted PLU dept %d no %d" % (int(arg[0:2], 16), int(arg[2:], 16)))
@@ -431,6 +596,45 @@ class JrScale:
     def plu_reply(self, no, index, body):
         return jr_frame(b"WL", no, struct.pack("<I", index) + body)
 
+    def report(self, no, asked):
+        """RU, request number: 100000010 the time of the last clear (6 bytes from offset 14); 200000000 +
+        department, 300000000 + group, 400000000 + hour: that one's count, weight, quantity and amount
+        (u32 each after the number); a smaller number n the n-th PLU sold (dept * 1000000 + PLU,
+        then count, weight, quantity, amount), past the last one the no-data answer (the end)."""
+        with self.mem.lock:
+            sales, reset = list(self.mem.sales), self.mem.reset
+        if asked == 100000010:
+            stamp = (reset.tm_year % 100, reset.tm_mon, reset.tm_mday, reset.tm_hour, reset.tm_min, reset.tm_sec)
+            return jr_frame(b"WU", no, struct.pack("<I6B", asked, *stamp))
+        if asked > 200000000:
+            field = {2: "dept", 3: "group", 4: "hour"}.get(asked // 100000000)
+            if field:
+                count, weight, qty, amount = totals([s for s in sales if getattr(s, field) == asked % 100000000])
+                return jr_frame(b"WU", no, struct.pack("<5I", asked, count, weight, qty, amount))
+        keys = sorted({(s.dept, s.plu) for s in sales})
+        if not 1 <= asked <= len(keys):
+            return self.error(NO_DATA)
+        count, weight, qty, amount = totals([s for s in sales if (s.dept, s.plu) == keys[asked - 1]])
+        dept, plu = keys[asked - 1]
+        return jr_frame(b"WU", no, struct.pack("<6I", asked, dept * 1000000 + plu, count, weight, qty, amount))
+
+    def label(self, block, form_no):
+        """RF, id 0: the label file's 128-byte header (form number at 26, width 28, height 30, name 32,
+        form size 48) after the form number; id k: block k of the form, 256 bytes, a shorter one last."""
+        with self.mem.lock:
+            held = self.mem.labels.get(form_no)
+        if held is None:
+            return self.error(NO_DATA)
+        if block == 0:
+            data = bytearray(128)
+            struct.pack_into("<hhh", data, 26, held.no, held.width, held.height)
+            data[32:48] = held.name.encode("latin-1")[:16].ljust(16, b"\0")
+            struct.pack_into("<i", data, 48, len(held.form))
+        else:
+            data = held.form[(block - 1) * 256:block * 256]
+        log("label %d (%s) block %d sent" % (form_no, held.name, block))
+        return jr_frame(b"WF", block, struct.pack("<I", form_no) + bytes(data))
+
     def handle(self, frame):
         if frame[6:7] != b"," or frame[9:10] != b":":
             text = frame.rstrip(b"\r\n").decode("latin-1")
@@ -472,6 +676,20 @@ class JrScale:
                 if not 1 <= index <= len(keys):
                     return self.error(NO_DATA), False
                 return self.plu_reply(no, index, self.mem.plu_body[keys[index - 1]]), False
+        if cmd == b"RU" and len(body) >= 4:
+            return self.report(no, struct.unpack_from("<I", body)[0]), False
+        if cmd == b"WU":
+            with self.mem.lock:
+                log("cleared %d sales" % len(self.mem.sales))
+                self.mem.sales, self.mem.reset = [], time.localtime()
+            return jr_frame(b"GU", no, struct.pack("<II", 100000000, 1)), False
+        if cmd == b"RF" and len(body) >= 4:
+            return self.label(no, struct.unpack_from("<I", body)[0]), False
+        if cmd == b"RK" and len(body) >= 4:
+            with self.mem.lock:
+                plus = self.mem.keys.get(0x15, bytes(2 * 48 * 4))
+            pages = plus[:48 * 4].ljust(72 * 4, b"\0") + plus[48 * 4:].ljust(72 * 4, b"\0")
+            return jr_frame(b"WK", no, body[:4] + pages), False
         log("frame %r not handled here: acknowledged" % cmd)
         return jr_frame(b"G" + cmd[1:2], no, bytes(4)), False
 
@@ -619,6 +837,21 @@ def push_sales(args):
                 time.sleep(args.push_interval)
 
 
+def default_parameters(args):
+    """The parameters the scale starts with: its network addresses (1910 address, 1911 gateway,
+    1912 netmask, 1914/1916 remote, 1920/1921 DNS, as decimal numbers of the address bytes read
+    little-endian) and its print sizes (1753-1761 label, ticket and calibration width, height and
+    gap, 1774 intensity, 1777 pre-print length)."""
+    def number(ip):
+        return str(struct.unpack("<I", socket.inet_aton(ip))[0])
+    host = args.host if args.host != "0.0.0.0" else "127.0.0.1"
+    params = {1910: number(host), 1911: number(host), 1912: number("255.0.0.0"), 1914: "0",
+              1916: "0", 1920: "0", 1921: "0", 1774: "10", 1777: "0"}
+    for no, value in zip(range(1753, 1762), ("60", "40", "2", "58", "80", "3", "60", "40", "2")):
+        params[no] = value
+    return params
+
+
 def main():
     ap = argparse.ArgumentParser(description="stand-in label scale (see the module text)")
     ap.add_argument("--model", type=int, default=5200, choices=MODELS)
@@ -635,6 +868,15 @@ def main():
     ap.add_argument("--push-plu", type=int, default=1)
     ap.add_argument("--push-dept", type=int, default=1)
     ap.add_argument("--scale-id", type=int, default=1)
+    ap.add_argument("--label", action="append", default=[], type=Label, metavar="no=1,name=FORM1,...",
+                    help="a label form the scale holds (repeat for more): no, name, width, height, form")
+    ap.add_argument("--param", action="append", default=[], type=parameter, metavar="NO=VALUE",
+                    help="a scale parameter's value (repeat for more)")
+    ap.add_argument("--plu-key", action="append", default=[], metavar="KEY=PLU",
+                    help="a PLU key of category 1, page 1 (keys 1..48 of the bench key pad)")
+    ap.add_argument("--sale", action="append", default=[], type=Sale, metavar="plu=11,dept=1,...",
+                    help="a sale the scale has made (repeat for more): plu, dept, weight, qty, amount, "
+                         "clerk, group, tax, hour")
     args = ap.parse_args()
     if args.version is None:
         args.version = DEFAULT_VERSION.get(args.model, "1.89.1,1.8,3")
@@ -644,6 +886,14 @@ def main():
         push_sales(args)
         return
     memory = Memory()
+    memory.sales = list(args.sale)
+    memory.labels = dict((label.no, label) for label in args.label)
+    memory.params = default_parameters(args)
+    memory.params.update(args.param)
+    for key in args.plu_key:
+        plus = bytearray(memory.keys.get(0x15, bytes(2 * 48 * 4)))
+        struct.pack_into("<I", plus, (int(key.split("=")[0]) - 1) * 4, int(key.split("=")[1]))
+        memory.keys[0x15] = bytes(plus)
     workers = []
     if args.udp_port:
         workers.append(threading.Thread(target=serve_udp, args=(args,), daemon=True))

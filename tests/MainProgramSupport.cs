@@ -163,9 +163,10 @@ namespace Tests
             string strDir = Path.GetDirectoryName(typeof(StandInScale).Assembly.Location);
             while (!File.Exists(Path.Combine(strDir, "stubs", "scale.py")))
                 strDir = Path.GetDirectoryName(strDir);
-            string strArgs = string.Format("stubs/scale.py --host 127.0.0.1 --model {0} --port {1} {2}", strModel, nTcpPort, strMore);
+            string strArgs = string.Format("stubs/scale.py --host 127.0.0.1 --model {0} --port {1}", strModel, nTcpPort);
             if (nUdpPort != 0)
                 strArgs += " --udp-port " + nUdpPort;
+            strArgs += " " + strMore;
             m_proc = new Process
             {
                 StartInfo = new ProcessStartInfo("/usr/bin/python3", "-u " + strArgs)

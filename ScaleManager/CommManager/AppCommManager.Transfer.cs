@@ -81,9 +81,13 @@ namespace CommManager
             return dicValue;
         }
 
+        /// <summary>
+        /// An upload reads label 1 into the label folder, as "&lt;scale key&gt;_1.lbl".
+        /// </summary>
         private IData[] GetLabelData(string strScaleKey, TransType nTransType)
         {
-            return GetItemAtIndex(strScaleKey, nTransType, new Label_info() { nNo = 1 });
+            System.IO.Directory.CreateDirectory(AppPath.AppLabelPath);
+            return GetItemAtIndex(strScaleKey, nTransType, new Label_info() { nNo = 1, strName = System.IO.Path.Combine(AppPath.AppLabelPath, strScaleKey + "_1.lbl") });
         }
 
         private IData[] GetLabelDeleteData(string strScaleKey, TransType nTransType)
@@ -91,14 +95,20 @@ namespace CommManager
             return GetItemAtIndex(strScaleKey, nTransType, null);
         }
 
+        /// <summary>
+        /// An upload reads the function keys and the PLU keys of the first category.
+        /// </summary>
         private IData[] GetKeyData(string strScaleKey, TransType nTransType)
         {
-            return GetItemAtIndex(strScaleKey, nTransType, new Key() { nNo = 1 });
+            Key key = new Key() { nNo = 1, m_blSendFunction = true, m_blSendPlu = true };
+            key.arrPLUCategory[0].blUseCategory = true;
+            return GetItemAtIndex(strScaleKey, nTransType, key);
         }
 
         /// <summary>
         /// CL7200 keys: a KeyV2SendData sends its part of the current step (SendType), an object
-        /// array its key records (element 0) at step 0; an upload asks for the part of the step.
+        /// array its key records (element 0) at step 0; an upload sends the caller's KeyV2RecvData
+        /// with the step as its current part, nothing when it holds no part for the step.
         /// </summary>
         private IData[] GetCL7200KeyData(string strScaleKey, TransType nTransType)
         {
@@ -110,7 +120,12 @@ namespace CommManager
             }
             if (nTransType == TransType.UploadAll || nTransType == TransType.Upload)
             {
-                lstData.Add(new KeyV2RecvData() { CurrentDataType = (KeyV2RecvData.ReceiveType)obSend.nCurrentDataIndex });
+                KeyV2RecvData recv = m_CommTransInfo.Data as KeyV2RecvData ?? new KeyV2RecvData();
+                recv.CurrentDataType = (KeyV2RecvData.ReceiveType)obSend.nCurrentDataIndex;
+                if (recv.GetData() != null)
+                {
+                    lstData.Add(recv);
+                }
             }
             else if (m_CommTransInfo.Data is KeyV2SendData)
             {
@@ -133,7 +148,7 @@ namespace CommManager
         private IData GetDateTimeSyncData(string strScaleKey, TransType nTransType)
         {
             DateTime now = DateTime.Now;
-            DateInfo info = new DateInfo();
+            DateInfo info = new DateInfo() { nNo = 1 };
             info.arrSystemDate = new byte[] { (byte)(now.Year % 100), (byte)now.Month, (byte)now.Day, (byte)now.Hour, (byte)now.Minute, (byte)now.Second };
             return info;
         }
@@ -282,12 +297,13 @@ namespace CommManager
 
         /// <summary>
         /// Reply check of the step-wise transfers (labels, keys): success sends the next item until
-        /// the last, stores what an upload read; a reply in progress waits; any other state fails.
+        /// the last, stores what an upload read; a reply in progress (also a label's part that
+        /// Scales passes on while it asks for the next) waits; any other state fails.
         /// </summary>
         private TransStatus CheckRecvStepDataFromScale(string strScaleKey, int nWorkType, SendData recvData, out int nErrorCode)
         {
             nErrorCode = recvData.CommState;
-            if (recvData.CommState == (int)ProtocolState.PROTOCOL_SYNC_STATE_WAIT_RESPONSE)
+            if (recvData.CommState == (int)ProtocolState.PROTOCOL_SYNC_STATE_WAIT_RESPONSE || recvData.CommState == STATE.SOCK_SEND_REMAIN)
             {
                 return TransStatus.Processing;
             }
