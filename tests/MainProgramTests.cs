@@ -140,6 +140,23 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// In the new first row: picks CL5200 and Bench in their combos, types the name, leaves the
+        /// cell, saves and closes the window.
+        /// </summary>
+        static void PickModelTypeNameAndSave(frmMain frm, string strName)
+        {
+            DataGridView grid = Grid(frm);
+            PickInCell(grid, MODEL, 0, "CL5200");
+            PickInCell(grid, TYPE, 0, "Bench");
+            ClickCell(grid, NAME, 0);
+            grid.EditingControl.Text = strName;
+            ClickCell(grid, STATE, 0);
+            Save(frm);
+            Assert.Equal("Saved", Status(frm));
+            frm.Close();
+        }
+
         [Fact]
         public void ANewRowGetsItsModelAndTypeFromTheGridsChoicesAndIsSaved()
         {
@@ -149,14 +166,7 @@ namespace Tests
                 DataGridView grid = Grid(frm);
                 grid.Rows[0].Cells[IP].Value = "127.0.0.1";
                 grid.Rows[0].Cells[PORT].Value = 20304;
-                PickInCell(grid, MODEL, 0, "CL5200");
-                PickInCell(grid, TYPE, 0, "Bench");
-                ClickCell(grid, NAME, 0);
-                grid.EditingControl.Text = "Deli 1";
-                ClickCell(grid, STATE, 0);
-                Save(frm);
-                Assert.Equal("Saved", Status(frm));
-                frm.Close();
+                PickModelTypeNameAndSave(frm, "Deli 1");
             }
             using (frmMain frm = ShowMain())
                 Assert.Equal(new[] { "127.0.0.1", "20304", "CL5200", "Bench", "Deli 1" }, Row(Grid(frm), 0).Skip(IP).Take(5));
@@ -185,14 +195,7 @@ namespace Tests
                             DataGridView grid = Grid(frm);
                             PickInCell(grid, IP, 0, strTty);
                             PickInCell(grid, PORT, 0, "57600");
-                            PickInCell(grid, MODEL, 0, "CL5200");
-                            PickInCell(grid, TYPE, 0, "Bench");
-                            ClickCell(grid, NAME, 0);
-                            grid.EditingControl.Text = "Bakery";
-                            ClickCell(grid, STATE, 0);
-                            Save(frm);
-                            Assert.Equal("Saved", Status(frm));
-                            frm.Close();
+                            PickModelTypeNameAndSave(frm, "Bakery");
                         }
                         using (frmMain frm = ShowMain())
                         {
