@@ -35,6 +35,10 @@ namespace CASUC
             public SP SelectCode;
             public Func<DataRow, IData> Make;
             public Type RecordType;
+            /// <summary>
+            /// Picks the item by the settings at the click (nutrition: the layout of the country).
+            /// </summary>
+            public Func<TransferItem> Pick;
         }
 
         static TransferItem Item<T>(DataType dataType, SP selectCode, Func<DataRow, T> make) where T : IData
@@ -53,6 +57,31 @@ namespace CASUC
             { DataSubMenuCode.BARCODE, Item(DataType.DATA_BARCODE, SP._SP_SELECT_BARCODE, AppCommManager.MakeBarcodeData) },
             { DataSubMenuCode.SCANNERINTERFACEMAPPING, Item(DataType.DATA_SCANNERMAP, SP._SP_SELECT_SCANNERMAP, AppCommManager.MakeScannerMapData) },
             { DataSubMenuCode.LABELCAPTIONLIST, Item(DataType.DATA_CAPTION, SP._SP_SELECT_LABELCAPTION, AppCommManager.MakeLabelCaptionData) },
+            { DataSubMenuCode.NUTRITION, new TransferItem { Pick = NutritionItem } },
+            { DataSubMenuCode.DISCOUNT, Item(DataType.DATA_DISCOUNT, SP._SP_SELECT_DISCOUNT, row => AppCommManager.MakeDiscountData(row)) },
+            { DataSubMenuCode.DISCOUNTKEY, Item(DataType.DATA_DISCOUNT_KEY, SP._SP_SELECT_DISCOUNTKEY, AppCommManager.MakeDiscountKeyData) },
+            { DataSubMenuCode.SALEMESSAGE, Item(DataType.DATA_SALEMSG, SP._SP_SELECT_SALEMSG, AppCommManager.MakeSaleMsgData) },
+            { DataSubMenuCode.SYMBOL, Item(DataType.DATA_SYMBOL, SP._SP_SELECT_SYMBOL, AppCommManager.MakeSymbolData) },
+            { DataSubMenuCode.COUNTRY, Item(DataType.DATA_NATION, SP._SP_SELECT_COUNTRY, AppCommManager.MakeCountryData) },
+            { DataSubMenuCode.TRACEABILITY, Item(DataType.DATA_TRACEABILITY, SP._SP_SELECT_TRACEABILITY, AppCommManager.MakeTraceabilityData) },
+            { DataSubMenuCode.SLAUGHTERHOUSE, Item(DataType.DATA_SLAUGHT, SP._SP_SELECT_SLAUGHTERHOUSE, AppCommManager.MakeSlaughterHouseData) },
+            { DataSubMenuCode.CUTTINGHALL, Item(DataType.DATA_CUTTING, SP._SP_SELECT_CUTTINGHALL, AppCommManager.MakeCuttingHallData) },
+            { DataSubMenuCode.KTRACEABILITY, Item(DataType.DATA_KTRACE, SP._SP_SELECT_KTRACEABILITY, AppCommManager.MakeKrTraceabilityData) },
+            { DataSubMenuCode.KTRACEGRADE, Item(DataType.DATA_CLASSINFO, SP._SP_SELECT_KTRACEGRADE, AppCommManager.MakeKrGradeData) },
+            { DataSubMenuCode.KTRACEPART, Item(DataType.DATA_PARTINFO, SP._SP_SELECT_KTRACEPART, AppCommManager.MakeKrPartData) },
+            { DataSubMenuCode.KTRACEUSE, Item(DataType.DATA_USEINFO, SP._SP_SELECT_KTRACEUSE, AppCommManager.MakeKrUseData) },
+            { DataSubMenuCode.KTRACESLAUGHTERHOUSE, Item(DataType.DATA_SLAUINFO, SP._SP_SELECT_KTRACESLAUGHTER, AppCommManager.MakeKrSlaughterData) },
+        };
+
+        /// <summary>
+        /// The data types of the Store menu, as m_dicTransferItem.
+        /// </summary>
+        static readonly Dictionary<StoreSubMenuCode, TransferItem> m_dicStoreTransferItem = new Dictionary<StoreSubMenuCode, TransferItem>()
+        {
+            { StoreSubMenuCode.CLERK, Item(DataType.DATA_CLERK, SP._SP_SELECT_CLERK, AppCommManager.MakeClerkData) },
+            { StoreSubMenuCode.CUSTOMER, Item(DataType.DATA_CUSTOMER, SP._SP_SELECT_CUSTOMER, AppCommManager.MakeCustomerData) },
+            { StoreSubMenuCode.SCROLLMSG, Item(DataType.DATA_SCROLLMSG, SP._SP_SELECT_SCROLLMSG, AppCommManager.MakeScrollMsgData) },
+            { StoreSubMenuCode.STORE, Item(DataType.DATA_STORE, SP._SP_SELECT_STORE, AppCommManager.MakeStoreData) },
         };
 
         static readonly TransferItem m_itemPLU = Item(DataType.PLU, SP._SP_SELECT_PLU, AppCommManager.MakePLUData);
@@ -68,6 +97,12 @@ namespace CASUC
                     tsdTransfer.DropDownItems.Add(MakeTransferMenu(menu.Key.ToString(), menu.Value, m_dicTransferItem[menu.Key]));
                 }
             }
+            ToolStripMenuItem tsmiStore = new ToolStripMenuItem("Store") { Name = "tsmiStoreMenu" };
+            foreach (KeyValuePair<StoreSubMenuCode, string> menu in AppInformation.GetStoreSubMenuList().Where(m => m_dicStoreTransferItem.ContainsKey(m.Key)))
+            {
+                tsmiStore.DropDownItems.Add(MakeTransferMenu(menu.Key.ToString(), menu.Value, m_dicStoreTransferItem[menu.Key]));
+            }
+            tsdTransfer.DropDownItems.Add(tsmiStore);
             tsMain.Items.Add(tsdTransfer);
 
             lstRecvData = new ListBox { Name = "lstRecvData", Dock = DockStyle.Bottom, Height = 120 };
@@ -96,6 +131,7 @@ namespace CASUC
         void SendTransData(TransType transType, TransferItem item)
         {
             lstRecvData.Items.Clear();
+            item = item.Pick != null ? item.Pick() : item;
             m_clCommManager.SendTransData(transType, item.DataType, ReadRecords(item));
         }
 

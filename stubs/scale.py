@@ -136,6 +136,7 @@ class Memory:
         self.raw = {}        # other W frames: header text -> data bytes
         self.plu = {}        # (dept, plu) -> {field id: (type text, value bytes)}  (3000-7200)
         self.plu_body = {}   # (dept, plu) -> body bytes                            (5010)
+        self.discounts = {}  # (discount table "01".."03", dept, plu) -> body bytes (3000-7200)
 
 
 # Upload reply layout per table where the download order or width is not what the parser reads:
@@ -206,6 +207,59 @@ def split_plu_fields(data):
     return fields
 
 
+# Upload reply layout of master-data tables whose parser reads the fields in another order or width
+# than the download sends them, or repeats a key: (keys whose value is a length-prefixed string,
+# [(key, kind)] in reply order, a '.' after every field). kind: "str", "hexN" (N hex digits and
+# '.'), "raw" (the value as sent and '.'); a repeated key keeps its order. Fields not listed follow.
+LAYOUTS = {
+    ("32", "04"): ("PQR", [("L", "hex1"), ("P", "str"), ("Q", "str"), ("R", "str")], False),   # clerk
+    ("32", "02"): ("PTQRS", [("C", "hex6"), ("P", "str"), ("Q", "str"), ("R", "str"), ("S", "str"),
+                             ("T", "str")], False),                                           # customer
+    ("30", "05"): ("D", [("D", "str"), ("C", "hex3")], False),                                # slaughter house
+    ("30", "06"): ("D", [("D", "str"), ("C", "hex3")], False),                                # cutting hall
+    ("32", "03"): ("S", [("S", "str"), ("E", "hex1"), ("A", "hex1"), ("B", "hex1"), ("w", "hex2"),
+                         ("h", "raw"), ("i", "raw"), ("j", "raw"), ("k", "raw"), ("o", "hex2"),
+                         ("p", "hex2"), ("q", "hex2"), ("r", "hex2")], False),                 # scroll message
+    ("30", "02"): ("DSP", [("D", "str"), ("T", "hex2"), ("S", "str"), ("P", "str"),
+                           ("Z", "raw")], False),                                             # nutrition
+    ("30", "07"): ("DWBSFM", [("D", "str"), ("G", "hex2"), ("W", "str"), ("B", "str"), ("S", "str"),
+                              ("Z", "raw"), ("F", "str")], True),                             # Korean traceability
+}
+
+# The answer past the last record, where a table's parser ends its upload on another code than 99.
+END_CODES = {("30", "03"): "82"}                    # traceability: 82 is "end without data"
+
+
+def layout_record(table, data):
+    str_keys, order, filler = LAYOUTS[table]
+    fields, i = [], 0
+    while i < len(data):
+        key = chr(data[i])
+        if data[i + 1:i + 2] != b"=":
+            return data
+        dot = data.find(b".", i + 2)
+        if dot < 0:
+            return data
+        value, i = data[i + 2:dot], dot + 1
+        if key in str_keys:
+            n = int(value, 16)
+            value, i = data[i:i + n], i + n
+        fields.append((key, value))
+    rank = {key: n for n, (key, _) in enumerate(order)}
+    kinds = dict(order)
+    out = b""
+    for key, value in sorted(fields, key=lambda f: rank.get(f[0], len(order))):
+        kind = kinds.get(key, "raw")
+        if key in str_keys:
+            out += b"%s=%02X." % (key.encode(), len(value)) + value
+        elif kind.startswith("hex"):
+            out += b"%s=%0*X." % (key.encode(), int(kind[3:]), int(value, 16))
+        else:
+            out += b"%s=%s." % (key.encode(), value)
+        out += b"." if filler else b""
+    return out
+
+
 # ----------------------------------------------------------------------------------------------
 # 3000-7200 family: ASCII frames
 # ----------------------------------------------------------------------------------------------
@@ -254,6 +308,8 @@ class AsciiScale:
             return self.plu_by_index(int(text[4:6], 16), int(text[6:12], 16)), False
         if text.startswith("R43F"):
             return self.report(int(text[4:6], 16), int(text[6:8], 16), int(text[9:], 16)), False
+        if text.startswith("R10F"):
+            return self.discount(text), False
         if text[:1] == "R" and text[3:4] == "F" and "," in text:
             return self.read(text), False
         if text.startswith("C"):
@@ -291,6 +347,12 @@ class AsciiScale:
                 for fid, ftype, value in fields:
                     held[fid] = (ftype, value)
                 log("stored PLU dept %d no %d (%d fields)" % (dept, plu, len(fields)))
+            elif head.startswith("W09F"):                    # W09F<no:X2>,<table>L<len>: discount
+                body = dict(f.split("=", 1) for f in data.decode("latin-1").split(".") if "=" in f)
+                key = (head[7:9], int(body["a"], 16), int(body["b"], 16))
+                self.mem.discounts[key] = data
+                log("stored discount %s dept %d no %d" % key)
+                return (ack_head + ":O01\n").encode("latin-1")   # Discount.cs reads two digits
             elif head[3:4] == "F" and head[6:7] == ",":      # W<cc>F<tt>,<no>L<len>
                 table = (head[1:3], head[4:6])
                 no = int(head[7:head.rindex("L")], 16)
@@ -310,12 +372,24 @@ class AsciiScale:
             records = self.mem.tables.get(table, {})
             found = sorted(n for n in records if n >= no)
             if not found:                                   # ingredient.cs ends on 96, others on 99
-                return (text + (":E96\n" if table == ("30", "01") else ":E99\n")).encode("latin-1")
+                return (text + (":E96\n" if table == ("30", "01") else ":E%s\n" % END_CODES.get(table, "99"))).encode("latin-1")
             no = found[0]
-            data = shape_record(table, records[no])
+            data = layout_record(table, records[no]) if table in LAYOUTS else shape_record(table, records[no])
         if no > 0xFFF:
             log("warning: record number %X does not fit the 3-digit reply field" % no)
         head = "W%sF%s,%03XL%04X:" % (family, table[1], no, len(data))
+        return head.encode("ascii") + data + bytes([xor_bcc(data)])
+
+    def discount(self, text):                               # R10F<no:X4>,<table>
+        """The first discount (by department and PLU) of the discount table asked for: Discount.cs
+        reads one record per reply; past it (an empty table) E99."""
+        table = text[9:11]
+        with self.mem.lock:
+            keys = sorted(k for k in self.mem.discounts if k[0] == table)
+            if not keys:
+                return (text + ":E99\n").encode("latin-1")
+            data = self.mem.discounts[keys[0]]
+        head = "W10F%s,%sL%04X:" % (text[4:8], table, len(data))   # Discount.cs reads four digits
         return head.encode("ascii") + data + bytes([xor_bcc(data)])
 
     def plu_reply(self, dept, plu, fields, count=None):
@@ -364,7 +438,15 @@ class AsciiScale:
         cmd = text.split(",")[0]
         arg = text[len(cmd) + 1:]
         with self.mem.lock:
-            if cmd == "C43F13":                              # one PLU: <dept:X2><plu:X6>
+            if cmd == "C41F09":                              # one discount: <dept:X2><plu:X6>
+                dept, plu = int(arg[0:2], 16), int(arg[2:], 16)
+                for key in [k for k in self.mem.discounts if k[1:] == (dept, plu)]:
+                    del self.mem.discounts[key]
+                log("deleted discount dept %d no %d" % (dept, plu))
+            elif cmd == "C41A10":                            # all discounts
+                self.mem.discounts.clear()
+                log("deleted all discounts")
+            elif cmd == "C43F13":                            # one PLU: <dept:X2><plu:X6>
                 self.mem.plu.pop((int(arg[0:2], 16), int(arg[2:], 16)), None)
                 log("deleted PLU dept %d no %d" % (int(arg[0:2], 16), int(arg[2:], 16)))
             elif cmd in ("C43A02", "C43F48"):

@@ -874,7 +874,9 @@ namespace Zaldetor.ZaldetorIOLib
                         }
                         else
                         {
-                            nResult = nLength;
+                            // An interpreter that builds nothing for the data and work type, and
+                            // says nothing, has no support for it in this model.
+                            nResult = (clData.btBuffer == null && nLength == 0) ? STATE.LIB_ERR_NOTSUPPORT_IN_THISMODEL : nLength;
                         }
                         break;
 

@@ -141,12 +141,13 @@ namespace Cl5k
         /// <returns>변환된 통신 상태</returns>
         private static int ChangeStateForUploadAll(int nCommState)
         {
-            // -99 becomes CMS_OK and CMS_OK becomes -101. Every other state passes through
-            // unchanged, including -82 for "no more data".
+            // -99 and -82 ("no more data") become CMS_OK and CMS_OK becomes -101. Every other
+            // state passes through unchanged.
             int ret = nCommState;
 
             switch (nCommState)
             {
+                case -82:
                 case -99:
                     ret = Def.CMS_OK;
                     break;

@@ -427,6 +427,10 @@ namespace CommManager
                     case (int)CodeData.TBL_TAREOPTION:
                     case (int)CodeData.TBL_COUPON1:
                     case (int)CodeData.TBL_COUPON2:
+                    case (int)CodeData.TBL_KTRACE_SLAUGHT:
+                    case (int)CodeData.TBL_KTRACE_USE:
+                    case (int)CodeData.TBL_KTRACE_PART:
+                    case (int)CodeData.TBL_KTRACE_GRADE:
                         nRet = CheckRecvTableDataFromScale(strKey, clRecvFrom.WorkType, recvData, out nErrorCode);
                         break;
                     //Store

@@ -163,6 +163,7 @@ namespace CommManager
             {
                 case AppDefines.DataType.DATA_DEPART: arrIData = (Depart[])m_CommTransInfo.Data; break;
                 case AppDefines.DataType.DATA_DISCOUNT: arrIData = (Discount[])m_CommTransInfo.Data; break;
+                case AppDefines.DataType.DATA_DISCOUNT_KEY: arrIData = (DiscountKey[])m_CommTransInfo.Data; break;
                 case AppDefines.DataType.DATA_GROUP: arrIData = (Group[])m_CommTransInfo.Data; break;
                 case AppDefines.DataType.DATA_TAX: arrIData = (Tax[])m_CommTransInfo.Data; break;
                 case AppDefines.DataType.DATA_SALEMSG: arrIData = (SaleMsg[])m_CommTransInfo.Data; break;
@@ -205,6 +206,9 @@ namespace CommManager
                     break;
                 case AppDefines.DataType.DATA_DISCOUNT:
                     objData = new Discount();
+                    break;
+                case AppDefines.DataType.DATA_DISCOUNT_KEY:
+                    objData = new DiscountKey();
                     break;
                 case AppDefines.DataType.DATA_GROUP:
                     objData = new Group();

@@ -153,6 +153,18 @@ namespace AlteVik.AppDefines
         TTF_FONT_MANAGEMENT,
         SCALELINK,
         BACKGROUND,
+        DISCOUNTKEY,
+        SALEMESSAGE,
+        SYMBOL,
+        COUNTRY,
+        TRACEABILITY,
+        SLAUGHTERHOUSE,
+        CUTTINGHALL,
+        KTRACEABILITY,
+        KTRACEGRADE,
+        KTRACEPART,
+        KTRACEUSE,
+        KTRACESLAUGHTERHOUSE,
     }
 
     /// <summary>

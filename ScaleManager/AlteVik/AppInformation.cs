@@ -143,6 +143,18 @@ namespace AlteVik
             { DataSubMenuCode.TTF_FONT_MANAGEMENT, "TTF Font" },
             { DataSubMenuCode.SCALELINK, "Scale Link" },
             { DataSubMenuCode.BACKGROUND, "Background" },
+            { DataSubMenuCode.DISCOUNTKEY, "Discount Key" },
+            { DataSubMenuCode.SALEMESSAGE, "Sale Message" },
+            { DataSubMenuCode.SYMBOL, "Symbol" },
+            { DataSubMenuCode.COUNTRY, "Country" },
+            { DataSubMenuCode.TRACEABILITY, "Traceability" },
+            { DataSubMenuCode.SLAUGHTERHOUSE, "Slaughter House" },
+            { DataSubMenuCode.CUTTINGHALL, "Cutting Hall" },
+            { DataSubMenuCode.KTRACEABILITY, "Korean Traceability" },
+            { DataSubMenuCode.KTRACEGRADE, "Korean Grade" },
+            { DataSubMenuCode.KTRACEPART, "Korean Part" },
+            { DataSubMenuCode.KTRACEUSE, "Korean Use" },
+            { DataSubMenuCode.KTRACESLAUGHTERHOUSE, "Korean Slaughter House" },
         };
 
         static readonly Dictionary<StoreSubMenuCode, string> m_dicStoreMenuDefault = new Dictionary<StoreSubMenuCode, string>()

@@ -340,3 +340,55 @@ CREATE TABLE IF NOT EXISTS DirectNutrition (
     PluNo              NUMERIC,
     NutritionText      TEXT
 );
+-- Korean traceability and its tables.
+CREATE TABLE IF NOT EXISTS KTraceability (
+    Code               NUMERIC,
+    TraceabilityId     TEXT,
+    SlaughterHouse     TEXT,
+    SlaughtDate        TEXT,
+    Breed              TEXT,
+    Grade              NUMERIC,
+    FarmAddress        TEXT
+);
+CREATE TABLE IF NOT EXISTS KTraceGrade (
+    Code               NUMERIC,
+    GradeName          TEXT,
+    GradeOrder         NUMERIC
+);
+CREATE TABLE IF NOT EXISTS KTracePart (
+    Code               NUMERIC,
+    PartName           TEXT
+);
+CREATE TABLE IF NOT EXISTS KTraceUse (
+    Code               NUMERIC,
+    UseName            TEXT
+);
+CREATE TABLE IF NOT EXISTS KTraceSlaughterHouse (
+    Code               NUMERIC,
+    SlaughterHouseName TEXT
+);
+-- Slide show of a CL7200: its files (in the image folder) and when each shows.
+CREATE TABLE IF NOT EXISTS SlideShow (
+    Code               NUMERIC,
+    File               TEXT,
+    DateSecond         NUMERIC,
+    DateMinute         NUMERIC,
+    DateHour           NUMERIC,
+    UseFlag            NUMERIC,
+    DateSetting        NUMERIC,
+    Sunday             NUMERIC,
+    Monday             NUMERIC,
+    Tuesday            NUMERIC,
+    Wednesday          NUMERIC,
+    Thursday           NUMERIC,
+    Friday             NUMERIC,
+    Saturday           NUMERIC,
+    BeginDate          TEXT,
+    EndDate            TEXT,
+    BeginTime          TEXT,
+    EndTime            TEXT
+);
+-- Movies of a CL7200.
+CREATE TABLE IF NOT EXISTS Movie (
+    MovieName          TEXT
+);

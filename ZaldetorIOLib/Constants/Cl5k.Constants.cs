@@ -131,7 +131,7 @@ namespace Cl5k
         public const int COMMSTATE_FINISH = 1;
         public const int COMMSTATE_FAIL = 0;
         public const int COMMSTATE_ERR_CMD = -97;
-        public const int COMMSTATE_ERR_CHKSUM = -254;
+        public const int COMMSTATE_ERR_CHKSUM = -99;
         public const int PACKET_OK = 1;
         public const int PACKET_NONE = 0;
         public const int SC02_REFUSE = 0x82;
@@ -368,7 +368,7 @@ namespace Cl5k
         public enum CommState
         {
             RECV_OK = 1,
-            NEXT_RECV_WAIT = 8,
+            NEXT_RECV_WAIT = -101,
             SKIP_NONEWRITE = -102,
             PACKET_ERR = -97,
             RECV_MESSAGE_ERR = -96,
@@ -402,10 +402,10 @@ namespace Cl5k
 
         public enum JobTypeDetail
         {
-            MESSAGE_BASIC = 0,
+            MESSAGE_BASIC = 0x1C,
             MESSAGE_EFFECT = 1,
-            MESSAGE_STREAM = 2,
-            WAIT_TIME = 3,
+            MESSAGE_STREAM = 0xCB,
+            WAIT_TIME = 0xE1,
         }
 
         public enum TimeHandling
@@ -753,7 +753,7 @@ namespace Cl5k
         public const int INVALID_PARAM = -1003;
         public const int NAK_STX = -97;
         public const int NUTRI_EX_ERR_OVER = -96;
-        public const int NUTRI_EX_ERR_FULLDOWN = -89;
+        public const int NUTRI_EX_ERR_FULLDOWN = -99;
         public const int NUTRI_EX_ERR_NOMEMORY = -88;
     }
 
@@ -786,7 +786,7 @@ namespace Cl5k
         RESULT_SUCCESS = 1,
         RESULT_NORECV = 8,
         RESULT_FAIL_ERROR = 0,
-        RESULT_FAIL_NODATA = -98,
+        RESULT_FAIL_NODATA = -101,
         RESULT_FAIL_WORK_NODATA = -99,
         RESULT_FAIL_WORK_KEYDATA_OVER = -89,
         RESULT_FAIL_PARAM10 = -1003,

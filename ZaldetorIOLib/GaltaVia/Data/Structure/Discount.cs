@@ -25,6 +25,10 @@ namespace GaltaVia.Data.Structure
         public Discount()
         {
             arrWeek = new bool[7];
+            arrStartDate = new byte[3];
+            arrStartTime = new byte[3];
+            arrEndDate = new byte[3];
+            arrEndTime = new byte[3];
         }
 
         public override int GetCode()

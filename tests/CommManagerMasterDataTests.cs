@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using CASUC;
+using Xunit;
+using static Tests.CommManagerTests;
+using static Tests.MainProgramSupport;
+
+namespace Tests
+{
+    /// <summary>
+    /// The master data of the transfer menu beyond PLU and the first Data-menu tables (its Data and
+    /// Store entries), through the AppCommManager the main window creates, against the stand-in scale
+    /// on loopback.
+    /// </summary>
+    public class CommManagerMasterDataTests : IDisposable
+    {
+        public CommManagerMasterDataTests()
+        {
+            ResetSettings();
+        }
+
+        public void Dispose()
+        {
+            foreach (Form open in Application.OpenForms.Cast<Form>().ToList())
+                open.Dispose();
+            ResetSettings();
+        }
+
+        /// <summary>
+        /// An entry of the transfer menu, on its top level or in its Store part.
+        /// </summary>
+        static ToolStripItem Menu(frmMain frm, string strMenu, string strItem)
+        {
+            ToolStripDropDownButton tsd = (ToolStripDropDownButton)Find<ToolStrip>(frm, "tsMain").Items["tsdTransfer"];
+            ToolStripMenuItem menu = (ToolStripMenuItem)(tsd.DropDownItems["tsmi" + strMenu] ?? ((ToolStripMenuItem)tsd.DropDownItems["tsmiStoreMenu"]).DropDownItems["tsmi" + strMenu]);
+            return menu.DropDownItems["tsmi" + strMenu + strItem];
+        }
+
+        static string[] Run(frmMain frm, string strMenu, string strItem)
+        {
+            return Transfer(() => Menu(frm, strMenu, strItem).PerformClick());
+        }
+
+        /// <summary>
+        /// Uploads the type and returns the records the window lists, without the scale key; a record
+        /// whose fields are all empty (what an emptied table uploads as) is left out.
+        /// </summary>
+        static string[] Held(frmMain frm, string strMenu)
+        {
+            Assert.Equal(new[] { "Completed" }, Run(frm, strMenu, "Upload"));
+            return Received(frm).Select(l => l.Substring(l.IndexOf(' ') + 1))
+                .Where(l => l.Substring(l.IndexOf(' ') + 1).Split(new[] { "; " }, StringSplitOptions.None).Any(f => !new[] { "", "0", "False" }.Contains(f.Substring(f.IndexOf('=') + 1))))
+                .ToArray();
+        }
+
+        [Fact]
+        public void EveryTableTypeGoesDownComesBackEqualAndIsDeleted()
+        {
+            int nPort = FreeUdpPort();
+            using (StandInScale scale = new StandInScale(nPort))
+            {
+                ShowMain().Dispose();
+                StoreScale(nPort);
+                var types = new[]
+                {
+                    new { Menu = "NUTRITION", Table = "Nutrition", Rows = "(Code, Description, ServSizeText, ServPer, NutriUnit, ServSize, BaseSize, Calories, TotalFat, Salt) VALUES (1, 'Milk', '250 ml', '4', 1, 250, 100, 64, 3.6, 0.1), (2, 'Bread', '50 g', '10', 0, 50, 100, 265, 3.2, 1.2)",
+                        Records = new[] { "Nutrition nNo=1; strName=Milk; strServingSize=250 ml; strServingPer=4; nType=0; nServingUnit=1; nServingSize=2500; nBaseSize=1000", "Nutrition nNo=2; strName=Bread; strServingSize=50 g; strServingPer=10; nType=0; nServingUnit=0; nServingSize=500; nBaseSize=1000" } },
+                    // the scale answers a discount upload with the first discount of its table
+                    new { Menu = "DISCOUNT", Table = "Discount", Rows = "(PluType, DeptNo, PluNo, DCType, Target1, Value1, Target2, Value2, BeginDate, BeginTime, EndDate, EndTime, Monday, FSP) VALUES (1, 1, 11, 1, '2', '50', '0', '0', '2024-01-01', '08:00:00', '2024-12-31', '20:00:00', 1, 0), (1, 1, 12, 1, '3', '20', '0', '0', '2024-01-01', '08:00:00', '2024-12-31', '20:00:00', 0, 0)",
+                        Records = new[] { "Discount blFSP=False; nPriority=0; nNo=1; strName=; nDeptNo=1; nPluNo=11; nDiscountType=1; nPluType=0; nTarget1=2; nTarget2=0; nValue1=50; nValue2=0" } },
+                    new { Menu = "DISCOUNTKEY", Table = "DiscountKey", Rows = "(Code, DiscountRate) VALUES (1, 10), (2, 25)",
+                        Records = new[] { "DiscountKey nNo=1; nDiscountRate=10", "DiscountKey nNo=2; nDiscountRate=25" } },
+                    new { Menu = "SALEMESSAGE", Table = "SaleMsg", Rows = "(Code, Message) VALUES (1, 'Fresh'), (2, 'Sale')",
+                        Records = new[] { "SaleMsg strName=Fresh; nNo=1", "SaleMsg strName=Sale; nNo=2" } },
+                    new { Menu = "SYMBOL", Table = "Symbol", Rows = "(Code, Symbol) VALUES (1, 'EUR'), (2, 'kg')",
+                        Records = new[] { "Symbol nNo=1; strName=EUR", "Symbol nNo=2; strName=kg" } },
+                    new { Menu = "COUNTRY", Table = "Country", Rows = "(Code, CountryName) VALUES (1, 'Spain'), (2, 'France')",
+                        Records = new[] { "Nation nNo=1; strName=Spain", "Nation nNo=2; strName=France" } },
+                    new { Menu = "TRACEABILITY", Table = "Traceability", Rows = "(Code, Description, BornCountry, BredCountry, SlaughterHouseCode, CuttingHallCode) VALUES (1, 'Beef A', 1, 2, 3, 4), (2, 'Beef B', 2, 2, 1, 1)",
+                        Records = new[] { "Traceability nNo=1; strName=Beef A; nBornNation=1; nBredNation=2; nSlaughtHouse=3; nCuttingHall=4", "Traceability nNo=2; strName=Beef B; nBornNation=2; nBredNation=2; nSlaughtHouse=1; nCuttingHall=1" } },
+                    new { Menu = "SLAUGHTERHOUSE", Table = "SlaughterHouse", Rows = "(Code, SlaughterHouseName, CountryCode) VALUES (3, 'North', 1), (4, 'South', 2)",
+                        Records = new[] { "Slaught nNo=3; strName=North; nNation=1", "Slaught nNo=4; strName=South; nNation=2" } },
+                    new { Menu = "CUTTINGHALL", Table = "CuttingHall", Rows = "(Code, CuttingHallName, CountryCode) VALUES (4, 'Hall A', 1), (5, 'Hall B', 2)",
+                        Records = new[] { "Cutting nNo=4; strName=Hall A; nNation=1", "Cutting nNo=5; strName=Hall B; nNation=2" } },
+                    new { Menu = "KTRACEABILITY", Table = "KTraceability", Rows = "(Code, TraceabilityId, SlaughterHouse, SlaughtDate, Breed, Grade, FarmAddress) VALUES (1, '002012345678', 'Seoul', '2024-03-05', 'Hanwoo', 2, 'Farm 1'), (2, '002087654321', 'Busan', '2024-04-06', 'Angus', 1, 'Farm 2')",
+                        Records = new[] { "KTraceability strBreed=Hanwoo; strFarm=Farm 1; strSlaughtHouse=Seoul; nType=0; nGradeNo=2; strGrade=; nAction=0; nHarmful=0; nNo=1; strName=; strTraceabilityID=002012345678; nWeight=0; strLotPart=; nSlaughtYear=2024; nSlaughtMonth=3; nSlaughtDay=5; strReserved=",
+                                          "KTraceability strBreed=Angus; strFarm=Farm 2; strSlaughtHouse=Busan; nType=0; nGradeNo=1; strGrade=; nAction=0; nHarmful=0; nNo=2; strName=; strTraceabilityID=002087654321; nWeight=0; strLotPart=; nSlaughtYear=2024; nSlaughtMonth=4; nSlaughtDay=6; strReserved=" } },
+                    new { Menu = "KTRACEGRADE", Table = "KTraceGrade", Rows = "(Code, GradeName, GradeOrder) VALUES (1, '1++', 1), (2, '1+', 2)",
+                        Records = new[] { "Ktrace_Grade nNo=1; strName=1++; nOrder=1", "Ktrace_Grade nNo=2; strName=1+; nOrder=2" } },
+                    new { Menu = "KTRACEPART", Table = "KTracePart", Rows = "(Code, PartName) VALUES (1, 'Loin'), (2, 'Rib')",
+                        Records = new[] { "Ktrace_Part nNo=1; strName=Loin", "Ktrace_Part nNo=2; strName=Rib" } },
+                    new { Menu = "KTRACEUSE", Table = "KTraceUse", Rows = "(Code, UseName) VALUES (1, 'Roast'), (2, 'Soup')",
+                        Records = new[] { "Ktrace_Use nNo=1; strName=Roast", "Ktrace_Use nNo=2; strName=Soup" } },
+                    new { Menu = "KTRACESLAUGHTERHOUSE", Table = "KTraceSlaughterHouse", Rows = "(Code, SlaughterHouseName) VALUES (1, 'Seoul'), (2, 'Busan')",
+                        Records = new[] { "Ktrace_slaught nNo=1; strName=Seoul", "Ktrace_slaught nNo=2; strName=Busan" } },
+                    new { Menu = "CLERK", Table = "Clerk", Rows = "(Code, UserName, Nickname, UserPassword, UserLevel) VALUES (1, 'Anna', 'An', '1234', 2), (2, 'Ben', 'B', '5678', 1)",
+                        Records = new[] { "Clerk nNo=1; strName=Anna; strNickName=An; strPassword=1234; nLevel=2", "Clerk nNo=2; strName=Ben; strNickName=B; strPassword=5678; nLevel=1" } },
+                    new { Menu = "CUSTOMER", Table = "Customer", Rows = "(Code, CustomerName, Telephone, CreditLimit, Address1, Address2, Address3) VALUES (1, 'Acme', '555', 100, 'Street 1', 'Town', 'Land'), (2, 'Bolt', '556', 200, 'Road 2', 'City', 'Land')",
+                        Records = new[] { "Customer nNo=1; strName=Acme; strTel=555; nCreditLimit=100; strAdd1=Street 1; strAdd2=Town; strAdd3=Land", "Customer nNo=2; strName=Bolt; strTel=556; nCreditLimit=200; strAdd1=Road 2; strAdd2=City; strAdd3=Land" } },
+                    new { Menu = "STORE", Table = "Store", Rows = "(Code, StoreName, Telephone, Description) VALUES (1, 'Main', '777', 'First'), (2, 'Side', '778', 'Second')",
+                        Records = new[] { "Store nNo=1; strName=Main; strTel=777; strDescription=First", "Store nNo=2; strName=Side; strTel=778; strDescription=Second" } },
+                    new { Menu = "SCROLLMSG", Table = "ScrollMsg", Rows = "(Code, Message, Speed, BlinkCount, Effect, FontSize, PictureCode, UseFlag) VALUES (1, 'Welcome', 2, 1, 0, 1, 0, 1), (2, 'Offer', 3, 0, 1, 2, 0, 1)",
+                        Records = new[] { "ScrollMsg nNo=1; strMessage=Welcome; nEffect=0; blDateSetting=False; blUse=True; nBlinkCt=1; nFontSize=1; nImageId=0; nSpeed=2; nWaitTime=0; strName=", "ScrollMsg nNo=2; strMessage=Offer; nEffect=1; blDateSetting=False; blUse=True; nBlinkCt=0; nFontSize=2; nImageId=0; nSpeed=3; nWaitTime=0; strName=" } },
+                };
+                foreach (var type in types)
+                    Sql("INSERT INTO \"" + type.Table + "\" " + type.Rows);
+                frmMain frm = ShowMain();
+
+                foreach (var type in types)
+                {
+                    int nStored = scale.Log().Count(l => l.StartsWith("stored "));
+                    Assert.Equal(new[] { "Completed" }, Run(frm, type.Menu, "Download"));
+                    Assert.Equal(nStored + 2, scale.Log().Count(l => l.StartsWith("stored ")));
+                    Assert.Equal(type.Records, Held(frm, type.Menu));
+                    if (type.Menu == "DISCOUNTKEY")
+                        continue;
+
+                    // Delete one deletes the table's records: the record no longer in the table stays.
+                    Sql("DELETE FROM \"" + type.Table + "\" WHERE rowid = (SELECT MIN(rowid) FROM \"" + type.Table + "\")");
+                    Assert.Equal(new[] { "Completed" }, Run(frm, type.Menu, "DeleteOne"));
+                    Assert.Equal(type.Records.Take(1), Held(frm, type.Menu));
+                    Assert.Equal(new[] { "Completed" }, Run(frm, type.Menu, "DeleteAll"));
+                    Assert.Empty(Held(frm, type.Menu));
+                }
+            }
+        }
+    }
+}
