@@ -90,6 +90,7 @@ namespace CASUC
         {
             tsdTransfer = new ToolStripDropDownButton { Name = "tsdTransfer", Text = "Transfer" };
             tsdTransfer.DropDownItems.Add(MakeTransferMenu("PLU", "PLU", m_itemPLU));
+            InitFileTransferMenu();
             foreach (KeyValuePair<DataSubMenuCode, string> menu in AppInformation.GetDataSubMenuList())
             {
                 if (m_dicTransferItem.ContainsKey(menu.Key))
@@ -145,11 +146,12 @@ namespace CASUC
                 db.SelectCmd(nIndex, (uint)SP.EX_SP_SELECT_DATA, (int)item.SelectCode, new ArrayList(), out dtRows);
                 db.CloseDB(nIndex);
             }
-            List<DataRow> lstRow = dtRows == null ? new List<DataRow>() : dtRows.Rows.Cast<DataRow>().ToList();
-            Array arrRecord = Array.CreateInstance(item.RecordType, lstRow.Count);
-            for (int i = 0; i < lstRow.Count; i++)
+            // A builder gives no record for a row it cannot send (a PLU image whose file is missing).
+            List<IData> lstRecord = dtRows == null ? new List<IData>() : dtRows.Rows.Cast<DataRow>().Select(item.Make).Where(r => r != null).ToList();
+            Array arrRecord = Array.CreateInstance(item.RecordType, lstRecord.Count);
+            for (int i = 0; i < lstRecord.Count; i++)
             {
-                arrRecord.SetValue(item.Make(lstRow[i]), i);
+                arrRecord.SetValue(lstRecord[i], i);
             }
             return arrRecord;
         }

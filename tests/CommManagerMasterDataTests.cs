@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using AlteVik;
 using CASUC;
 using Xunit;
 using static Tests.CommManagerTests;
@@ -125,6 +126,77 @@ namespace Tests
                     Assert.Equal(new[] { "Completed" }, Run(frm, type.Menu, "DeleteAll"));
                     Assert.Empty(Held(frm, type.Menu));
                 }
+            }
+        }
+
+        [Fact]
+        public void ATypeTheScalesInterpreterLacksIsReportedAsNotSupported()
+        {
+            int nPort = FreeUdpPort(), nPortJr = FreeUdpPort();
+            using (StandInScale scale = new StandInScale(nPort))
+            using (StandInScale scaleJr = new StandInScale(nPortJr, 0, "5010"))
+            {
+                ShowMain().Dispose();
+                StoreScale(nPort);
+                StoreScale(nPortJr, "CL5000J");
+                Sql("INSERT INTO Traceability (Code, Description, BornCountry) VALUES (1, 'Beef A', 1)");
+                Sql("INSERT INTO DiscountKey (Code, DiscountRate) VALUES (1, 10)");
+                frmMain frm = ShowMain();
+
+                // The 5010 family has no traceability; the other scale takes it.
+                Assert.Equal(new[] { "Completed", "Not support in this model (-1007)" }, Run(frm, "TRACEABILITY", "Download"));
+                // No model deletes discount keys.
+                Assert.Equal(new[] { "Not support in this model (-1007)", "Not support in this model (-1007)" }, Run(frm, "DISCOUNTKEY", "DeleteOne"));
+                Assert.Equal(new[] { "Not support in this model (-1007)", "Not support in this model (-1007)" }, Run(frm, "DISCOUNTKEY", "DeleteAll"));
+            }
+        }
+
+        [Fact]
+        public void A7200sFilesGoToItsFtpServer()
+        {
+            Directory.CreateDirectory(AppPath.AppImagePath);
+            Random random = new Random();
+            Dictionary<string, byte[]> dicFile = new Dictionary<string, byte[]>();
+            foreach (string strName in new[] { "apple.bmp", "pear.bmp", "intro.png", "offer.png", "promo.mp4" })
+            {
+                dicFile[strName] = new byte[3000 + random.Next(30000)];
+                random.NextBytes(dicFile[strName]);
+                File.WriteAllBytes(Path.Combine(AppPath.AppImagePath, strName), dicFile[strName]);
+            }
+            // The main program logs in to a 7200 with the user and password AppCommManager names.
+            using (ScaleFtpServer ftp = new ScaleFtpServer("<FTP_USER>", "<FTP_PASSWORD>"))
+            try
+            {
+                Directory.CreateDirectory(Path.Combine(ftp.Root, "movie"));
+                Func<string, string[]> held = strFolder => Directory.GetFiles(Path.Combine(ftp.Root, strFolder)).Select(Path.GetFileName).OrderBy(n => n).ToArray();
+                // The slide show's steps send its files more than once: the last copies may still
+                // be on the way when the dialog shows Completed.
+                Func<string, string[], bool> arrived = (strFolder, arrName) => held(strFolder).SequenceEqual(arrName)
+                    && arrName.All(n => File.ReadAllBytes(Path.Combine(ftp.Root, strFolder, n)).SequenceEqual(dicFile[n]));
+                ShowMain().Dispose();
+                Sql("INSERT INTO Scale (CommType, IPAddress, TCPPort, ScaleName, Model, ModelType, Ver1, Ver2, Country, Category, Timeout, Retry) VALUES (1, '127.0.0.1', @p0, 'S7200', 'CL7200', 1, '3.01.1', '1.8', 3, 0, 3000, 3)", ftp.Port);
+                // a PLU without a picture in the image folder has no image to send
+                Sql("INSERT INTO PLU (DeptNo, PluNo, Name1, PictureFile) VALUES (1, 11, 'Apple', 'apple.bmp'), (1, 12, 'Pear', 'pear.bmp'), (1, 13, 'Plum', 'plum.bmp')");
+                Sql("INSERT INTO SlideShow (Code, File, DateSecond) VALUES (1, 'intro.png', 10), (2, 'offer.png', 20)");
+                Sql("INSERT INTO Movie (MovieName) VALUES ('promo.mp4')");
+                frmMain frm = ShowMain();
+
+                Assert.Equal(new[] { "Completed" }, Run(frm, "PLUIMAGE", "Download"));
+                Assert.True(arrived("image", new[] { "apple.bmp", "pear.bmp" }));
+                Assert.Equal(new[] { "Completed" }, Run(frm, "SLIDESHOW", "Download"));
+                Assert.True(IOLibSupport.WaitFor(() => arrived("movie", new[] { "intro.png", "offer.png" })));
+                Assert.Equal(new[] { "Completed" }, Run(frm, "MOVIE", "Download"));
+                Assert.True(IOLibSupport.WaitFor(() => arrived("movie", new[] { "intro.png", "offer.png", "promo.mp4" })));
+
+                // Delete one deletes the table's images on the scale.
+                Sql("UPDATE PLU SET PictureFile = '' WHERE PluNo = 11");
+                Assert.Equal(new[] { "Completed" }, Run(frm, "PLUIMAGE", "DeleteOne"));
+                Assert.Equal(new[] { "apple.bmp" }, held("image"));
+            }
+            finally
+            {
+                foreach (string strName in dicFile.Keys)
+                    File.Delete(Path.Combine(AppPath.AppImagePath, strName));
             }
         }
     }

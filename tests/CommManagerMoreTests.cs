@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -8,7 +7,6 @@ using System.Windows.Forms;
 using AlteVik.AppDefines;
 using CASUC;
 using CommManager;
-using GaltaVia.Data.Structure;
 using Xunit;
 using static Tests.CommManagerTests;
 using static Tests.MainProgramSupport;
@@ -16,7 +14,7 @@ using static Tests.MainProgramSupport;
 namespace Tests
 {
     /// <summary>
-    /// Sales reports, a CL7200's images over FTP, Cancel, and a scale that does not answer, through
+    /// Sales reports, Cancel, and a scale that does not answer, through
     /// the AppCommManager the main window creates and its dialog (driven from a timer).
     /// </summary>
     public class CommManagerMoreTests : IDisposable
@@ -140,25 +138,6 @@ namespace Tests
                 silent.Stop();
                 reader.Join(11000);
             }
-        }
-        [Fact]
-        public void PluImagesGoToA7200OverFtp()
-        {
-            string strLocal = Path.Combine(Path.GetTempPath(), "comm-img-" + Guid.NewGuid().ToString("N") + ".bmp");
-            File.WriteAllText(strLocal, "BM-apple");
-            // The main program logs in to a 7200 with the user and password AppCommManager names.
-            using (ScaleFtpServer ftp = new ScaleFtpServer("<FTP_USER>", "<FTP_PASSWORD>"))
-            {
-                ShowMain().Dispose();
-                Sql("INSERT INTO Scale (CommType, IPAddress, TCPPort, ScaleName, Model, ModelType, Ver1, Ver2, Country, Category, Timeout, Retry) VALUES (1, '127.0.0.1', @p0, 'S7200', 'CL7200', 1, '3.01.1', '1.8', 3, 0, 3000, 3)", ftp.Port);
-                frmMain frm = ShowMain();
-
-                string[] arrState = Transfer(() => Comm(frm).SendTransData(TransType.Download, DataType.PLUIMAGE, new[] { new Plu_image { strName = strLocal } }));
-
-                Assert.Equal("BM-apple", File.ReadAllText(Path.Combine(ftp.Root, "image", Path.GetFileName(strLocal))));
-                Assert.Equal(new[] { "Completed" }, arrState);
-            }
-            File.Delete(strLocal);
         }
     }
 }

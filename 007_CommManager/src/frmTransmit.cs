@@ -347,11 +347,11 @@ namespace CommManager
                 this.grdList.Rows[clSendInfo.nListIndex].Cells["colCount"].Value = string.Format("{0}", clSendInfo.nSendNextIndex);
             }
 
-            if (m_curTrasnType != TransType.UploadAll && m_curTrasnType != TransType.Upload)
+            if (m_curTrasnType != TransType.UploadAll && m_curTrasnType != TransType.Upload && m_curMaximum > 0)
             {
                 // Percent of m_curMaximum, rounded and capped at 100; 7 of 20 gives 35. Upload
-                // modes skip this and leave colProgress at 0, since their total bar runs as a
-                // marquee.
+                // modes, and a transfer without a count (the slide show's steps), skip this and
+                // leave colProgress at 0, since their total bar runs as a marquee.
                 int value = Convert.ToInt32(((double)clSendInfo.nSendNextIndex / (double)m_curMaximum) * 100);
                 if (value > 100)
                 {
