@@ -130,6 +130,41 @@ namespace Tests
         }
 
         [Fact]
+        public void NutritionGoesInTheLayoutOfTheCountryOfTheSettings()
+        {
+            int nPort = FreeUdpPort();
+            using (StandInScale scale = new StandInScale(nPort))
+            {
+                ShowMain().Dispose();
+                StoreScale(nPort);
+                Sql("INSERT INTO Nutrition (Code, Description, ServSize, BaseSize, Calories, TotalFat) VALUES (1, 'Milk', 250, 100, 64, 3.6)");
+                frmMain frm = ShowMain();
+                string strConfig = File.ReadAllText(AppPath.AppConfigFilePath);
+                var layouts = new[]
+                {
+                    // serving and base size; the total fat as the scale stores it (Z=05: its slot)
+                    new { Country = "UN", EU = 0, Record = "Nutrition", Sizes = "nServingSize=2500; nBaseSize=1000", Fat = "Z=05:0024." },
+                    new { Country = "US", EU = 0, Record = "Nutrition", Sizes = "nServingSize=250; nBaseSize=100", Fat = "Z=05:0004." },
+                    new { Country = "CA", EU = 0, Record = "Nutrition", Sizes = "nServingSize=250; nBaseSize=100", Fat = "Z=05:0024." },
+                    new { Country = "UK", EU = 0, Record = "Nutrition", Sizes = "nServingSize=250; nBaseSize=1000", Fat = "Z=05:0024." },
+                    new { Country = "UK", EU = 1, Record = "NutritionEU", Sizes = "nServingSize=250; nBaseSize=100", Fat = "Z=04:00000168." },
+                };
+                foreach (var layout in layouts)
+                {
+                    File.WriteAllText(AppPath.AppConfigFilePath, strConfig.Replace("COUNTRY=UN", "COUNTRY=" + layout.Country + "\nAPPLY_EU_REGULATION=" + layout.EU));
+                    int nLog = scale.Log().Length;
+                    Assert.Equal(new[] { "Completed" }, Run(frm, "NUTRITION", "Download"));
+                    string strFat = string.Join(" ", layout.Fat.Select(c => ((int)c).ToString("x2")));
+                    Assert.Contains(scale.Log().Skip(nLog), l => l.Contains(strFat));
+                    string[] arrRecv = Held(frm, "NUTRITION");
+                    Assert.Single(arrRecv);
+                    Assert.StartsWith(layout.Record + " nNo=1; strName=Milk;", arrRecv[0]);
+                    Assert.Contains(layout.Sizes, arrRecv[0]);
+                }
+            }
+        }
+
+        [Fact]
         public void ATypeTheScalesInterpreterLacksIsReportedAsNotSupported()
         {
             int nPort = FreeUdpPort(), nPortJr = FreeUdpPort();
