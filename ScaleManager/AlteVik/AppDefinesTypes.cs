@@ -214,7 +214,6 @@ namespace AlteVik.AppDefines
         _SP_SELECT_CLERK = 52,
         _SP_SELECT_CUSTOMER = 53,
         _SP_SELECT_STORE = 54,
-        _SP_SELECT_CATEGORYNAME = 55,
         _SP_SELECT_SLIDESHOW = 56,
         _SP_SELECT_MOVIE = 57,
     }

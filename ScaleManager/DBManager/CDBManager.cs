@@ -60,7 +60,6 @@ namespace DBManager
             { Tuple.Create(1007001u, 52u), "SELECT * FROM Clerk ORDER BY rowid" },
             { Tuple.Create(1007001u, 53u), "SELECT * FROM Customer ORDER BY rowid" },
             { Tuple.Create(1007001u, 54u), "SELECT * FROM Store ORDER BY rowid" },
-            { Tuple.Create(1007001u, 55u), "SELECT * FROM CategoryName ORDER BY rowid" },
             { Tuple.Create(1007001u, 56u), "SELECT * FROM SlideShow ORDER BY rowid" },
             { Tuple.Create(1007001u, 57u), "SELECT * FROM Movie ORDER BY rowid" },
         };
