@@ -402,10 +402,10 @@ namespace Cl5k
 
         public enum JobTypeDetail
         {
-            MESSAGE_BASIC = 0x1C,
+            MESSAGE_BASIC = 0,
             MESSAGE_EFFECT = 1,
             MESSAGE_STREAM = 0xCB,
-            WAIT_TIME = 0xE1,
+            WAIT_TIME = 3,
         }
 
         public enum TimeHandling
