@@ -36,6 +36,16 @@ What it holds: one memory per run (the scale's database), shared by the TCP and 
                                    PLUs held, numbered 1.. (D=dept.P=plu.n=0.), then E=1. (end)
   other W / C: acknowledged (W frames are kept raw); other R: R..:E99\\n
   a W frame whose BCC (XOR of the data) does not match is answered C..:EFE\\n and not stored
+  the other master data is kept as tables too (sale message W20F03, symbol W20F05, discount key
+  W20F09, nutrition W30F02, traceability W30F03, country W30F04, slaughter house W30F05, cutting
+  hall W30F06, Korean traceability W30F07 and its grade W20F02, use W30F08, slaughter house
+  W30F09, part W30F0A; store W32F01, customer W32F02, scroll message W32F03, clerk W32F04); an
+  upload answers each in the field order and widths its parser reads (LAYOUTS), and past the
+  last record traceability answers E82 (end without data)
+  W09F<no>,<tt>L<len>:a=..b=..      discount of table tt (01 PLU discounts) by department a= and PLU
+                                   b=; acknowledged O01; R10F<no>,<tt>\\n answers the first one
+                                   of table tt (W10F<no>,<tt>L<len4>:..), E99 when it has none;
+                                   C41F09,<dept2><plu6>\\n deletes one, C41A10\\n all
 5010 (binary frames: cmd(2) no(4) ',' len(2 LE) ':' body ':' sum CR, total len+13):
   RV...        version: WV, body class/model 5010/type/id/main/sub/data/name/nation
   WL, body 147+ (dept, plu, ...)   PLU stored as its body; GL ack with dept*1000000+plu
