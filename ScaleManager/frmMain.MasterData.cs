@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using AlteVik;
 using AlteVik.AppDefines;
-using AlteVik.DBInfo;
 using CommManager;
 using GaltaVia.Data;
 using GaltaVia.Data.Structure;

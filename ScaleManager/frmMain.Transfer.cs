@@ -15,7 +15,7 @@ using GaltaVia.Data;
 namespace CASUC
 {
     /// <summary>
-    /// The transfer menu of the main window: for each data type the Data menu lists (and PLU),
+    /// The transfer menu of the main window: for each data type the Data and Store menus list (and PLU),
     /// Download sends the rows of its table to the scales the dialog checks, Upload reads them back,
     /// Delete one deletes the table's records one by one, Delete all the whole table. What the
     /// scales send back is listed in lstRecvData.
