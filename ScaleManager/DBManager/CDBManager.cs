@@ -45,6 +45,23 @@ namespace DBManager
             { Tuple.Create(1007001u, 20u), "SELECT * FROM ScannerMap ORDER BY rowid" },
             { Tuple.Create(1007001u, 21u), "SELECT * FROM LabelCaption ORDER BY rowid" },
             { Tuple.Create(1007001u, 22u), "SELECT * FROM Nutrition ORDER BY rowid" },
+            { Tuple.Create(1007001u, 40u), "SELECT * FROM SaleMsg ORDER BY rowid" },
+            { Tuple.Create(1007001u, 41u), "SELECT * FROM Symbol ORDER BY rowid" },
+            { Tuple.Create(1007001u, 42u), "SELECT * FROM DiscountKey ORDER BY rowid" },
+            { Tuple.Create(1007001u, 43u), "SELECT * FROM Country ORDER BY rowid" },
+            { Tuple.Create(1007001u, 44u), "SELECT * FROM Traceability ORDER BY rowid" },
+            { Tuple.Create(1007001u, 45u), "SELECT * FROM SlaughterHouse ORDER BY rowid" },
+            { Tuple.Create(1007001u, 46u), "SELECT * FROM CuttingHall ORDER BY rowid" },
+            { Tuple.Create(1007001u, 47u), "SELECT * FROM KTraceability ORDER BY rowid" },
+            { Tuple.Create(1007001u, 48u), "SELECT * FROM KTraceGrade ORDER BY rowid" },
+            { Tuple.Create(1007001u, 49u), "SELECT * FROM KTracePart ORDER BY rowid" },
+            { Tuple.Create(1007001u, 50u), "SELECT * FROM KTraceUse ORDER BY rowid" },
+            { Tuple.Create(1007001u, 51u), "SELECT * FROM KTraceSlaughterHouse ORDER BY rowid" },
+            { Tuple.Create(1007001u, 52u), "SELECT * FROM Clerk ORDER BY rowid" },
+            { Tuple.Create(1007001u, 53u), "SELECT * FROM Customer ORDER BY rowid" },
+            { Tuple.Create(1007001u, 54u), "SELECT * FROM Store ORDER BY rowid" },
+            { Tuple.Create(1007001u, 56u), "SELECT * FROM SlideShow ORDER BY rowid" },
+            { Tuple.Create(1007001u, 57u), "SELECT * FROM Movie ORDER BY rowid" },
         };
 
         static readonly Dictionary<int, SqliteConnection> m_dicConnection = new Dictionary<int, SqliteConnection>();
