@@ -31,26 +31,11 @@ namespace Tests
         }
 
         /// <summary>
-        /// An entry of the transfer menu, on its top level or in its Store part.
-        /// </summary>
-        static ToolStripItem Menu(frmMain frm, string strMenu, string strItem)
-        {
-            ToolStripDropDownButton tsd = (ToolStripDropDownButton)Find<ToolStrip>(frm, "tsMain").Items["tsdTransfer"];
-            ToolStripMenuItem menu = (ToolStripMenuItem)(tsd.DropDownItems["tsmi" + strMenu] ?? ((ToolStripMenuItem)tsd.DropDownItems["tsmiStoreMenu"]).DropDownItems["tsmi" + strMenu]);
-            return menu.DropDownItems["tsmi" + strMenu + strItem];
-        }
-
-        static string[] Run(frmMain frm, string strMenu, string strItem)
-        {
-            return Transfer(() => Menu(frm, strMenu, strItem).PerformClick());
-        }
-
-        /// <summary>
         /// Uploads the type and returns the records the window lists, without the scale key.
         /// </summary>
         static string[] Held(frmMain frm, string strMenu)
         {
-            Run(frm, strMenu, "Upload");
+            RunTransfer(frm, strMenu, "Upload");
             return Received(frm).Select(l => l.Substring(l.IndexOf(' ') + 1)).ToArray();
         }
 
@@ -110,7 +95,7 @@ namespace Tests
                 foreach (var type in types)
                 {
                     int nStored = scale.Log().Count(l => l.StartsWith("stored "));
-                    Assert.Equal(new[] { "Completed" }, Run(frm, type.Menu, "Download"));
+                    Assert.Equal(new[] { "Completed" }, RunTransfer(frm, type.Menu, "Download"));
                     Assert.Equal(nStored + 2, scale.Log().Count(l => l.StartsWith("stored ")));
                     Assert.Equal(type.Records, Held(frm, type.Menu));
                     if (type.Menu == "DISCOUNTKEY")
@@ -118,9 +103,9 @@ namespace Tests
 
                     // Delete one deletes the table's records: the record no longer in the table stays.
                     Sql("DELETE FROM \"" + type.Table + "\" WHERE rowid = (SELECT MIN(rowid) FROM \"" + type.Table + "\")");
-                    Assert.Equal(new[] { "Completed" }, Run(frm, type.Menu, "DeleteOne"));
+                    Assert.Equal(new[] { "Completed" }, RunTransfer(frm, type.Menu, "DeleteOne"));
                     Assert.Equal(type.Records.Take(1), Held(frm, type.Menu));
-                    Assert.Equal(new[] { "Completed" }, Run(frm, type.Menu, "DeleteAll"));
+                    Assert.Equal(new[] { "Completed" }, RunTransfer(frm, type.Menu, "DeleteAll"));
                     Assert.Empty(Held(frm, type.Menu));
                 }
             }
@@ -150,7 +135,7 @@ namespace Tests
                 {
                     File.WriteAllText(AppPath.AppConfigFilePath, strConfig.Replace("COUNTRY=UN", "COUNTRY=" + layout.Country + "\nAPPLY_EU_REGULATION=" + layout.EU));
                     int nLog = scale.Log().Length;
-                    Assert.Equal(new[] { "Completed" }, Run(frm, "NUTRITION", "Download"));
+                    Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "NUTRITION", "Download"));
                     string strFat = string.Join(" ", layout.Fat.Select(c => ((int)c).ToString("x2")));
                     Assert.Contains(scale.Log().Skip(nLog), l => l.Contains(strFat));
                     string[] arrRecv = Held(frm, "NUTRITION");
@@ -176,10 +161,10 @@ namespace Tests
                 frmMain frm = ShowMain();
 
                 // The 5010 family has no traceability; the other scale takes it.
-                Assert.Equal(new[] { "Completed", "Not support in this model (-1007)" }, Run(frm, "TRACEABILITY", "Download"));
+                Assert.Equal(new[] { "Completed", "Not support in this model (-1007)" }, RunTransfer(frm, "TRACEABILITY", "Download"));
                 // No model deletes discount keys.
-                Assert.Equal(new[] { "Not support in this model (-1007)", "Not support in this model (-1007)" }, Run(frm, "DISCOUNTKEY", "DeleteOne"));
-                Assert.Equal(new[] { "Not support in this model (-1007)", "Not support in this model (-1007)" }, Run(frm, "DISCOUNTKEY", "DeleteAll"));
+                Assert.Equal(new[] { "Not support in this model (-1007)", "Not support in this model (-1007)" }, RunTransfer(frm, "DISCOUNTKEY", "DeleteOne"));
+                Assert.Equal(new[] { "Not support in this model (-1007)", "Not support in this model (-1007)" }, RunTransfer(frm, "DISCOUNTKEY", "DeleteAll"));
             }
         }
 
@@ -213,16 +198,16 @@ namespace Tests
                 Sql("INSERT INTO Movie (MovieName) VALUES ('promo.mp4')");
                 frmMain frm = ShowMain();
 
-                Assert.Equal(new[] { "Completed" }, Run(frm, "PLUIMAGE", "Download"));
+                Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "PLUIMAGE", "Download"));
                 Assert.True(arrived("image", new[] { "apple.bmp", "pear.bmp" }));
-                Assert.Equal(new[] { "Completed" }, Run(frm, "SLIDESHOW", "Download"));
+                Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "SLIDESHOW", "Download"));
                 Assert.True(IOLibSupport.WaitFor(() => arrived("movie", new[] { "intro.png", "offer.png" })));
-                Assert.Equal(new[] { "Completed" }, Run(frm, "MOVIE", "Download"));
+                Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "MOVIE", "Download"));
                 Assert.True(IOLibSupport.WaitFor(() => arrived("movie", new[] { "intro.png", "offer.png", "promo.mp4" })));
 
                 // Delete one deletes the table's images on the scale.
                 Sql("UPDATE PLU SET PictureFile = '' WHERE PluNo = 11");
-                Assert.Equal(new[] { "Completed" }, Run(frm, "PLUIMAGE", "DeleteOne"));
+                Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "PLUIMAGE", "DeleteOne"));
                 Assert.Equal(new[] { "apple.bmp" }, held("image"));
             }
             finally

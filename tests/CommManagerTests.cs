@@ -123,10 +123,13 @@ namespace Tests
             return arrState;
         }
 
+        /// <summary>
+        /// An entry of the transfer menu, on its top level or in its Store part.
+        /// </summary>
         internal static ToolStripItem TransferMenu(frmMain frm, string strMenu, string strItem)
         {
             ToolStripDropDownButton tsd = (ToolStripDropDownButton)Find<ToolStrip>(frm, "tsMain").Items["tsdTransfer"];
-            ToolStripMenuItem menu = (ToolStripMenuItem)tsd.DropDownItems["tsmi" + strMenu];
+            ToolStripMenuItem menu = (ToolStripMenuItem)(tsd.DropDownItems["tsmi" + strMenu] ?? ((ToolStripMenuItem)tsd.DropDownItems["tsmiStoreMenu"]).DropDownItems["tsmi" + strMenu]);
             return menu.DropDownItems["tsmi" + strMenu + strItem];
         }
 
