@@ -18,6 +18,12 @@ namespace CASUC
     public partial class frmMain
     {
         static readonly TransferItem m_itemPLUImage = Item(DataType.PLUIMAGE, SP._SP_SELECT_PLU, AppCommManager.MakePLUImageData);
+        static readonly TransferItem m_itemCategoryName = Item(DataType.CATEGORYNAME, SP._SP_SELECT_CATEGORYNAME, AppCommManager.MakeCategoryNameData);
+        /// <summary>
+        /// The category pictures (the files the category rows name in the image folder) go as PLU images do.
+        /// </summary>
+        static readonly TransferItem m_itemCategoryImage = Item(DataType.PLUIMAGE, SP._SP_SELECT_CATEGORYNAME, row =>
+            File.Exists(Path.Combine(AppPath.AppImagePath, row["ImageName"].ToString())) ? new CategoryImage { strName = Path.Combine(AppPath.AppImagePath, row["ImageName"].ToString()) } : null);
 
         /// <summary>
         /// Nutrition facts: the EU layout when EU regulation applies (AppCommManager sends NutritionEU
@@ -42,8 +48,8 @@ namespace CASUC
 
         /// <summary>
         /// The files of a CL7200: PLU images (the pictures of the PLU table in the image folder), the
-        /// slide show and movies (the files their tables name in the image folder). Only what
-        /// AppCommManager sends of them is offered.
+        /// slide show and movies (the files their tables name in the image folder), and its category
+        /// names with their pictures. Only what AppCommManager sends of them is offered.
         /// </summary>
         void InitFileTransferMenu()
         {
@@ -55,12 +61,26 @@ namespace CASUC
                 .Cast<ScrollMsg>().Where(m => !string.IsNullOrEmpty(m.strMessage)).Select(m => new SlideShow { strName = Path.Combine(AppPath.AppImagePath, m.strMessage) })));
             tsdTransfer.DropDownItems.Add(MakeFileMenu("MOVIE", "Movie", () => ReadRecords(Item(DataType.REMOTE_CONTROL, SP._SP_SELECT_MOVIE, AppCommManager.MakeMovieData))
                 .Cast<MovieFile>().Where(m => !string.IsNullOrEmpty(m.strName)).Select(m => new MovieFile { strName = Path.Combine(AppPath.AppImagePath, m.strName) })));
+
+            // The names go through the CATEGORYNAME steps (names, pictures, notify), which send no
+            // picture or notify here: the pictures go over FTP with Download pictures.
+            menu = new ToolStripMenuItem("Category Name") { Name = "tsmiCATEGORYNAME" };
+            menu.DropDownItems.Add(new ToolStripMenuItem("Download", null, (s, e) => SendCategoryName(TransType.Download, new object[] { ReadRecords(m_itemCategoryName), new IData[0] })) { Name = "tsmiCATEGORYNAMEDownload" });
+            menu.DropDownItems.Add(new ToolStripMenuItem("Upload", null, (s, e) => SendCategoryName(TransType.UploadAll, new object[] { null, new CategoryName() })) { Name = "tsmiCATEGORYNAMEUpload" });
+            menu.DropDownItems.Add(new ToolStripMenuItem("Download pictures", null, (s, e) => SendTransData(TransType.Download, m_itemCategoryImage)) { Name = "tsmiCATEGORYNAMEDownloadPictures" });
+            tsdTransfer.DropDownItems.Add(menu);
+        }
+
+        void SendCategoryName(TransType transType, object[] arrData)
+        {
+            lstRecvData.Items.Clear();
+            m_clCommManager.SendTransData(transType, DataType.CATEGORYNAME, arrData);
         }
 
         /// <summary>
-        /// Download of files that go as the slide show's (REMOTE_CONTROL, over FTP): its two steps
-        /// (AppCommManager.GetRemoteControlData) each send them, the first one and then the files
-        /// sent after it.
+        /// Download of files that go as the slide show's (REMOTE_CONTROL, over FTP): its first step
+        /// (AppCommManager.GetRemoteControlData) sends them; the files sent after it and the
+        /// notify step have none.
         /// </summary>
         ToolStripMenuItem MakeFileMenu(string strName, string strCaption, Func<IEnumerable<IData>> files)
         {
@@ -69,7 +89,7 @@ namespace CASUC
             {
                 lstRecvData.Items.Clear();
                 IData[] arrFile = files().ToArray();
-                m_clCommManager.SendTransData(TransType.Download, DataType.REMOTE_CONTROL, new object[] { arrFile, arrFile });
+                m_clCommManager.SendTransData(TransType.Download, DataType.REMOTE_CONTROL, new object[] { arrFile, new IData[0] });
             }) { Name = "tsmi" + strName + "Download" });
             return menu;
         }

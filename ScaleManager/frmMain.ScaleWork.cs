@@ -12,7 +12,7 @@ namespace CASUC
     /// <summary>
     /// The scale work of the transfer menu beside the tables: the sales reports (upload of each kind,
     /// and the PLU report followed by clearing the sales), setting the scales' clock to this
-    /// PC's, and the upload of labels, keys (CL7200: version-2 keys) and parameters, the delete of
+    /// PC's, and the upload of labels, keys and parameters, the delete of
     /// labels. Each runs through the transfer dialog on the scales it ticks; what an upload brings
     /// back is listed in lstRecvData.
     /// </summary>
@@ -57,8 +57,6 @@ namespace CASUC
 
             menu = MakeWorkMenu("KEY", "Key");
             AddWorkItem(menu, "Upload", "Upload", TransType.Upload, DataType.KEY, () => null);
-            menu = MakeWorkMenu("KEYV2", "Key (CL7200)");
-            AddWorkItem(menu, "Upload", "Upload", TransType.Upload, DataType.KEYV2, () => new KeyV2RecvData());
 
             menu = MakeWorkMenu("PARAMETER", "Parameter");
             AddWorkItem(menu, "Upload", "Upload", TransType.Upload, DataType.PARAMETER, () => m_arrParameterNo.Select(n => (IData)new Parameter_and_menu() { nNo = n }).ToArray());

@@ -58,9 +58,9 @@ category 1, page 1) and its parameters (its network addresses and print sizes, -
   upload answers each in the field order and widths its parser reads (LAYOUTS), and past the
   last record traceability answers E82 (end without data)
   W09F<no>,<tt>L<len>:a=..b=..      discount of table tt (01 PLU discounts) by department a= and PLU
-                                   b=; acknowledged O01; R10F<no>,<tt>\\n answers the first one
-                                   of table tt (W10F<no>,<tt>L<len4>:..), E99 when it has none;
-                                   C41F09,<dept2><plu6>\\n deletes one, C41A10\\n all
+                                   b=; acknowledged O01; R10F<no>,<tt>\\n (tt 01, 02, 03 in turn)
+                                   answers the tt-th discount held (W10F<no>,<tt>L<len4>:..), E99
+                                   past the last; C41F09,<dept2><plu6>\\n deletes one, C41A10\\n all
 5010 (binary frames: cmd(2) no(4) ',' len(2 LE) ':' body ':' sum CR, total len+13):
   RV...        version: WV, body class/model 5010/type/id/main/sub/data/name/nation
   WL, body 147+ (dept, plu, ...)   PLU stored as its body; GL ack with dept*1000000+plu
@@ -530,14 +530,15 @@ class AsciiScale:
         return head.encode("ascii") + data + bytes([xor_bcc(data)])
 
     def discount(self, text):                               # R10F<no:X4>,<table>
-        """The first discount (by department and PLU) of the discount table asked for: Discount.cs
-        reads one record per reply; past it (an empty table) E99."""
+        """Discount.cs reads one record per reply and asks 01, 02, 03 in turn (its discounts 000,
+        001, 002): the n-th discount held (by table, department and PLU) answers n; past the last E99."""
         table = text[9:11]
         with self.mem.lock:
-            keys = sorted(k for k in self.mem.discounts if k[0] == table)
-            if not keys:
+            keys = sorted(self.mem.discounts)
+            index = int(table, 16) - 1
+            if not 0 <= index < len(keys):
                 return (text + ":E99\n").encode("latin-1")
-            data = self.mem.discounts[keys[0]]
+            data = self.mem.discounts[keys[index]]
         head = "W10F%s,%sL%04X:" % (text[4:8], table, len(data))   # Discount.cs reads four digits
         return head.encode("ascii") + data + bytes([xor_bcc(data)])
 

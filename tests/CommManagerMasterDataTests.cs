@@ -51,9 +51,9 @@ namespace Tests
                 {
                     new { Menu = "NUTRITION", Table = "Nutrition", Rows = "(Code, Description, ServSizeText, ServPer, NutriUnit, ServSize, BaseSize, Calories, TotalFat, Salt) VALUES (1, 'Milk', '250 ml', '4', 1, 250, 100, 64, 3.6, 0.1), (2, 'Bread', '50 g', '10', 0, 50, 100, 265, 3.2, 1.2)",
                         Records = new[] { "Nutrition nNo=1; strName=Milk; strServingSize=250 ml; strServingPer=4; nType=0; nServingUnit=1; nServingSize=2500; nBaseSize=1000", "Nutrition nNo=2; strName=Bread; strServingSize=50 g; strServingPer=10; nType=0; nServingUnit=0; nServingSize=500; nBaseSize=1000" } },
-                    // the scale answers a discount upload with the first discount of its table
                     new { Menu = "DISCOUNT", Table = "Discount", Rows = "(PluType, DeptNo, PluNo, DCType, Target1, Value1, Target2, Value2, BeginDate, BeginTime, EndDate, EndTime, Monday, FSP) VALUES (1, 1, 11, 1, '2', '50', '0', '0', '2024-01-01', '08:00:00', '2024-12-31', '20:00:00', 1, 0), (1, 1, 12, 1, '3', '20', '0', '0', '2024-01-01', '08:00:00', '2024-12-31', '20:00:00', 0, 0)",
-                        Records = new[] { "Discount blFSP=False; nPriority=0; nNo=1; strName=; nDeptNo=1; nPluNo=11; nDiscountType=1; nPluType=0; nTarget1=2; nTarget2=0; nValue1=50; nValue2=0" } },
+                        Records = new[] { "Discount blFSP=False; nPriority=0; nNo=1; strName=; nDeptNo=1; nPluNo=11; nDiscountType=1; nPluType=0; nTarget1=2; nTarget2=0; nValue1=50; nValue2=0",
+                                          "Discount blFSP=False; nPriority=0; nNo=1; strName=; nDeptNo=1; nPluNo=12; nDiscountType=1; nPluType=0; nTarget1=3; nTarget2=0; nValue1=20; nValue2=0" } },
                     new { Menu = "DISCOUNTKEY", Table = "DiscountKey", Rows = "(Code, DiscountRate) VALUES (1, 10), (2, 25)",
                         Records = new[] { "DiscountKey nNo=1; nDiscountRate=10", "DiscountKey nNo=2; nDiscountRate=25" } },
                     new { Menu = "SALEMESSAGE", Table = "SaleMsg", Rows = "(Code, Message) VALUES (1, 'Fresh'), (2, 'Sale')",
@@ -169,12 +169,47 @@ namespace Tests
         }
 
         [Fact]
+        public void CategoryNamesGoDownToA7200AndComeBack()
+        {
+            int nPort = FreeUdpPort();
+            using (StandInScale scale = new StandInScale(nPort, 0, "7200"))
+            {
+                ShowMain().Dispose();
+                StoreScale(nPort, "CL7200");
+                Sql("INSERT INTO CategoryName (Code, UseCategory, Name, ImageName) VALUES (1, 1, 'Fruit', 'fruit.bmp'), (2, 0, 'Meat', 'meat.bmp')");
+                frmMain frm = ShowMain();
+
+                Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "CATEGORYNAME", "Download"));
+                Assert.True(scale.Logged("stored W32F08 record 2"));
+                Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "CATEGORYNAME", "Upload"));
+                Assert.Equal(new[] { "CategoryName nNo=1; strCategoryName=Fruit; blCategoryKey=True; strCategoryImage=fruit.bmp",
+                                     "CategoryName nNo=2; strCategoryName=Meat; blCategoryKey=False; strCategoryImage=meat.bmp" },
+                    Received(frm).Select(l => l.Trim()));
+            }
+        }
+
+        [Fact]
+        public void DownloadOfAnEmptyTableHasNoDataToSend()
+        {
+            int nPort = FreeUdpPort();
+            using (StandInScale scale = new StandInScale(nPort))
+            {
+                ShowMain().Dispose();
+                StoreScale(nPort);
+                frmMain frm = ShowMain();
+
+                Assert.Equal(new[] { "No data to Send" }, RunTransfer(frm, "CUTTINGHALL", "Download"));
+                Assert.DoesNotContain(scale.Log(), l => l.Contains(" > "));
+            }
+        }
+
+        [Fact]
         public void A7200sFilesGoToItsFtpServer()
         {
             Directory.CreateDirectory(AppPath.AppImagePath);
             Random random = new Random();
             Dictionary<string, byte[]> dicFile = new Dictionary<string, byte[]>();
-            foreach (string strName in new[] { "apple.bmp", "pear.bmp", "intro.png", "offer.png", "promo.mp4" })
+            foreach (string strName in new[] { "apple.bmp", "pear.bmp", "intro.png", "offer.png", "promo.mp4", "fruit.bmp" })
             {
                 dicFile[strName] = new byte[3000 + random.Next(30000)];
                 random.NextBytes(dicFile[strName]);
@@ -184,22 +219,28 @@ namespace Tests
             using (ScaleFtpServer ftp = new ScaleFtpServer("<FTP_USER>", "<FTP_PASSWORD>"))
             try
             {
-                Directory.CreateDirectory(Path.Combine(ftp.Root, "movie"));
                 Func<string, string[]> held = strFolder => Directory.GetFiles(Path.Combine(ftp.Root, strFolder)).Select(Path.GetFileName).OrderBy(n => n).ToArray();
-                // The slide show's steps send its files more than once: the last copies may still
-                // be on the way when the dialog shows Completed.
+                // Each file arrived once, whole.
                 Func<string, string[], bool> arrived = (strFolder, arrName) => held(strFolder).SequenceEqual(arrName)
-                    && arrName.All(n => File.ReadAllBytes(Path.Combine(ftp.Root, strFolder, n)).SequenceEqual(dicFile[n]));
+                    && arrName.All(n => File.ReadAllBytes(Path.Combine(ftp.Root, strFolder, n)).SequenceEqual(dicFile[n]))
+                    && arrName.All(n => ftp.Stored().Count(f => f.EndsWith("/" + strFolder + "/" + n)) == 1);
                 ShowMain().Dispose();
                 Sql("INSERT INTO Scale (CommType, IPAddress, TCPPort, ScaleName, Model, ModelType, Ver1, Ver2, Country, Category, Timeout, Retry) VALUES (1, '127.0.0.1', @p0, 'S7200', 'CL7200', 1, '3.01.1', '1.8', 3, 0, 3000, 3)", ftp.Port);
-                // a PLU without a picture in the image folder has no image to send
+                // a PLU or category without a picture in the image folder has no image to send
                 Sql("INSERT INTO PLU (DeptNo, PluNo, Name1, PictureFile) VALUES (1, 11, 'Apple', 'apple.bmp'), (1, 12, 'Pear', 'pear.bmp'), (1, 13, 'Plum', 'plum.bmp')");
+                Sql("INSERT INTO CategoryName (Code, UseCategory, Name, ImageName) VALUES (1, 1, 'Fruit', 'fruit.bmp'), (2, 1, 'Meat', 'meat.bmp')");
                 Sql("INSERT INTO SlideShow (Code, File, DateSecond) VALUES (1, 'intro.png', 10), (2, 'offer.png', 20)");
                 Sql("INSERT INTO Movie (MovieName) VALUES ('promo.mp4')");
                 frmMain frm = ShowMain();
 
                 Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "PLUIMAGE", "Download"));
                 Assert.True(arrived("image", new[] { "apple.bmp", "pear.bmp" }));
+                Directory.CreateDirectory(Path.Combine(ftp.Root, "category_image"));
+                Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "CATEGORYNAME", "DownloadPictures"));
+                Assert.True(arrived("category_image", new[] { "fruit.bmp" }));
+                // The server refuses the files while it has no movie folder.
+                Assert.Equal(new[] { "Communication Error (0)" }, RunTransfer(frm, "SLIDESHOW", "Download"));
+                Directory.CreateDirectory(Path.Combine(ftp.Root, "movie"));
                 Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "SLIDESHOW", "Download"));
                 Assert.True(IOLibSupport.WaitFor(() => arrived("movie", new[] { "intro.png", "offer.png" })));
                 Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "MOVIE", "Download"));

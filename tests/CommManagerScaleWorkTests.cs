@@ -131,9 +131,6 @@ namespace Tests
 
                 Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "KEY", "Upload"));
                 Assert.Single(Lines(frm, "KeyPLUPage", "nCategory=1", "nPage=1", "arrPlu=1:11,2:12"));
-
-                // The version-2 upload has no request for its steps: no table, file or screen builds one.
-                Assert.Equal(new[] { "No data to Send" }, RunTransfer(frm, "KEYV2", "Upload"));
             }
         }
 

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -66,16 +68,25 @@ namespace Tests
         public readonly string Root = Path.Combine(Path.GetTempPath(), "scale-ftp-" + Guid.NewGuid().ToString("N"));
         public readonly int Port = IOLibSupport.FreePort();
         readonly Process m_ftpd;
+        readonly List<string> m_lstLog = new List<string>();
 
         public ScaleFtpServer(string strUser = "scale", string strPassword = "secret")
         {
             Directory.CreateDirectory(Path.Combine(Root, "image"));
             m_ftpd = Process.Start(new ProcessStartInfo("/usr/bin/python3",
                 $"-m pyftpdlib -i 127.0.0.1 -p {Port} -w -d {Root} -u \"{strUser}\" -P \"{strPassword}\"") { UseShellExecute = false, RedirectStandardError = true });
-            m_ftpd.ErrorDataReceived += (s, e) => { };
+            m_ftpd.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (m_lstLog) m_lstLog.Add(e.Data); };
             m_ftpd.BeginErrorReadLine();
             if (!IOLibSupport.WaitFor(() => { try { new TcpClient("127.0.0.1", Port).Close(); return true; } catch (SocketException) { return false; } }))
                 throw new InvalidOperationException("pyftpdlib did not start");
+        }
+
+        /// <summary>
+        /// The files stored completely, each time one was (pyftpdlib's log).
+        /// </summary>
+        public string[] Stored()
+        {
+            lock (m_lstLog) return m_lstLog.Where(l => l.Contains(" STOR ") && l.Contains("completed=1")).Select(l => l.Split(new[] { " STOR " }, StringSplitOptions.None)[1].Split(' ')[0]).ToArray();
         }
 
         public void Dispose()

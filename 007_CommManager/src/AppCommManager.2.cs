@@ -170,7 +170,8 @@ namespace CommManager
                     break;
             }
 
-            return lstSendData.ToArray();
+            // A builder gives null past the end of its data (an empty table): no record, nothing to send.
+            return lstSendData.FindAll(d => d != null).ToArray();
         }
 
         /// <summary>
@@ -670,10 +671,10 @@ namespace CommManager
                                 // so the scale stays in its last shown state.
                                 if (objData != null && objData.Length == 2 && objData[1] != null)
                                 {
-                                    SendDataAfterSendImageFileThroughFTP(clRecvFrom);
-
                                     m_wndStatus.SetProgress(strScaleKey, (int)nNextSendStep + 1);
                                     SetStateInformation(strScaleKey, SendState.Working, string.Format("{0} {1}", m_mapStoreMenuList[StoreSubMenuCode.StoreLogo], AppFunctions.GetCaption(AppCaptionCategory.Message, "SEND_PROCESSING", "Processing...")));
+                                    // The next step may end the scale before this returns: its state comes last.
+                                    SendDataAfterSendImageFileThroughFTP(clRecvFrom);
                                 }                                
                                 break;
 
@@ -743,10 +744,10 @@ namespace CommManager
                                 // nothing and does not complete.
                                 if (objData != null && objData.Length == 2 && objData[1] != null)
                                 {
-                                    SendDataAfterSendImageFileThroughFTP(clRecvFrom);
-
                                     m_wndStatus.SetProgress(strScaleKey, (int)nNextSendStep + 1);
                                     SetStateInformation(strScaleKey, SendState.Working, string.Format("{0} {1}", m_mapStoreMenuList[StoreSubMenuCode.StoreLogo], AppFunctions.GetCaption(AppCaptionCategory.Message, "SEND_PROCESSING", "Processing...")));
+                                    // The next step may end the scale before this returns: its state comes last.
+                                    SendDataAfterSendImageFileThroughFTP(clRecvFrom);
                                 }
                                 break;
 

@@ -43,6 +43,10 @@ namespace CommManager
                         nStatus = TransStatus.Processing;
                     }
                     break;
+                case (int)Zaldetor.ProtocolState.PROTOCOL_SYNC_STATE_WAIT_RESPONSE:
+                    // A multi-record send acknowledges each record before the last one: wait for it.
+                    nStatus = TransStatus.Processing;
+                    break;
                 case CResult.S_SUCCESS:
                     switch (nWorkType)
                     {

@@ -216,5 +216,6 @@ namespace AlteVik.AppDefines
         _SP_SELECT_STORE = 54,
         _SP_SELECT_SLIDESHOW = 56,
         _SP_SELECT_MOVIE = 57,
+        _SP_SELECT_CATEGORYNAME = 58,
     }
 }

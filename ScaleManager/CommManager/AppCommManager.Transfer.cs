@@ -23,7 +23,7 @@ namespace CommManager
     {
         /// <summary>
         /// Link states of a scale: a link connected while opening starts its transfer; a link that
-        /// cannot be made, or a scale that stops answering, fails the scale.
+        /// cannot be made, a scale that stops answering, or a file its FTP server refuses, fails the scale.
         /// </summary>
         private int OnStateRecvFromClient(RecvFrom clRecvFrom, IData iRecvData)
         {
@@ -44,6 +44,7 @@ namespace CommManager
                     if (obSend.Step == TransStep.OpenScale)
                         ProcStartSendDataToScale(strKey);
                     break;
+                case STATE.FAIL:
                 case STATE.SCALE_ERR_RETRYOVER:
                 case STATE.LIB_ERR_SOCKET_CANT_OPEN:
                 case STATE.SOCK_ERR_TIMEOUT:

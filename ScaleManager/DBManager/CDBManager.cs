@@ -62,6 +62,7 @@ namespace DBManager
             { Tuple.Create(1007001u, 54u), "SELECT * FROM Store ORDER BY rowid" },
             { Tuple.Create(1007001u, 56u), "SELECT * FROM SlideShow ORDER BY rowid" },
             { Tuple.Create(1007001u, 57u), "SELECT * FROM Movie ORDER BY rowid" },
+            { Tuple.Create(1007001u, 58u), "SELECT * FROM CategoryName ORDER BY rowid" },
         };
 
         static readonly Dictionary<int, SqliteConnection> m_dicConnection = new Dictionary<int, SqliteConnection>();

@@ -569,7 +569,7 @@ namespace Cl5k
 
     internal enum KEYV2_CN_PACKET_DATA
     {
-        LEN_START = 9,
+        LEN_START = 11,
         LEN_SIZE = 4,
     }
 
