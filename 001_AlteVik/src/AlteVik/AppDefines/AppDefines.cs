@@ -40,6 +40,7 @@ namespace AlteVik.AppDefines
             add
             {
                 dgvCellPaintingEvent = value;
+                base.CellPainting -= new DataGridViewCellPaintingEventHandler(dgvDataView_CellPaintingEvent);
                 base.CellPainting += new DataGridViewCellPaintingEventHandler(dgvDataView_CellPaintingEvent);
             }
             remove
@@ -55,6 +56,7 @@ namespace AlteVik.AppDefines
             add
             {
                 dgvEditingControlShowing = value;
+                base.EditingControlShowing -= new DataGridViewEditingControlShowingEventHandler(dgvDataView_EditingControlShowing);
                 base.EditingControlShowing += new DataGridViewEditingControlShowingEventHandler(dgvDataView_EditingControlShowing);
             }
             remove
@@ -171,7 +173,7 @@ namespace AlteVik.AppDefines
                 }
                 // Ctrl+C on the selection column or a row header copies whole ticked rows; on any
                 // data column it copies one cell.
-                if (CurrentCell.RowIndex >= 0 && CurrentCell.ColumnIndex > 0)
+                if (CurrentCell != null && CurrentCell.RowIndex >= 0 && CurrentCell.ColumnIndex > 0)
                 {
                     CopyCurrentCellData();
                 }
@@ -187,11 +189,11 @@ namespace AlteVik.AppDefines
             {
                 // Paste uses the same split as copy: column 0 pastes whole rows, and other columns
                 // paste one cell.
-                if (CurrentCell.ColumnIndex > 0)
+                if (CurrentCell != null && CurrentCell.ColumnIndex > 0)
                 {
                     PasteCurrentCellData();
                 }
-                else
+                else if (CurrentCell != null)
                 {
                     PasteDataToDataGridView();
                 }
@@ -282,7 +284,7 @@ namespace AlteVik.AppDefines
                     // has filled lstPrimarKey.
                     if (Rows.Count > nSelectedRowStartIndex &&
                         (Rows[nSelectedRowStartIndex].Cells.Count - 1 >= j + 1) && 
-                        (lstPrimarKey != null && !lstPrimarKey.Contains(((DataRowView)Rows[nSelectedRowStartIndex].DataBoundItem).Row.Table.Columns[j].ColumnName)))
+                        (lstPrimarKey != null && Rows[nSelectedRowStartIndex].DataBoundItem != null && !lstPrimarKey.Contains(((DataRowView)Rows[nSelectedRowStartIndex].DataBoundItem).Row.Table.Columns[j].ColumnName)))
                     {
                         Rows[nSelectedRowStartIndex].Cells[j + 1].Value = strSelectedRowCell[j].Contains("¤") == false ? strSelectedRowCell[j] : strSelectedRowCell[j].Replace("¤", "\r\n");
                     }
