@@ -1989,6 +1989,10 @@ namespace Zaldetor.ZaldetorIOLib
 
         private Dictionary<string, string> OnDtNutriDataFromCommManager(int deptNo, int pluNo)
         {
+            if (m_dgtDtNutriRecvFromDB == null)
+            {
+                return new Dictionary<string, string>();
+            }
             return m_dgtDtNutriRecvFromDB(deptNo, pluNo);
         }
 
