@@ -557,13 +557,16 @@ namespace ScaleConfig
                     stScaleInfo.id = Convert.ToInt32(drdView.Cells[(int)GridColScaleConfig.ID].Value);
                 }
 
-                nRet = SaveScaleInfoToDB(stScaleInfo);
-                if (nRet)
+                if (SaveScaleInfoToDB(stScaleInfo))
                 {
                     // The copy kept in ScaleManager's list gets the code mapped by
                     // SetScaleVersion. The database call above received the grid text.
                     stScaleInfo.strVersion = SetScaleVersion(stScaleInfo);
                     ScaleManager.AddScaleToList(stScaleInfo);
+                }
+                else
+                {
+                    nRet = false;
                 }
             }
 
@@ -728,9 +731,14 @@ namespace ScaleConfig
                     }
                     m_ScaleDB.CloseDB(m_nDBID);
                 }
+                else
+                {
+                    bRes = false;
+                }
             }
             catch (Exception ex)
             {
+                bRes = false;
                 MessageBox.Show(ex.Message);
             }
             return bRes;
@@ -832,7 +840,7 @@ namespace ScaleConfig
         {
             if (blEnable)
             {
-                btnScanScale.Enabled = true;
+                btnScanScale.Enabled = ScaleManager.ScaleNetworkType != ScaleNetworkType.Serial;
                 btnConnectTest.Enabled = true;
             }
             else
