@@ -773,7 +773,8 @@ namespace Cl5k
                     nAddress++;
                     if (nState == 0)
                     {
-                        if (btRecvBuffer[nAddress + 1] != 0x2C &&
+                        if (isWriteChar == false &&
+                            btRecvBuffer[nAddress + 1] != 0x2C &&
                             (btRecvBuffer[nAddress] == 0x41 ||
                              btRecvBuffer[nAddress] == 0x46))
                         {
