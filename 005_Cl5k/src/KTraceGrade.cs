@@ -674,6 +674,10 @@ namespace Cl5k
 
                             nRes += 1;
                         }
+                        else if (btRecvBuffer[nPos] == 0x47 && btRecvBuffer[nPos + 1] == 0x3D) //'G='
+                        {
+                            nRes += 1;
+                        }
                     }
 
                     // The order field is accepted only in the exact form "G=xx.", checked by the
