@@ -82,7 +82,7 @@ namespace Cl5k
                             if( scaleConnect.GetKind() == CONNECT_KIND.ETHERNET || scaleConnect.GetKind() == CONNECT_KIND.SERIAL)
                             {
                                 nTotalSendCount = device.SendStep;
-                                if(device.TotalSendCount == 0)
+                                if(device.TotalSendCount == 0 && keyData != null)
                                 {
                                     device.TotalSendCount = keyData.Length / SCALE_ALPHABET_SEND_KEY_COUNT;
                                 }
@@ -1485,7 +1485,7 @@ namespace Cl5k
                 nDataPosition = Array.IndexOf<byte>(btBuffer, 0x3A) + 1;   /* 0x3A - ':' */
                 nLengthPosition = Array.IndexOf<byte>(btBuffer, 0x4C) + 1; /* 0x4C - 'L' */
 
-                if (nExpectedSize == 0 && nCurrentSize >= nDataPosition && nLengthPosition <= btBuffer.Length - 4)
+                if (nExpectedSize == 0 && nDataPosition > 0 && nCurrentSize >= nDataPosition && nLengthPosition <= btBuffer.Length - 4)
                 {
                     byte[] btLength = new byte[4];
                     Buffer.BlockCopy(btBuffer, nLengthPosition, btLength, 0, 4);
@@ -1644,6 +1644,11 @@ namespace Cl5k
                     case KEY.SELF_METRIC_TYPE.CODE_6x7_0:
                         nPluCategory = 9;
                         nPluPage = 6;
+                        break;
+
+                    default:
+                        nPluCategory = GetKeyMax(nKeyType, nMetricType);
+                        nPluPage = 1;
                         break;
                 }
 
