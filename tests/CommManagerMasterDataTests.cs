@@ -143,6 +143,13 @@ namespace Tests
                     Assert.StartsWith(layout.Record + " nNo=1; strName=Milk;", arrRecv[0]);
                     Assert.Contains(layout.Sizes, arrRecv[0]);
                 }
+
+                // Below main version 1.31 the values go without the serving fields.
+                File.WriteAllText(AppPath.AppConfigFilePath, strConfig);
+                Sql("UPDATE Scale SET Ver1 = '1.30.1'");
+                frm.Dispose();
+                frm = ShowMain();
+                Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "NUTRITION", "Download"));
             }
         }
 

@@ -242,7 +242,7 @@ namespace Cl5k
             }
             else
             {
-                elemPacket = Language.GetBufferAsCodePage(String.Format("Z=00:{0:X4}.Z=01:{1:X4}.Z=02:{2:X4}.Z=03:{3:X4}.Z=04:{4:X4}.Z=05:{5:X4}.Z=06:{6:X4}.Z=07:{7:X4}.Z=08:{8:X4}.Z=09:{9:X4}.Z=0A:{10:X4}.Z=0B:{11:X4}.Z=0C:{12:X4}.Z=0D:{13:X4}.Z=0E:{14:X4}.Z=0F:{15:X4}.Z=10:{16:X4}.Z=11:{17:X4}.Z=12:{18:X4}.Z=13:{19:X4}.Z=14{20:X4}."
+                elemPacket = Language.GetBufferAsCodePage(String.Format("Z=00:{0:X4}.Z=01:{1:X4}.Z=02:{2:X4}.Z=03:{3:X4}.Z=04:{4:X4}.Z=05:{5:X4}.Z=06:{6:X4}.Z=07:{7:X4}.Z=08:{8:X4}.Z=09:{9:X4}.Z=0A:{10:X4}.Z=0B:{11:X4}.Z=0C:{12:X4}.Z=0D:{13:X4}.Z=0E:{14:X4}.Z=0F:{15:X4}.Z=10:{16:X4}.Z=11:{17:X4}.Z=12:{18:X4}.Z=13:{19:X4}."
                         , sNutri.arrValue[0], sNutri.arrValue[1], sNutri.arrValue[2], sNutri.arrValue[3], sNutri.arrValue[4], sNutri.arrValue[5], sNutri.arrValue[6], sNutri.arrValue[7], sNutri.arrValue[8], sNutri.arrValue[9]
                         , sNutri.arrValue[10], sNutri.arrValue[11], sNutri.arrValue[12], sNutri.arrValue[13], sNutri.arrValue[14], sNutri.arrValue[15], sNutri.arrValue[16], sNutri.arrValue[17], sNutri.arrValue[18], sNutri.arrValue[19]), nLanguage);
 
