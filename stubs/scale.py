@@ -277,6 +277,8 @@ def split_plu_fields(data):
         ftype = data[i + 5:i + 7].decode()
         colon = data.index(b":", i + 8)
         n = int(data[i + 8:colon], 16)
+        if colon + 1 + n > len(data):
+            raise ValueError("PLU field at %d is shorter than its length" % i)
         fields.append((fid, ftype, data[colon + 1:colon + 1 + n]))
         i = colon + 1 + n
     return fields

@@ -165,7 +165,8 @@ namespace Tests
                 ShowMain().Dispose();
                 StoreScale(nPort1);
                 StoreScale(nPort2);
-                Sql("INSERT INTO PLU (DeptNo, PluNo, ItemCode, PluType, UnitPrice, Name1, GroupNo, TaxNo) VALUES (1, 11, 1011, 1, 2.5, 'Apple', 2, 1), (2, 12, 1012, 1, 3.75, 'Pear', 3, 2)");
+                // Apple's barcode field stands just before its empty direct ingredient.
+                Sql("INSERT INTO PLU (DeptNo, PluNo, ItemCode, PluType, UnitPrice, Name1, GroupNo, TaxNo, ExeBarcode) VALUES (1, 11, 1011, 1, 2.5, 'Apple', 2, 1, '2000000000001'), (2, 12, 1012, 1, 3.75, 'Pear', 3, 2, NULL)");
                 frmMain frm = ShowMain();
 
                 Assert.Equal(new[] { "Completed 2/2 100", "Completed 2/2 100" }, RunTransfer(frm, "PLU", "Download", "colState", "colCount", "colProgress"));

@@ -2012,6 +2012,8 @@ namespace Cl5k
 						}
 						else
 						{
+							w_index = 0;
+
 							//Field Id
 							strTemp = string.Format("F={0:X2}.53,{1:X1}:", SubVal, w_index);
 							btTemp = Language.GetBufferAsCodePage(strTemp, nLanguage);

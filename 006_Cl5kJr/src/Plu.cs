@@ -2645,7 +2645,6 @@ namespace Cl5kJr
                             nResult = Define.CL_ERR_SEND_AGAIN;
                         }                        
                     }
-                    nCommState = Define.CL_ERR_NONE;                    
                 }
                 else
                 {
