@@ -19,14 +19,14 @@ namespace Cl5k
                 return nStartPosition;
             }
 
-            // Searches the whole array, not only the first nLength bytes. 0 means no '?' or no '.'
+            // Searches only the first nLength bytes. 0 means no '?' or no '.'
             // after it. For "?x.ab:c" the '.' is at 2, so the result is 3.
-            int nFindPosition = Array.IndexOf(btRecvData, (byte)'?');
+            int nFindPosition = Array.IndexOf(btRecvData, (byte)'?', 0, nLength);
 
             if(nFindPosition > -1)
             {
                 // Searching from the '?' itself is harmless because '?' never matches '.'.
-                nFindPosition = Array.IndexOf(btRecvData, (byte)'.', nFindPosition);
+                nFindPosition = Array.IndexOf(btRecvData, (byte)'.', nFindPosition, nLength - nFindPosition);
 
                 if (nFindPosition > -1)
                 {
@@ -49,11 +49,11 @@ namespace Cl5k
             // Stays 0 when no '?'/'.' marker exists, so the ':' search then starts at the array's
             // beginning.
             int nTempPosition = 0;
-            int nFindPosition = Array.IndexOf(btRecvData, (byte)'?');
+            int nFindPosition = Array.IndexOf(btRecvData, (byte)'?', 0, nLength);
 
             if (nFindPosition > -1)
             {
-                nFindPosition = Array.IndexOf(btRecvData, (byte)'.', nFindPosition);
+                nFindPosition = Array.IndexOf(btRecvData, (byte)'.', nFindPosition, nLength - nFindPosition);
 
                 if (nFindPosition > -1)
                 {
@@ -69,7 +69,7 @@ namespace Cl5k
             }
 
             // For "?x.ab:c" the ':' is at 5, giving data position 6.
-            nFindPosition = Array.IndexOf(btRecvData, (byte)':', nTempPosition);
+            nFindPosition = Array.IndexOf(btRecvData, (byte)':', nTempPosition, nLength - nTempPosition);
 
             if (nFindPosition > -1)
             {
