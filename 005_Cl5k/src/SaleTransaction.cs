@@ -330,11 +330,11 @@ namespace Cl5k
                     str = Encoding.Default.GetString(buffer3);
                     clRtnData.TailNumber = str.ConvertHexStringTo<int>(0);
                     num += 4;
-                    // The N field is optional in this version. When the two bytes two past the
+                    // The N field is optional in this version. When the two bytes one past the
                     // current index are 'N' and '=', parsing of the binary record waits until
                     // DataNumber has been read. Otherwise the record starts right after the tail
                     // number, as it does in the other versions.
-                    if (((num + 3) < bArrRecvBuffer.Length) && (bArrRecvBuffer[num + 2].CompareTo((byte) 0x4e) == 0) && (bArrRecvBuffer[num + 3].CompareTo((byte) 0x3d) == 0))
+                    if (((num + 2) < bArrRecvBuffer.Length) && (bArrRecvBuffer[num + 1].CompareTo((byte) 0x4e) == 0) && (bArrRecvBuffer[num + 2].CompareTo((byte) 0x3d) == 0))
                     {
                         num2 = 0;
                     }
