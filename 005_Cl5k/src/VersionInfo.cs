@@ -998,6 +998,9 @@ namespace Cl5k
                                 default: nState = 1; break;
                             }
                             break;
+                        case 1:
+                            if (ch == '.') nState = 0;
+                            break;
                         case 10:
                             if (ch == '.') nState = 0;
                             else if (ch == '=') dataResult.nRemainType = 0;
@@ -1122,7 +1125,8 @@ namespace Cl5k
 
             if ((nWorkType >= 2000) && (nWorkType <= 2002))
             {
-                if ((btCurRecvBuffer[0] != (byte)('W') && (btCurRecvBuffer[0] != (byte)('R'))))
+                if ((btCurRecvBuffer[0] != (byte)('W')) && (btCurRecvBuffer[0] != (byte)('R'))
+                    && (btCurRecvBuffer[0] != (byte)('P')) && (btCurRecvBuffer[0] != (byte)('N')))
                 {
                     Array.Clear(btCurRecvBuffer, 0, btCurRecvBuffer.Length);
                     if (scaleConnect.GetKind() == (int)ConnType.LAN_TCP_CLIENT)
