@@ -199,7 +199,7 @@ namespace Zaldetor.Interpreter
                 case INTERKIND.EXTENDINSERT:
                     {
                         // Only command 0 is handed on, and then only for work code 0x70.
-                        if (nCmd == 0)
+                        if (nCmd == 0 && bArrData != null)
                         {
                             switch (nWorkCode)
                             {
