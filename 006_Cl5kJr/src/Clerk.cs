@@ -440,9 +440,11 @@ namespace Cl5kJr
             nResult = CheckRecvPacket(btNowBuffer, nNowSize, ref scaleConnect);
             if (nResult != (int)K200K3xx.ERROR.NONE)
             {
-                // This line casts the connection to Port whatever the line kind.
+                // This line reads the current receive size for the connection's line kind.
                 string str = string.Format("packet count:{0}",
-                                           ((ScaleDevice)(Port)scaleConnect).m_nRecvCurSize);
+                                           scaleConnect.GetKind() == (int)K200K3xx.Line.ETHERNET
+                                           ? ((ScaleDevice)(Client)scaleConnect).m_nRecvCurSize
+                                           : ((ScaleDevice)(Port)scaleConnect).m_nRecvCurSize);
                 return clerk;
             }
 
@@ -590,9 +592,8 @@ namespace Cl5kJr
                         Array.Copy(btBuffer, nOffset, btAscii, 0, nSizeToCopy);
                         clerk.strName = GaltaVia.Language.GetUnicodStringOfBuffer(btAscii, nLanguage).Trim('\0');
 
-                        // Number 0 marks the end of the list and 0xFFFF an invalid entry. The line
-                        // after this block sets ENDOFRCV in every case, so these two states do not
-                        // remain.
+                        // Number 0 marks the end of the list and 0xFFFF an invalid entry. These two
+                        // states replace ENDOFRCV.
                         if (clerk.nNo == 0)
                         {
                             nCommState = -(int)K200K3xx.CommState.ACK_50;
@@ -602,8 +603,6 @@ namespace Cl5kJr
                             nCommState = -(int)K200K3xx.CommState.DATA_TYPE;
                         }
                     }
-
-                    nCommState = (int)K200K3xx.CommState.ENDOFRCV;
                 }
                 else
                 {
@@ -649,7 +648,9 @@ namespace Cl5kJr
             if (nResult != (int)K200K3xx.ERROR.NONE)
             {
                 string str = string.Format("packet count:{0}",
-                                           ((ScaleDevice)(Port)scaleConnect).m_nRecvCurSize);
+                                           scaleConnect.GetKind() == (int)K200K3xx.Line.ETHERNET
+                                           ? ((ScaleDevice)(Client)scaleConnect).m_nRecvCurSize
+                                           : ((ScaleDevice)(Port)scaleConnect).m_nRecvCurSize);
                 return clerk;
             }
 
@@ -883,14 +884,14 @@ namespace Cl5kJr
                         && btBuffer[1] == (byte)K200K3xx.COMMAND_ACTION.CL)
                     {
                         // A WRITE/CL upload reply is capped at 36 bytes. A shorter length field
-                        // makes the packet count as complete with whatever has arrived so far.
+                        // expects the data length plus the header and trailing bytes.
                         if (nSize > 36)
                         {
                             nExpectSize = 36;
                         }
                         else
                         {
-                            nExpectSize = nCurSize;
+                            nExpectSize = nSize + K200K3xx.OFFSET_DATA + nSizeOfPacket;
                         }
                     }
                     else
