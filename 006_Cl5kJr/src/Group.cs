@@ -597,7 +597,10 @@ namespace Cl5kJr
 						}						
 					}
 
-					nCommState = (int)MG5201_Packet_CommandNo.E101_READ_CONFIRM_WEIGHT;	// 읽기가 완료되고 확인응답을 받아야 함
+					if (nCommState == (int)MG5201_Packet_Ack.GROUP_UPLOAD)
+					{
+						nCommState = (int)MG5201_Packet_CommandNo.E101_READ_CONFIRM_WEIGHT;	// 읽기가 완료되고 확인응답을 받아야 함
+					}
 				}
 				else
 				{
@@ -869,7 +872,7 @@ namespace Cl5kJr
 					}
 					else
 					{
-						nRecvExpectSizeABS = nRecvCurSizeABS;
+						nRecvExpectSizeABS = ushDataLength + 10 + nOffsetAdd;
 					}
 				}
 				else
