@@ -766,8 +766,7 @@ namespace Cl5kJr
                         resultData.strName = GaltaVia.Language.GetUnicodStringOfBuffer(tempBuffer, nLanguage, -1).Trim('\0');
 
 
-                        // nNo 0 marks an empty slot and 0xFFFF marks another terminal case. Line
-                        // 697 overwrites both states with 1 before they leave the method.
+                        // nNo 0 marks an empty slot and 0xFFFF marks another terminal case.
                         if (resultData.nNo == 0)
                         {
                             nCommState = -99;
@@ -777,7 +776,6 @@ namespace Cl5kJr
                             nCommState = -95;
                         }
                     }
-                    nCommState = 1;
                 }
                 else // CheckSum error.
                 {
@@ -1063,14 +1061,12 @@ namespace Cl5kJr
                     int DATA_EQ = 3;    // "PMS" 3개
                     ushort nTransferSize = 0;
 
-                    // Only the low byte at offset 7 is read as the transfer size, so a length of
-                    // 256 or more is cut to its low 8 bits.
-                    nTransferSize = Convert.ToUInt16(arrRecvBuffer[7]);
+                    // The transfer size is the little-endian uint16 at offset 7.
+                    nTransferSize = BitConverter.ToUInt16(arrRecvBuffer, 7);
                     if ((nWorkType == 2000 || nWorkType == 2001 || nWorkType == 2002))
                     {
-                        // An 'RM' reply counts as complete at 404 bytes only if its size byte is
-                        // above 404. Since a single byte cannot exceed 255 this branch is never
-                        // reached; otherwise the bytes already held become the expected size, and
+                        // An 'RM' reply counts as complete at 404 bytes only if its size field is
+                        // above 404; otherwise the bytes already held become the expected size, and
                         // the packet counts as complete at once.
                         if ((arrRecvBuffer[0] == 0x52) && (arrRecvBuffer[1] == 0x4d))
                         {
