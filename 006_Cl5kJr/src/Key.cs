@@ -644,9 +644,8 @@ namespace Cl5kJr
                 int checksumLen = 3;    // K 0x03
 
                 UInt16 dataLen = 0;
-                // Only the single byte at offset 7 is read as the data length here, while the
-                // interpret methods read a UInt16 at the same offset.
-                dataLen = Convert.ToUInt16(recvData[7]);
+                // The data length is read as a UInt16 at offset 7, as the interpret methods do.
+                dataLen = System.BitConverter.ToUInt16(recvData, 7);
 
                 if ((work_type == (int)WORK_TYPE.DATA_UPLOAD ||
                     work_type == (int)WORK_TYPE.DATA_UPLOAD_ERR ||
@@ -654,16 +653,15 @@ namespace Cl5kJr
                     recvData[0] == 'W' &&
                     recvData[1] == 'K')   // 정상일경우
                 {
-                    // For a normal upload reply the expected size is the bytes held so far (or
-                    // 580), so completion is judged on the current chunk rather than on a header
-                    // length.
+                    // For a normal upload reply the expected size is 580 when the data length
+                    // exceeds it, otherwise the data length plus header and trailing bytes.
                     if (dataLen > 580)
                     {
                         expectSize = 580;
                     }
                     else
                     {
-                        expectSize = recvSize;
+                        expectSize = dataLen + sumLen + checksumLen;
                     }
                 }
                 else
