@@ -562,8 +562,6 @@ namespace Cl5kJr
                         else if (receiveLabel_Caption.nNo == UInt16.MaxValue)
                             nCommState = GlobalDef.MEMORY_FULL;
                     }
-
-                    nCommState = GlobalDef.COMMUNICATION_SUCCEED;
                 }
                 else
                 {
@@ -812,13 +810,13 @@ namespace Cl5kJr
                     wLenght = Convert.ToUInt16(btRecvBufferTemp[GlobalDef.PACKET_LENGTH_OFFSET]);
 
                     // For a 'W','X' reply on work types 2000 to 2002, the expected size is capped
-                    // at PACKET_FORMAT_SIZE, or set to what has already arrived.
+                    // at PACKET_FORMAT_SIZE, or sized from the length as for other replies.
                     if ((nWorkType == 2000 || nWorkType == 2001 || nWorkType == 2002) && (btRecvBufferTemp[0] == 'W' && btRecvBufferTemp[1] == 'X'))
                     {
                         if (wLenght > GlobalDef.PACKET_FORMAT_SIZE)
                             nRecvExpectSize = GlobalDef.PACKET_FORMAT_SIZE;
                         else
-                            nRecvExpectSize = nRecvCurSize;
+                            nRecvExpectSize = wLenght + GlobalDef.PACKET_FORMAT_EXCEPT_LENGTH_SIZE + nPacketStxLength;
                     }
                     else
                         nRecvExpectSize = wLenght + GlobalDef.PACKET_FORMAT_EXCEPT_LENGTH_SIZE + nPacketStxLength;
