@@ -731,9 +731,10 @@ namespace Cl5kJr
                             nCommState = GaltaViaResult.UploadNoExist;// -95;
                     }
 
-                    // This unconditional assignment overwrites the UploadEnd or UploadNoExist
-                    // state set just above, so a valid 'W' reply always leaves Success here.
-                    nCommState = GaltaViaResult.Success;
+                    // Success is kept unless the UploadEnd or UploadNoExist state was set
+                    // just above.
+                    if ((nCommState != GaltaViaResult.UploadEnd) && (nCommState != GaltaViaResult.UploadNoExist))
+                        nCommState = GaltaViaResult.Success;
                 }
                 else
                 {
@@ -975,12 +976,12 @@ namespace Cl5kJr
                     // 다운로드 명령이 아니다.
                     if ((arrRecvBuffer[0] == 'W') && (arrRecvBuffer[1] == 'C'))
                     {
-                        // A 'WC' reply is limited to 76 bytes. A shorter length takes whatever has
-                        // arrived so far as complete.
+                        // A 'WC' reply is limited to 76 bytes. A shorter length is sized from the
+                        // header like other replies.
                         if (length > 76) // nutrition contents
                             nExpectSize = 76;
                         else
-                            nExpectSize = nCurSize;
+                            nExpectSize = length + m_nHandlerSize + addedLength;
                     }
                     else
                         nExpectSize = length + m_nHandlerSize + addedLength;
