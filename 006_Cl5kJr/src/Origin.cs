@@ -582,7 +582,6 @@ namespace Cl5kJr
 							nCommState = (int)ZaldetorCommResult.NAK_END_DATA;
 						}
 					}
-					nCommState = (int)ZaldetorCommResult.ACK;
 				}
 				else
 				{
@@ -841,15 +840,15 @@ namespace Cl5kJr
 				{
 					if( ( (  btRecvData[0] == 'W' ) && ( btRecvData[1] == 'O' ) ) )
 					{
-						// For a "WO" read reply the expected size is capped at 36. A smaller
-						// length means the bytes already in are taken as the whole reply.
+						// For a "WO" read reply the data length is capped at 36. The expected
+						// size is that length plus the header and the trailer.
 						if( HDC > 36 )
 						{
-							nMustRcvSize = 36;
+							nMustRcvSize = 36 + 10 + nBias;
 						}
 						else
 						{
-							nMustRcvSize = nCurRcvSize;
+							nMustRcvSize = HDC + 10 + nBias;
 						}
 					}
 					else
