@@ -650,7 +650,7 @@ namespace Cl5kJr
                     (scaleConnect as Zaldetor.Serial.Port).SendStep = nSendStep + 1;
                 }
 
-                arrDirectIngredient = Language.GetBufferAsCodePage(plu.strDirectIngredient, nLanguage);
+                arrDirectIngredient = GetDirectIngredientBuffer(plu, nLanguage, nNationValue);
 
                 if (arrDirectIngredient.Length > 450) // direct size > 450 packet divide
                 {
@@ -687,7 +687,7 @@ namespace Cl5kJr
                     {
                         nPacketSizeLength = nDataSize;
                     }
-                    arrDirectIngredient = Language.GetBufferFromUniCode(plu.strDirectIngredient, nLanguage, nNationValue);
+                    arrDirectIngredient = GetDirectIngredientBuffer(plu, nLanguage, nNationValue);
                     Buffer.BlockCopy(arrDirectIngredient, nPrevSendTotalSize, btSendData, nCursor, nPacketSizeLength);
                     nCursor += nPacketSizeLength;
 
@@ -2816,6 +2816,7 @@ namespace Cl5kJr
             if (null == arrRecvPacket || 0 == nRecvPacketSize)
             {
                 nCommState = -97;
+                plu = new GaltaVia.Data.Structure.Plu();
                 plu.nDepart = 0;
                 plu.nPLU = 0;
                 return plu;
@@ -3139,6 +3140,18 @@ namespace Cl5kJr
                 nRetVal++;
             }
             return nRetVal;
+        }
+        private byte[] GetDirectIngredientBuffer(GaltaVia.Data.Structure.Plu plu, int nLanguage, int nNationValue)
+        {
+            byte[] arrDirectIngredient1 = Language.GetBufferFromUniCode(plu.strDirectIngredient, nLanguage, nNationValue);
+            if (string.IsNullOrEmpty(plu.strDirectIngredient2))
+                return arrDirectIngredient1;
+            byte[] arrDirectIngredient2 = Language.GetBufferFromUniCode(plu.strDirectIngredient2, nLanguage, nNationValue);
+            byte[] arrRetVal = new byte[arrDirectIngredient1.Length + arrDirectIngredient2.Length + 1];
+            Array.Copy(arrDirectIngredient1, 0, arrRetVal, 0, arrDirectIngredient1.Length);
+            arrRetVal[arrDirectIngredient1.Length] = 12;
+            Array.Copy(arrDirectIngredient2, 0, arrRetVal, (arrDirectIngredient1.Length + 1), arrDirectIngredient2.Length);
+            return arrRetVal;
         }
     }
 }
