@@ -602,7 +602,8 @@ namespace Cl5kJr
                         else if (resultStruct.nNo == 0xFFFF)
                             nCommState = ResultOfProtocol.COMM_PARAMETER_ERROR;
                     }
-                    nCommState = 1;
+                    if (nCommState != -99 && nCommState != ResultOfProtocol.COMM_PARAMETER_ERROR)
+                        nCommState = 1;
                 }
                 else  
                 {
@@ -832,11 +833,11 @@ namespace Cl5kJr
                     if (arrRecvBuffer[0] == 0x57 && arrRecvBuffer[1] == 0x47)
                     {
                         // A "WG" upload reply is expected to be 34 bytes when its length byte is
-                        // over 34, and 18 bytes otherwise.
+                        // over 34, and its length plus header and tail otherwise.
                         if (nSizeOfBcc > 34)
                             nRecvExpectSize = 34;
                         else
-                            nRecvExpectSize = 15 + nTailSize;
+                            nRecvExpectSize = nSizeOfBcc + 10 + nTailSize;
                     }
                     else
                         nRecvExpectSize = nSizeOfBcc + 10 + nTailSize;
