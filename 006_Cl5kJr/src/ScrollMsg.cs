@@ -821,11 +821,11 @@ namespace Cl5kJr
                     && arrPacket[0] == 'W' && arrPacket[1] == 'H')
                 {
                     // For an upload "WH" reply, the expected length is capped at 104. Otherwise it
-                    // is set to the bytes already held, which makes the packet complete at once.
+                    // is info length + 10 header bytes + 3, as for other replies.
                     if (nLengthOfDataInfo > 104)
                         nExpectLen = 104;
                     else
-                        nExpectLen = nCurLen;
+                        nExpectLen = nLengthOfDataInfo + 10 + nLenOfCheck;
                 }
                 else // Ack 수신이다...
                 {
