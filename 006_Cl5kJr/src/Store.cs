@@ -793,8 +793,7 @@ namespace Cl5kJr
                         store.strDescription = Language.GetUnicodStringOfBuffer(buffer, nLanguage).Trim('\0');
                         nOffset = nOffset + 80;
 
-                        // Number 0 gives -99 and 0xFFFF gives -95, but the next assignment always
-                        // overwrites both with 1.
+                        // Number 0 gives -99 and 0xFFFF gives -95.
                         if (store.nNo == 0)
                         {		//not establishment user name
                             nCommState = -99;
@@ -804,7 +803,8 @@ namespace Cl5kJr
                             nCommState = -95;
                         }
                     }
-                    nCommState = 1;
+                    if (nCommState != -99 && nCommState != -95)
+                        nCommState = 1;
                 }
                 else 
                 {		//error
@@ -1068,13 +1068,13 @@ namespace Cl5kJr
                 // Only the low byte at offset 7 is read as the data length.
                 ushort usDataLength = System.Convert.ToUInt16(arrRecvBuffer[7]);
                 // A record reply to an upload is capped at 130 bytes when the length byte is
-                // larger. Otherwise the bytes held so far are taken as the whole packet.
+                // larger. Otherwise the header, data and tail sizes are added up.
                 if (bUpload && arrRecvBuffer[0] == 'W' && arrRecvBuffer[1] == 'S')
                 {
                     if (usDataLength > 130)
                         nExpectSize = 130;
                     else
-                        nExpectSize = nCurSize;
+                        nExpectSize = usDataLength + 10 + nTailSize;
                 }
                 else
                 {
