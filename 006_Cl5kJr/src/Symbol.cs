@@ -549,7 +549,6 @@ namespace Cl5kJr
                             nCommState = ResultValue.R_NotExist;
                         }
                     }//if(arrRecvBuffer[1] == 0x59)
-                    nCommState = ResultValue.S_StandBy;        // ready
 
                 }
                 else
@@ -797,13 +796,12 @@ namespace Cl5kJr
                     if (recvBuffer[0] == 0x57 &&        // 'W'
                         recvBuffer[1] == 0x59)          // 'Y'
                     {
-                        // For a 'W''Y' reply whose body exceeds 14, only the 14-byte header is
-                        // awaited. Otherwise the bytes held so far count as complete.
+                        // For a 'W''Y' reply the whole body, both colons, BCC and ETX are awaited.
                         int nHeaderSize = 14;
                         if (nBodySize > nHeaderSize)
-                            RecvExpectSize = nHeaderSize;
+                            RecvExpectSize = nBodySize + 10 + nSTX_ETX_BCC;
                         else
-                            RecvExpectSize = RecvCurSize;
+                            RecvExpectSize = nBodySize + 10 + nSTX_ETX_BCC;
                     }
                     else
                         RecvExpectSize = nBodySize + 10 + nSTX_ETX_BCC;
