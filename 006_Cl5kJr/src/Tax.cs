@@ -532,7 +532,8 @@ namespace Cl5kJr
                }
 
                //져울은 NAK을 하지않는다
-               nCommState = (int)COMM_STATE.FINISH;
+               if (nCommState != (int)COMM_STATE.INTERNAL_TAX_NONE && nCommState != (int)COMM_STATE.TAX_FILLDONE)
+                  nCommState = (int)COMM_STATE.FINISH;
             }
             else
             {
@@ -776,14 +777,14 @@ namespace Cl5kJr
                 nWorkType == m_nWorkTypeUploadSecond ||
                 nWorkType == (int)TAX_CMD.UPLOAD_ALL)
             {
-               // For a 'Wt' upload reply, a data length above 10 caps the expected size at 10.
-               // Otherwise the bytes received so far count as complete.
+               // For a 'Wt' upload reply, the expected size is the header, the data length and
+               // the trailing ':', BCC and CR.
                if (arrRecvBuffer[0] == 'W' && arrRecvBuffer[1] == 't')
                {
                   if(usDLEOffset > 10)
-                  nRecvExpectSize = 10;
+                  nRecvExpectSize = (Convert.ToUInt16(usDLEOffset + 10 + nDLEOffset));
                   else
-                  nRecvExpectSize = nRecvCurSize;
+                  nRecvExpectSize = (Convert.ToUInt16(usDLEOffset + 10 + nDLEOffset));
                }
                else
                   nRecvExpectSize = (Convert.ToUInt16(usDLEOffset + 10 + nDLEOffset));
