@@ -827,6 +827,7 @@ namespace Cl5kJr
 								}
 							}
 							break;
+                        case (int)SCALE_MODEL.CL5KJ:
                         case (int)SCALE_MODEL.CL_5KJ:
                             if (nCurSize > 10)
                                 nExpectSize = BitConverter.ToInt16(recvBuf, 7) + 10 + 3;
@@ -837,7 +838,7 @@ namespace Cl5kJr
 					} else if (scaleConnect.GetKind () == (int)DEVICE_KIND.Serial) {
 						((GaltaViaDevice)((Zaldetor.Serial.Port)scaleConnect)).m_nRecvExpectSize = nExpectSize;
 					}
-						// When no expected size is known, for example for CL5KJ or CL7KE models,
+						// When no expected size is known, for example for CL7KE models,
 						// SUCCESS is never reported.
 						if (nCurSize >= nExpectSize && nExpectSize > 0) {
 							nPacketSuccess = (int)RESULT.SUCCESS;
