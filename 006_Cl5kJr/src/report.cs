@@ -552,9 +552,14 @@ namespace Cl5kJr
             int nLastUploadNo                       = 0;
             byte[] btArrSettingResetData            = null;
 
-            // The result of the receive check is kept in nResult, but parsing goes on here even
-            // when the frame is not yet complete.
+            // The result of the receive check is kept in nResult, and an incomplete or rejected
+            // frame returns null.
             nResult = CheckRecvPacket(btNowBuffer, nNowSize, ref scaleConnect);
+
+            if (nResult != (int)Zaldetor.CommError.COMM_OK)
+            {
+                return recvData;
+            }
 
             if (scaleConnect.GetKind() == (int)Zaldetor.CommKind.COMM_TYPE_ETHERNET) {
                 nRecvCurSize        = ((GaltaViaDevice)scaleConnect).m_nRecvCurSize;
@@ -641,11 +646,11 @@ namespace Cl5kJr
                     ((GaltaVia.Data.Structure.Report_scale)recvData).nNo                   = nUploadNo;
                     if (scaleConnect.GetKind() == (int)Zaldetor.CommKind.COMM_TYPE_ETHERNET) {
                         Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_scale)recvData).arrResetDate, 0, 3);
-                        Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_scale)recvData).arrResetTime, 0, 3);
+                        Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 3, ((GaltaVia.Data.Structure.Report_scale)recvData).arrResetTime, 0, 3);
                     }
                     else if (scaleConnect.GetKind() == (int)Zaldetor.CommKind.COMM_TYPE_SERIAL) {
                         Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_scale)recvData).arrResetDate, 0, 3);
-                        Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_scale)recvData).arrResetTime, 0, 3);
+                        Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 3, ((GaltaVia.Data.Structure.Report_scale)recvData).arrResetTime, 0, 3);
                     }
                     break;
 
@@ -655,11 +660,11 @@ namespace Cl5kJr
                     ((GaltaVia.Data.Structure.Report_clerk)recvData).nNo                   = nUploadNo;
                     if (scaleConnect.GetKind() == (int)Zaldetor.CommKind.COMM_TYPE_ETHERNET) {
                         Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_clerk)recvData).arrResetDate, 0, 3);
-                        Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_clerk)recvData).arrResetTime, 0, 3);
+                        Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 3, ((GaltaVia.Data.Structure.Report_clerk)recvData).arrResetTime, 0, 3);
                     }
                     else if (scaleConnect.GetKind() == (int)Zaldetor.CommKind.COMM_TYPE_SERIAL) {
                         Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_clerk)recvData).arrResetDate, 0, 3);
-                        Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_clerk)recvData).arrResetTime, 0, 3);
+                        Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 3, ((GaltaVia.Data.Structure.Report_clerk)recvData).arrResetTime, 0, 3);
                     }
                     break;
 
@@ -673,11 +678,11 @@ namespace Cl5kJr
                     ((GaltaVia.Data.Structure.Report_depart)recvData).nNo                  = nUploadNo;
                     if (scaleConnect.GetKind() == (int)Zaldetor.CommKind.COMM_TYPE_ETHERNET) {
                         Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_depart)recvData).arrResetDate, 0, 3);
-                        Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_depart)recvData).arrResetTime, 0, 3);
+                        Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 3, ((GaltaVia.Data.Structure.Report_depart)recvData).arrResetTime, 0, 3);
                     }
                     else if (scaleConnect.GetKind() == (int)Zaldetor.CommKind.COMM_TYPE_SERIAL) {
                         Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_depart)recvData).arrResetDate, 0, 3);
-                        Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_depart)recvData).arrResetTime, 0, 3);
+                        Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 3, ((GaltaVia.Data.Structure.Report_depart)recvData).arrResetTime, 0, 3);
                     }
                     break;
                 case (int)GaltaVia.Packet.ENUM.DATA_TYPE.GROUP:    //65, 
@@ -686,11 +691,11 @@ namespace Cl5kJr
                     ((GaltaVia.Data.Structure.Report_group)recvData).nNo                   = nUploadNo;
                     if (scaleConnect.GetKind() == (int)Zaldetor.CommKind.COMM_TYPE_ETHERNET) {
                         Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_group)recvData).arrResetDate, 0, 3);
-                        Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_group)recvData).arrResetTime, 0, 3);
+                        Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 3, ((GaltaVia.Data.Structure.Report_group)recvData).arrResetTime, 0, 3);
                     }
                     else if (scaleConnect.GetKind() == (int)Zaldetor.CommKind.COMM_TYPE_SERIAL) {
                         Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_group)recvData).arrResetDate, 0, 3);
-                        Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_group)recvData).arrResetTime, 0, 3);
+                        Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 3, ((GaltaVia.Data.Structure.Report_group)recvData).arrResetTime, 0, 3);
                     }
                     break;
                 case (int)GaltaVia.Packet.ENUM.DATA_TYPE.HOURLY:   //67, 
@@ -699,11 +704,11 @@ namespace Cl5kJr
                     ((GaltaVia.Data.Structure.Report_hourly)recvData).nNo                  = nUploadNo;
                     if (scaleConnect.GetKind() == (int)Zaldetor.CommKind.COMM_TYPE_ETHERNET) {
                         Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_hourly)recvData).arrResetDate, 0, 3);
-                        Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_hourly)recvData).arrResetTime, 0, 3);
+                        Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 3, ((GaltaVia.Data.Structure.Report_hourly)recvData).arrResetTime, 0, 3);
                     }
                     else if (scaleConnect.GetKind() == (int)Zaldetor.CommKind.COMM_TYPE_SERIAL) {
                         Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_hourly)recvData).arrResetDate, 0, 3);
-                        Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_hourly)recvData).arrResetTime, 0, 3);
+                        Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 3, ((GaltaVia.Data.Structure.Report_hourly)recvData).arrResetTime, 0, 3);
                     }
                     break;
                 case (int)GaltaVia.Packet.ENUM.DATA_TYPE.TAX:      //68, 
@@ -712,11 +717,11 @@ namespace Cl5kJr
                     ((GaltaVia.Data.Structure.Report_tax)recvData).nNo                     = nUploadNo;
                     if (scaleConnect.GetKind() == (int)Zaldetor.CommKind.COMM_TYPE_ETHERNET) {
                         Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_tax)recvData).arrResetDate, 0, 3);
-                        Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_tax)recvData).arrResetTime, 0, 3);
+                        Buffer.BlockCopy(((Zaldetor.Ethernet.Client)scaleConnect).arrResetData, 3, ((GaltaVia.Data.Structure.Report_tax)recvData).arrResetTime, 0, 3);
                     }
                     else if (scaleConnect.GetKind() == (int)Zaldetor.CommKind.COMM_TYPE_SERIAL) {
                         Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_tax)recvData).arrResetDate, 0, 3);
-                        Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 0, ((GaltaVia.Data.Structure.Report_tax)recvData).arrResetTime, 0, 3);
+                        Buffer.BlockCopy(((Zaldetor.Serial.Port)scaleConnect).arrResetData, 3, ((GaltaVia.Data.Structure.Report_tax)recvData).arrResetTime, 0, 3);
                     }
                     break;
                 case (int)GaltaVia.Packet.ENUM.DATA_TYPE.DELETE:   //69, 
@@ -1416,16 +1421,15 @@ namespace Cl5kJr
                     btMainBuff[0] == System.Convert.ToByte((char)Encoding.ASCII.GetBytes("W")[0]) &&
                     btMainBuff[1] == System.Convert.ToByte((char)Encoding.ASCII.GetBytes("U")[0]))
                 {
-                    // For 'W','U' and 'G','U' replies, everything received so far counts as the
-                    // whole frame. Such a reply must therefore arrive in a single chunk of more
-                    // than 10 bytes to be parsed in full.
-                    nRecvExpectSize = nRecvCurSize;
+                    // For 'W','U' and 'G','U' replies, as for the others, the byte at offset 7 plus
+                    // the header and the 3 trailing bytes give the frame length.
+                    nRecvExpectSize = nErrorCode + 10 + nDataSize;
                 }
                 else if ((nWorkType == 2000 || nWorkType == 2001 || nWorkType == (int)GaltaVia.Packet.WORK_TYPE.UPLOAD_ALL) &&
                     btMainBuff[0] == System.Convert.ToByte((char)Encoding.ASCII.GetBytes("G")[0]) &&
                     btMainBuff[1] == System.Convert.ToByte((char)Encoding.ASCII.GetBytes("U")[0]))
                 {
-                    nRecvExpectSize = nRecvCurSize;
+                    nRecvExpectSize = nErrorCode + 10 + nDataSize;
                 }
                 else
                 {
