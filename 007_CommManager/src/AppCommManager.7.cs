@@ -360,6 +360,7 @@ namespace CommManager
                         if (((Report_delete)objRecvData).nPeriodType == 2)
                             ((Report_delete)objRecvData).nPart = 9;
                         break;
+                    case TransType.Upload:
                     case TransType.UploadAll:
                         objRecvData = GetUploadReportData(objScaleSendInfo.nCurrentDataIndex);
                         break;
