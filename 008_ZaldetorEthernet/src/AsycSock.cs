@@ -203,9 +203,9 @@ namespace Zaldetor.Ethernet
 			{
 				try
 				{
-					if(thisSocket.Connected)
 					{
-						thisSocket.Shutdown(SocketShutdown.Both);
+						if(thisSocket.Connected)
+							thisSocket.Shutdown(SocketShutdown.Both);
 						thisSocket.Close();
 						
 						thisSocket		= null;
@@ -262,8 +262,11 @@ namespace Zaldetor.Ethernet
 				recvFrom.RecvSize = 0;
 
 				// 기존연결 해제
-				if(thisSocket.Connected)
+				if(nRet == 2 && m_blOnTryOpen == false)
+				{
 					Close();
+					InitSocket();
+				}
 
 				if(strIp.Length < 1)    return ERROR_CODE.ZALDETOR_SOCK_NULL_IP;
 				if(Port == 0)           return ERROR_CODE.ZALDETOR_SOCK_NULL_PORT;
@@ -502,7 +505,21 @@ namespace Zaldetor.Ethernet
 					so.nRecvSize = 0; 
 				}
 			}
-			catch(System.Exception ex) { String str = ex.Message; }
+			catch(System.Exception ex)
+			{
+				String str = ex.Message;
+				if(ex is SocketException)
+				{
+					if(m_dgtCallBackRecvState != null)
+					{
+						RecvSate recvSate	= new RecvSate();
+						recvSate.StCode		= 5;
+						recvSate.StText     = STATE.StateText[recvSate.StCode];
+						m_dgtCallBackRecvState(recvFrom, recvSate);
+					}
+					Close();
+				}
+			}
 		}
 
 		private void SendAsyncCallback(IAsyncResult ar)
