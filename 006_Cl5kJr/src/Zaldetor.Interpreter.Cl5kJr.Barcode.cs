@@ -823,15 +823,15 @@ namespace Cl5kJr
                 if ((nWorkData == 2000 || nWorkData == 2001 || nWorkData == ScaleSubFlag.WORK_UPLOAD_ALL)
                     && pBuffer[0] == ScaleSubFlag.HEADER_BASE && pBuffer[1] == ScaleSubFlag.HEADER_BARCODE)
                 {
-                    // A barcode upload reply is capped at 36 expected bytes; a shorter one counts
-                    // as complete with what has already come in.
+                    // A barcode upload reply is capped at 36 expected bytes; a shorter one is sized
+                    // from its length byte.
                     if (u16Mid > 36)
                     {
                         nExpect = 36;
                     }
                     else
                     {
-                        nExpect = nCurrent;
+                        nExpect = u16Mid + ScaleSubFlag.SIZE_OF_INIT_RECV + sizeOfCheckSum;
                     }
                 }
                 else
