@@ -448,6 +448,10 @@ namespace Cl5k
 							nNowPos += nDataSize;
 							nState++;
 						}
+						else if( recvBuffer[nNowPos] == 'C' && recvBuffer[nNowPos + 1] == '=' )
+						{
+							nState++;
+						}
 					}
 					if( nState == 3 )
 					{
