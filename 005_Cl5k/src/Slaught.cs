@@ -669,6 +669,10 @@ namespace Cl5k
                             nIndex += nLenghOfName;
                             nResponse++;
                         }
+                        else if (result[nIndex] == 'C' && result[nIndex + 1] == '=')
+                        {
+                            nResponse++;
+                        }
                     }
                     if (nResponse == 3)
                     {
