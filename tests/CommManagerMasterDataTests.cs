@@ -66,8 +66,8 @@ namespace Tests
                         Records = new[] { "Traceability nNo=1; strName=Beef A; nBornNation=1; nBredNation=2; nSlaughtHouse=3; nCuttingHall=4", "Traceability nNo=2; strName=Beef B; nBornNation=2; nBredNation=2; nSlaughtHouse=1; nCuttingHall=1" } },
                     new { Menu = "SLAUGHTERHOUSE", Table = "SlaughterHouse", Rows = "(Code, SlaughterHouseName, CountryCode) VALUES (3, 'North', 1), (4, 'South', 2)",
                         Records = new[] { "Slaught nNo=3; strName=North; nNation=1", "Slaught nNo=4; strName=South; nNation=2" } },
-                    new { Menu = "CUTTINGHALL", Table = "CuttingHall", Rows = "(Code, CuttingHallName, CountryCode) VALUES (4, 'Hall A', 1), (5, 'Hall B', 2)",
-                        Records = new[] { "Cutting nNo=4; strName=Hall A; nNation=1", "Cutting nNo=5; strName=Hall B; nNation=2" } },
+                    new { Menu = "CUTTINGHALL", Table = "CuttingHall", Rows = "(Code, CuttingHallName, CountryCode) VALUES (4, 'Hall A', 1), (5, '', 2)",
+                        Records = new[] { "Cutting nNo=4; strName=Hall A; nNation=1", "Cutting nNo=5; strName=; nNation=2" } },
                     new { Menu = "KTRACEABILITY", Table = "KTraceability", Rows = "(Code, TraceabilityId, SlaughterHouse, SlaughtDate, Breed, Grade, FarmAddress) VALUES (1, '002012345678', 'Seoul', '2024-03-05', 'Hanwoo', 2, 'Farm 1'), (2, '002087654321', 'Busan', '2024-04-06', 'Angus', 1, 'Farm 2')",
                         Records = new[] { "KTraceability strBreed=Hanwoo; strFarm=Farm 1; strSlaughtHouse=Seoul; nType=0; nGradeNo=2; strGrade=; nAction=0; nHarmful=0; nNo=1; strName=; strTraceabilityID=002012345678; nWeight=0; strLotPart=; nSlaughtYear=2024; nSlaughtMonth=3; nSlaughtDay=5; strReserved=",
                                           "KTraceability strBreed=Angus; strFarm=Farm 2; strSlaughtHouse=Busan; nType=0; nGradeNo=1; strGrade=; nAction=0; nHarmful=0; nNo=2; strName=; strTraceabilityID=002087654321; nWeight=0; strLotPart=; nSlaughtYear=2024; nSlaughtMonth=4; nSlaughtDay=6; strReserved=" } },
@@ -143,6 +143,13 @@ namespace Tests
                     Assert.StartsWith(layout.Record + " nNo=1; strName=Milk;", arrRecv[0]);
                     Assert.Contains(layout.Sizes, arrRecv[0]);
                 }
+
+                // Below main version 1.31 the values go without the serving fields.
+                File.WriteAllText(AppPath.AppConfigFilePath, strConfig);
+                Sql("UPDATE Scale SET Ver1 = '1.30.1'");
+                frm.Dispose();
+                frm = ShowMain();
+                Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "NUTRITION", "Download"));
             }
         }
 
