@@ -44,7 +44,7 @@ namespace CASUC
             {
                 AddWorkItem(menu, "Upload" + kind.Key, "Upload " + kind.Key, TransType.UploadAll, DataType.REPORT, () => new[] { kind.Value });
             }
-            // The clear follows an upload in one run: 007 sends a report clear as such only after a first step.
+            // The clear follows an upload in one run: CommManager sends a report clear as such only after a first step.
             AddWorkItem(menu, "UploadPLUAndClear", "Upload PLU and clear", TransType.UploadAll, DataType.REPORT,
                 () => new[] { REPORT_DATA_TYPE.REPORT_TYPE_PLU, REPORT_DATA_TYPE.REPORT_TYPE_DELETE1 });
 

@@ -2,7 +2,7 @@
 """Stand-in scale: replaces a real label scale for runs and tests on this machine.
 
 It answers the library on its own. It is written from the scale's side of the link only, from the
-wire format as the project's C# code builds and parses it (005_Cl5k, 006_Cl5kJr, 004 ScaleConfig);
+wire format as the project's C# code builds and parses it (Cl5k, Cl5kJr, ScaleConfig);
 it uses none of the project's packet builders or parsers. Every byte it receives is logged in hex
 ("<peer> > ..."), every byte it sends too ("<peer> < ...").
 
@@ -141,7 +141,7 @@ class Version:
 
 
 def model_letters(model, main):
-    """M= letters VersionInfo.cs (005) turns back into the model number."""
+    """M= letters VersionInfo.cs (Cl5k) turns back into the model number."""
     if model == 5500:
         return "CL" if main > 250 else "C5"
     letters = {3000: "CA", 5000: "CL", 5200: "C4", 5210: "C5", 6000: "C6", 7200: "C7"}[model]
@@ -563,7 +563,7 @@ class AsciiScale:
             return self.plu_reply(dept, plu, list(held.items()))
 
     def plu_by_index(self, dept, index):
-        """The PC asks department 1 for "all" (007 GetPluData): the index walks every PLU held."""
+        """The PC asks department 1 for "all" (CommManager GetPluData): the index walks every PLU held."""
         with self.mem.lock:
             keys = sorted(self.mem.plu)
             if index < 1 or index > len(keys):
@@ -649,9 +649,8 @@ class AsciiScale:
 # 5010: binary frames
 # ----------------------------------------------------------------------------------------------
 
-# No data / end of the list. A held-nothing body (PLU 0) would mean the same, but 006 Plu.cs sets
-# the state back to success after its 'W' branch; an error frame 'N' whose code byte (offset 14)
-# is 99 comes out as -99 (CL_ERR_SCALE_EMPTY_DATA), which upload-all takes as its end.
+# No data / end of the list: an error frame 'N' whose code byte (offset 14) is 99 comes out as -99
+# (CL_ERR_SCALE_EMPTY_DATA), which upload-all takes as its end.
 NO_DATA = 99
 
 

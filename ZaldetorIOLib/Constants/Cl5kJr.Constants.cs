@@ -1,6 +1,6 @@
 // Per-file spellings of connection kinds, work types, result and comm-state codes and frame values used by the
 // 5010 (Cl5kJr) packet builders and parsers. All 5010 frames are: cmd(2) id(4) ','(1) len(2) ':'(1) body ':'(1)
-// sum(1) CR(1), so header 10, trailer 3, error code at offset 14 when len is 5. States follow 003's STATE: 1 good
+// sum(1) CR(1), so header 10, trailer 3, error code at offset 14 when len is 5. States follow GaltaVia's STATE: 1 good
 // reply, -101 ask for the next entry, -99 end of the list (number 0), -95 scale code 0x95 or number 0xFFFF,
 // -89 scale code 0x99, -97 nothing received, -84 reply without an error code, -254 checksum; results: 1 frame
 // complete, 8 not complete yet, 0 receive state dropped, -1003 wrong parameter.
@@ -413,7 +413,7 @@ namespace Cl5kJr
         COM_BUFFER_OVERFLOW = -95,      // scale code 149
     }
 
-    /// <summary>VersionInfo.cs: model numbers (003 GaltaVia.Model codes where one exists; CL_5KJ is what a 5010 reports at offset 11).</summary>
+    /// <summary>VersionInfo.cs: model numbers (GaltaVia GaltaVia.Model codes where one exists; CL_5KJ is what a 5010 reports at offset 11).</summary>
     internal enum SCALE_MODEL
     {
         CL3K = 3000,

@@ -1,4 +1,4 @@
-// Work types, result and comm-state codes, model ids and packet sections that 005 files write as GaltaVia.X (directly or through the Scale alias).
+// Work types, result and comm-state codes, model ids and packet sections that Cl5k files write as GaltaVia.X (directly or through the Scale alias).
 namespace GaltaVia
 {
     internal static class CommState
@@ -26,7 +26,7 @@ namespace GaltaVia
         public const int WriteReadError = -84;
         public const int InvalidScale = -1004;
         public const int SYKECHECKERROR = -254;
-        public const int Idle = 1;                  // 006 SaleMsg: state of a good reply; ChangeStateForUploadAll maps it to -101
+        public const int Idle = 1;                  // Cl5kJr SaleMsg: state of a good reply; ChangeStateForUploadAll maps it to -101
     }
 
     internal enum DEVICEKIND
@@ -163,12 +163,12 @@ namespace GaltaVia.Data
         public const int PACKET_COMPLETE = 1;
         public const int PACKET_INCOMPLETE = 8;
         public const int PACKET_ERROR = -97;
-        public const int Sucess = 1;                // 006 ScrollMsg
+        public const int Sucess = 1;                // Cl5kJr ScrollMsg
         public const int Fail = 0;
         public const int NoNoInFile = -1003;        // number 0 in the data: wrong parameter
     }
 
-    /// <summary>Comm states of 005 Label (RECEIVE, SEND) and 006 Tax; moved here from Cl5k so both files see one declaration.</summary>
+    /// <summary>Comm states of Cl5k Label (RECEIVE, SEND) and Cl5kJr Tax; moved here from Cl5k so both files see one declaration.</summary>
     internal enum COMM_STATE
     {
         RECEIVE = 1,
@@ -183,7 +183,7 @@ namespace GaltaVia.Data
         TAX_FILLDONE = -95,         // scale code 0x95, entry number 0xFFFF
     }
 
-    /// <summary>Connection kinds of 005 LabelDeletion and 006 Key; moved here from Cl5k so both files see one declaration.</summary>
+    /// <summary>Connection kinds of Cl5k LabelDeletion and Cl5kJr Key; moved here from Cl5k so both files see one declaration.</summary>
     internal enum CONNECT
     {
         SCALE_ETHERNET = 1,
@@ -192,21 +192,21 @@ namespace GaltaVia.Data
         SERIAL = 2,
     }
 
-    /// <summary>Scale error bytes of 005 Key and result/state codes of 006 Key; moved here from Cl5k so both files see one declaration.</summary>
+    /// <summary>Scale error bytes of Cl5k Key and result/state codes of Cl5kJr Key; moved here from Cl5k so both files see one declaration.</summary>
     internal static class ERROR
     {
         public const int SELF_NOT_SET = 0x50;
         public const int KEY_POLE_NOT_SET = 0x51;
         public const int MODEL_NOT_MATCH = 0x52;
         public const int NO_EXSIT_DEPARTMENT = -1003;   // department number 0: wrong parameter
-        public const int NO_EXIST_RESPONSE = -97;       // comment in 006 Key.cs
-        public const int NAK_NOT_EXIST_ERR = -84;       // comment in 006 Key.cs
-        public const int CHILD_ERR = -89;               // scale code 0x99, comment in 006 Key.cs
-        public const int DATA_FULL = -95;               // scale code 0x95, comment in 006 Key.cs
+        public const int NO_EXIST_RESPONSE = -97;       // comment in Cl5kJr Key.cs
+        public const int NAK_NOT_EXIST_ERR = -84;       // comment in Cl5kJr Key.cs
+        public const int CHILD_ERR = -89;               // scale code 0x99, comment in Cl5kJr Key.cs
+        public const int DATA_FULL = -95;               // scale code 0x95, comment in Cl5kJr Key.cs
     }
 }
 
-// Names 006 report.cs writes fully qualified as GaltaVia.Packet.X.
+// Names Cl5kJr report.cs writes fully qualified as GaltaVia.Packet.X.
 namespace GaltaVia.Packet
 {
     /// <summary>Comm states of the 5010 report parser.</summary>
@@ -249,7 +249,7 @@ namespace GaltaVia.Packet
         PLU_REQUEST_ALL_ERROR_NONE = -95,
     }
 
-    /// <summary>Work types of the report builder, as 003's WORK.</summary>
+    /// <summary>Work types of the report builder, as Zaldetor's WORK.</summary>
     internal enum WORK_TYPE
     {
         UPLOAD_ALL = 2002,

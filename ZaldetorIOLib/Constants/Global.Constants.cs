@@ -1,8 +1,8 @@
-// Spellings written bare by files of both 005 (namespace Cl5k) and 006 (namespace Cl5kJr) whose only shared
+// Spellings written bare by files of both Cl5k and Cl5kJr whose only shared
 // namespace without a clash is the global one (Zaldetor would make WorkType ambiguous with GaltaVia.WorkType in
-// 005 files that import both).
+// Cl5k files that import both).
 
-/// <summary>Work types as 003's WORK (005 DateInfo, DiscountKey, Store; 006 ScrollMsg, where Upload is the upload-all step).</summary>
+/// <summary>Work types as Zaldetor's WORK (Cl5k DateInfo, DiscountKey, Store; Cl5kJr ScrollMsg, where Upload is the upload-all step).</summary>
 internal static class WorkType
 {
     public const int DOWNLOAD = 1000;

@@ -1,4 +1,4 @@
-// Connection kinds, work types, result codes and protocol characters that 005 files write as Zaldetor.X.
+// Connection kinds, work types, result codes and protocol characters that Cl5k files write as Zaldetor.X.
 namespace Zaldetor
 {
     internal static class ConnectKind
@@ -50,10 +50,10 @@ namespace Zaldetor
     }
 }
 
-// Spellings of the 5010 (006) files written as Zaldetor.X, or bare in files that import Zaldetor and share no narrower namespace.
+// Spellings of the 5010 (Cl5kJr) files written as Zaldetor.X, or bare in files that import Zaldetor and share no narrower namespace.
 namespace Zaldetor
 {
-    /// <summary>006 Plu.cs (bare) and report.cs (Zaldetor.Define): binary PLU frame sizes, result and state codes.</summary>
+    /// <summary>Cl5kJr Plu.cs (bare) and report.cs (Zaldetor.Define): binary PLU frame sizes, result and state codes.</summary>
     internal static class Define
     {
         public const int COMM_PACKET_SIZE = 4096;                   // comment in report.cs
@@ -89,7 +89,7 @@ namespace Zaldetor
         // firmware and data versions
         public const int CS_VERSION_21 = 21;
         public const int CS_VERSION_8 = 8;
-        public const int CS__UWP206 = 206;                          // logistics data version (003 VERSION.CL5K_DATA_206)
+        public const int CS__UWP206 = 206;                          // logistics data version (GaltaVia VERSION.CL5K_DATA_206)
 
         // frame characters
         public const char C_COLON = ':';
@@ -135,12 +135,12 @@ namespace Zaldetor
         public const int CS_SIZE_INGREDIENT = 2;
         public const int CS_SIZE_TRACEABILITY = 2;
         public const int CS_SIZE_NUTRIFACT = 2;
-        public const int CS_SIZE_GTIN_CODE = 18;                    // picked: 005 Plu.cs caps GTIN at 18
-        public const int CS_SIZE_NAME_KOREA_PLU = 20;               // picked: 005 Plu.cs caps LOT and serial number at 20
+        public const int CS_SIZE_GTIN_CODE = 18;                    // picked: Cl5k Plu.cs caps GTIN at 18
+        public const int CS_SIZE_NAME_KOREA_PLU = 20;               // picked: Cl5k Plu.cs caps LOT and serial number at 20
         public const int CS_SIZE_RESERVED_PLU = 129;                // rest of the 344-byte logistics body
     }
 
-    /// <summary>006 LabelCaption.cs (bare and Zaldetor.GlobalDef): caption frame values, result and state codes.</summary>
+    /// <summary>Cl5kJr LabelCaption.cs (bare and Zaldetor.GlobalDef): caption frame values, result and state codes.</summary>
     internal static class GlobalDef
     {
         public const int PORT_ETHERNET = 1;
@@ -174,35 +174,35 @@ namespace Zaldetor
         public const int NAK_PACKET_CRC_ERROR = 0xFE;
     }
 
-    /// <summary>006 report.cs: connection kind.</summary>
+    /// <summary>Cl5kJr report.cs: connection kind.</summary>
     internal enum CommKind
     {
         COMM_TYPE_ETHERNET = 1,
         COMM_TYPE_SERIAL = 2,
     }
 
-    /// <summary>006 report.cs: nResult codes (frame complete, frame not complete yet).</summary>
+    /// <summary>Cl5kJr report.cs: nResult codes (frame complete, frame not complete yet).</summary>
     internal enum CommError
     {
         COMM_OK = 1,
         COMM_INTERPRETE_ERR = 8,
     }
 
-    /// <summary>006 Barcode: work buffer size.</summary>
+    /// <summary>Cl5kJr Barcode: work buffer size.</summary>
     internal static class ConstGlobal
     {
         public const int BUFF_SIZE_NORMAL = 4096;
     }
 
-    /// <summary>006 Tax: scale error byte for a checksum error (comment in Tax.cs).</summary>
+    /// <summary>Cl5kJr Tax: scale error byte for a checksum error (comment in Tax.cs).</summary>
     internal enum ERROR_NODE
     {
         UNKNOWN_ERROR_WITH_CODE = 0xFE,
     }
 
     /// <summary>
-    /// 006 Nutrition writes Zaldetor.Model.Port.Kind. Derives from 003's GaltaVia.Model so that code in namespace
-    /// Zaldetor writing Model.X (ScaleDevice.cs, through its alias) still reaches 003's model classes.
+    /// Cl5kJr Nutrition writes Zaldetor.Model.Port.Kind. Derives from GaltaVia's GaltaVia.Model so that code in namespace
+    /// Zaldetor writing Model.X (ScaleDevice.cs, through its alias) still reaches GaltaVia's model classes.
     /// </summary>
     internal class Model : GaltaVia.Model
     {
@@ -218,7 +218,7 @@ namespace Zaldetor
     }
 
     /// <summary>
-    /// LibCl5kJr and 006 Barcode: data-type flags (TYPE_* = ENUM_SCALE_TYPE.FLAG_FOR_* of the routed data class; the
+    /// LibCl5kJr and Cl5kJr Barcode: data-type flags (TYPE_* = ENUM_SCALE_TYPE.FLAG_FOR_* of the routed data class; the
     /// OP_* and WEIGHT_BROADCAST cases all go to Report, so they take the nine report codes 61-69), work types,
     /// states and the bytes of the barcode frame.
     /// </summary>

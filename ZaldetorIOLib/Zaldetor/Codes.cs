@@ -62,7 +62,7 @@ namespace Zaldetor
     }
 
     /// <summary>
-    /// Result and comm state of a parsed reply as Scales and 006 read them, with the values of STATE.
+    /// Result and comm state of a parsed reply as Scales and Cl5kJr read them, with the values of STATE.
     /// </summary>
     public enum ProtocolState
     {

@@ -25,7 +25,7 @@ namespace Zaldetor.Serial
         public string mStrCountry { get; set; }
 
         /// <summary>
-        /// The port is its own session; 005 reads the country through Session like on an Ethernet.Client.
+        /// The port is its own session; Cl5k reads the country through Session like on an Ethernet.Client.
         /// </summary>
         public Port Session { get { return this; } }
 

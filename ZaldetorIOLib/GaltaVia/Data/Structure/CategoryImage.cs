@@ -6,7 +6,7 @@ namespace GaltaVia.Data.Structure
     public class CategoryImage : Plu_image
     {
         /// <summary>
-        /// Steps of a download to a CL7200 (007 counts them in the scale's data index): the count
+        /// Steps of a download to a CL7200 (CommManager counts them in the scale's data index): the count
         /// requests, then the files over FTP, then the index requests that notify the scale.
         /// </summary>
         public enum DownloadSendStep

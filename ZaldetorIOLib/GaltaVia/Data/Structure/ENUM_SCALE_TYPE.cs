@@ -3,7 +3,7 @@ namespace Zaldetor.Interpreter
     /// <summary>
     /// Data-type flags: IData.GetCode() of each data class, copied by Scales into the connection's
     /// WorkData, and switched on by LibCl5k to pick the packet builder and parser.
-    /// Fixed by the code: the report codes 61-69 (006 report.cs comments on DATA_TYPE, 007 tests
+    /// Fixed by the code: the report codes 61-69 (Cl5kJr report.cs comments on DATA_TYPE, CommManager tests
     /// GetCode() == 69 for Report_delete), 3 for the classic key table (Scales counts
     /// SendCountInOneStep up for WorkData 3, which only Key's step-wise download reads), and 3000
     /// for the version-2 key data (Key.cs CONFIG_KEY_V2 compared with WorkData). The other values
@@ -58,7 +58,7 @@ namespace Zaldetor.Interpreter
         public const int FLAG_FOR_SCALE_DATE                        = 46;
         public const int FLAG_FOR_LABEL_DELETION                    = 47;
 
-        // Reports, all through Cl5k.Report (IRecordNetwork.DATA_*, 006 GaltaVia.Packet.ENUM.DATA_TYPE).
+        // Reports, all through Cl5k.Report (IRecordNetwork.DATA_*, Cl5kJr GaltaVia.Packet.ENUM.DATA_TYPE).
         public const int FLAG_FOR_SALE_DATA                         = 61;   // Report_scale   (SCALESTAT)
         public const int FLAG_FOR_CLERK_TIME_DATA                   = 62;   // Report_clerk   (CLERK)
         public const int FLAG_FOR_PLU_TIME_DATA                     = 63;   // Report_plu     (PLU)

@@ -11,7 +11,7 @@ namespace GaltaVia.Data.Structure
     {
         /// <summary>
         /// The parts of an upload. RECV_PARAMETER_1 .. RECV_FUNC_IMAGE are the steps in order
-        /// (007 steps through them from 0 by adding 1).
+        /// (CommManager steps through them from 0 by adding 1).
         /// </summary>
         public enum ReceiveType
         {

@@ -9,7 +9,7 @@ namespace GaltaVia.Data.Structure
     public class KeyV2SendData : DataRecord
     {
         /// <summary>
-        /// The steps of the download in order (007 steps through them from 0 by adding 1); the last
+        /// The steps of the download in order (CommManager steps through them from 0 by adding 1); the last
         /// two name the parts the steps read.
         /// </summary>
         public enum SendType
