@@ -20,7 +20,7 @@ namespace AlteVik.AppDefines
 
     /// <summary>
     /// What a transfer carries. The files name one value several ways: the table and store names of
-    /// the dispatch (AppCommManager.2) are the DATA_* values of their builders (AppCommManager.7), and
+    /// the dispatch (AppCommManager.SendReceive) are the DATA_* values of their builders (AppCommManager.TablesReportsStore), and
     /// every type whose payload is an array of records takes a value the item counts count by length.
     /// PLU is 1002 (a delete-all of it is one request), PLU images 1005 and the slide show 2027 (both
     /// over FTP).
