@@ -71,7 +71,7 @@ namespace CASUC
         /// </summary>
         int OnSaleRecvData(RecvFrom recvFrom, byte[] arrRecv)
         {
-            // The Server reads every client into one buffer; the first RecvSize bytes are this frame.
+            // The Server reads each client into a buffer of its own; the first RecvSize bytes are this frame.
             byte[] arrFrame = new byte[recvFrom.RecvSize];
             Buffer.BlockCopy(arrRecv, 0, arrFrame, 0, arrFrame.Length);
 

@@ -13,7 +13,7 @@ namespace Zaldetor.Ethernet
 {
 	/// <summary>
 	/// TCP listener that accepts clients on a worker thread and keys each one by "address_port".
-	/// One receive buffer is shared by all clients.
+	/// Each client reads into a buffer of its own.
 	/// </summary>
 	public class Server : IConnect
 	{
@@ -136,7 +136,8 @@ namespace Zaldetor.Ethernet
 		# region Event
 		public void OnRecvCallBack(IAsyncResult ar)
 		{
-			Socket handler		= (Socket) ar.AsyncState;
+			StateObject so		= (StateObject) ar.AsyncState;
+			Socket handler		= so.workSocket;
 			// StopListen has closed this client; its socket can no longer be read.
 			if(IsThreadStop) return;
 			// The key is built before the try, so RemoteEndPoint must still be readable on this
@@ -158,20 +159,23 @@ namespace Zaldetor.Ethernet
 						recvFrom.Name		= ipend.Address.ToString();
 						recvFrom.Port		= ipend.Port;
 
-                        // All clients read into m_arrRecvBuffer, and RecvSize gives the valid
-                        // length for this callback.
-                        m_dgtCallBackRecvData(recvFrom, m_arrRecvBuffer);
+                        // The client's own buffer, and RecvSize gives the valid length for this
+                        // callback.
+                        m_dgtCallBackRecvData(recvFrom, so.btBuffer);
                     }
                     // 수신 처리 후 데이터 재 수신
-					handler.BeginReceive(m_arrRecvBuffer, 0, m_arrRecvBuffer.Length, SocketFlags.None, new AsyncCallback(OnRecvCallBack), handler);
+					handler.BeginReceive(so.btBuffer, 0, so.btBuffer.Length, SocketFlags.None, new AsyncCallback(OnRecvCallBack), so);
 				}
 				else
 				{
 					handler.Shutdown(SocketShutdown.Both);
 					handler.Close();
-					if(m_mapClients.ContainsKey(strKey))
+					lock(m_mapClients)
 					{
-                        m_mapClients.Remove(strKey);
+						if(m_mapClients.ContainsKey(strKey))
+						{
+							m_mapClients.Remove(strKey);
+						}
 					}
 					if(m_dgtCallBackRecvState != null)
 					{
@@ -195,14 +199,19 @@ namespace Zaldetor.Ethernet
 			{
 				handler.Shutdown(SocketShutdown.Both);
 				handler.Close();
-				if(m_mapClients.ContainsKey(strKey))
+				lock(m_mapClients)
 				{
-                    m_mapClients.Remove(strKey);
+					if(m_mapClients.ContainsKey(strKey))
+					{
+						m_mapClients.Remove(strKey);
+					}
 				}
-                // After any receive error the shared buffers are set to null, so the next
-                // BeginReceive for any client fails until they are recreated.
-                m_arrRecvBuffer		    = null;
-                m_arrSendBuffer		    = null;
+				// A receive error closes this client only, and is told as its close.
+				if(m_dgtCallBackRecvState != null)
+				{
+					RecvFrom recvFrom	= new RecvFrom { Id = -1, Type = SCALE_CONNECT_TYPE.CONNECT_ETHERNET_SERVER, WorkType = 2, Name = ipend.Address.ToString(), Port = ipend.Port };
+					m_dgtCallBackRecvState(recvFrom, new RecvSate { StCode = 5, StText = STATE.StateText[5] });
+				}
 			}
 		}
 
@@ -236,12 +245,13 @@ namespace Zaldetor.Ethernet
 			{
 				handler.Shutdown(SocketShutdown.Both);
 				handler.Close();
-				if(m_mapClients.ContainsKey(strKey))
+				lock(m_mapClients)
 				{
-                    m_mapClients.Remove(strKey);
+					if(m_mapClients.ContainsKey(strKey))
+					{
+						m_mapClients.Remove(strKey);
+					}
 				}
-                m_arrRecvBuffer		    = null;
-                m_arrSendBuffer		    = null;
 			}
 		}
 		# endregion
@@ -277,7 +287,10 @@ namespace Zaldetor.Ethernet
 					string strKey		= string.Format("{0}_{1}", ipend.Address, ipend.Port);
 
 					// Add throws if the same address and port key is already present.
-					m_mapClients.Add(strKey, clientSock);
+					lock(m_mapClients)
+					{
+						m_mapClients.Add(strKey, clientSock);
+					}
 					if(m_dgtCallBackRecvState != null)
 					{
 						RecvFrom recvFrom	= new RecvFrom();
@@ -294,12 +307,13 @@ namespace Zaldetor.Ethernet
 
 						m_dgtCallBackRecvState(recvFrom, recvSate);
 					}
-                    clientSock.BeginReceive(m_arrRecvBuffer,   // 데이터를 수신할 버퍼
+                    StateObject so          = new StateObject { workSocket = clientSock, btBuffer = new byte[m_arrRecvBuffer.Length] };
+                    clientSock.BeginReceive(so.btBuffer,   // 데이터를 수신할 버퍼
 									    0,                     // 데이터를 받을 버퍼의 시작위치
-									    m_arrRecvBuffer.Length,// 지정한 시작 위치에서부터 버퍼길이
+									    so.btBuffer.Length,// 지정한 시작 위치에서부터 버퍼길이
 									    SocketFlags.None,      // 전송 인자
 									    new AsyncCallback(OnRecvCallBack),    // 비동기 메소드 콜백
-									    clientSock);
+									    so);
 				}
 			}
 		}
@@ -366,12 +380,15 @@ namespace Zaldetor.Ethernet
             // registering that connection.
             ConnectListenSrv();
 
-            foreach (Socket sock in m_mapClients.Values)
+            lock (m_mapClients)
             {
-                sock.Shutdown(SocketShutdown.Both);
-                sock.Close();
+                foreach (Socket sock in m_mapClients.Values)
+                {
+                    sock.Shutdown(SocketShutdown.Both);
+                    sock.Close();
+                }
+                m_mapClients.Clear();
             }
-            m_mapClients.Clear();
 			if(IsListen())
 			{
 				m_sockListen.Close();
@@ -408,21 +425,30 @@ namespace Zaldetor.Ethernet
 		{
 			int nRet			= ERROR_CODE.UNDEFINED_ERROR;
 			string strKey		= string.Format("{0}_{1}", strClientIP, nPort);
-			if(m_mapClients.ContainsKey(strKey))
+			Socket handler		= null;
+			lock(m_mapClients)
 			{
-				Socket handler	= m_mapClients[strKey];
+				if(m_mapClients.ContainsKey(strKey))
+				{
+					handler		= m_mapClients[strKey];
+				}
+			}
+			if(handler != null)
+			{
 				SendData sendData = (SendData) iData;
 
                 int nDataType          = sendData.GetSubData();
 
+                // Read once: answers to two clients may be sent at the same time.
+                byte[] arrSend         = m_arrSendBuffer;
                 if (nDataType == 9 && sendData.btBuffer != null)
                 {
-                    m_arrSendBuffer = sendData.btBuffer;
+                    m_arrSendBuffer = arrSend = sendData.btBuffer;
                 }
                     
-				if(handler.Connected && m_arrSendBuffer != null && m_arrSendBuffer.Length != 0)
+				if(handler.Connected && arrSend != null && arrSend.Length != 0)
 				{
-                    handler.BeginSend(m_arrSendBuffer, 0, m_arrSendBuffer.Length, SocketFlags.None, new AsyncCallback(OnSendCallback), handler);
+                    handler.BeginSend(arrSend, 0, arrSend.Length, SocketFlags.None, new AsyncCallback(OnSendCallback), handler);
 					nRet	= ERROR_CODE.SUCCESS;
 				}
 			}
