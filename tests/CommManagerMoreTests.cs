@@ -91,13 +91,18 @@ namespace Tests
                 frmMain frm = ShowMain();
 
                 // Cancel once the request is in; the dialog stays open until the link is dropped.
+                // Select All can't change the ticks of the running transfer, and can again after it.
                 int nAtCancel = -1;
+                bool bSelectAllRunning = true, bSelectAllAfter = false;
+                Func<bool> selectAll = () => Find<CheckBox>(Application.OpenForms.Cast<Form>().First(f => f is CommManager.frmTransmit), "chkCheckAll").Enabled;
                 string[] arrState = Transfer(() => TransferMenu(frm, "DEPARTMENT", "Download").PerformClick(),
-                    () => { nAtCancel = nBytes; return nBytes > 0; }, () => bClosed);
+                    () => { nAtCancel = nBytes; bSelectAllRunning = selectAll(); return nBytes > 0; }, () => { bSelectAllAfter = selectAll(); return bClosed; });
 
                 Assert.Equal(new[] { "Canceled" }, arrState);
                 Assert.True(bClosed);
                 Assert.Equal(nAtCancel, nBytes);
+                Assert.False(bSelectAllRunning);
+                Assert.True(bSelectAllAfter);
             }
             finally
             {

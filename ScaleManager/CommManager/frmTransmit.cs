@@ -392,7 +392,7 @@ namespace CommManager
 
             // Average of colProgress over checked rows only; integer division truncates, so 100 +
             // 33 over 3 rows gives 44. Throws on division by zero when no row is checked, which
-            // btnStart_Click rules out before a transfer starts.
+            // btnStart_Click rules out before a transfer starts and SetWorkState keeps so while it runs.
             int nTotalAverage = Convert.ToInt32(nTotalProgress / nSelectedScaleCount);
             return nTotalAverage;
         }
@@ -546,6 +546,8 @@ namespace CommManager
                 m_isWorking = true;
                 btnStart.Text = AppFunctions.GetCaption(AppCaptionCategory.MENU_DATA_TRANSFER, "CANCEL", "Cancel");
                 grdList.Columns["colCheck"].ReadOnly = true;
+                // The ticks of a running transfer stay as they are, like the rows' own ticks.
+                chkCheckAll.Enabled = false;
                 if (m_curTrasnType == TransType.UploadAll || m_curTrasnType == TransType.Upload)
                 {
                     prgTotal.Style = ProgressBarStyle.Marquee;
@@ -559,6 +561,7 @@ namespace CommManager
                 // grdList_CellClick sets the ticks: a tick cell in edit of its own writes its old
                 // value back under mono when the edit ends.
                 grdList.Columns["colCheck"].ReadOnly = true;
+                chkCheckAll.Enabled = true;
 
                 if (m_curTrasnType == TransType.UploadAll || m_curTrasnType == TransType.Upload)
                 {
