@@ -257,6 +257,8 @@ namespace Tests
                 Sql("UPDATE PLU SET PictureFile = '' WHERE PluNo = 11");
                 Assert.Equal(new[] { "Completed" }, RunTransfer(frm, "PLUIMAGE", "DeleteOne"));
                 Assert.Equal(new[] { "apple.bmp" }, held("image"));
+                // An image the scale no longer holds is not deleted: the scale fails.
+                Assert.Equal(new[] { "Communication Error (0)" }, RunTransfer(frm, "PLUIMAGE", "DeleteOne"));
             }
             finally
             {

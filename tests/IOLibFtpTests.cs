@@ -55,10 +55,10 @@ namespace Tests
         }
 
         [Fact]
-        public void DeletingAMissingFileReportsOnce()
+        public void DeletingAMissingFileFailsWithoutADoneCallback()
         {
-            Assert.Equal(1, client.SendData(5000, "ftp://127.0.0.1", new MovieFile { strName = "missing.mp4" }));
-            Assert.Single(done);
+            Assert.Equal(0, client.SendData(5000, "ftp://127.0.0.1", new MovieFile { strName = "missing.mp4" }));
+            Assert.Empty(done);
         }
     }
 }

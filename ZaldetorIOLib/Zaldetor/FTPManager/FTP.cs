@@ -287,9 +287,9 @@ namespace Zaldetor.FTPManager
             }
             catch
             {
+                // The file was not removed (missing, or refused): 0, and no callback.
+                return nResult;
             }
-            // Runs even when the delete failed, so the callback and the 1 result do not show
-            // whether the file was removed.
             m_dgtCallBackRecvData(m_recvFrom, null);
             nResult = 1;
             return nResult;
@@ -366,7 +366,8 @@ namespace Zaldetor.FTPManager
                 state.Request.BeginGetResponse( new AsyncCallback( EndGetResponseCallback ), state );
 
             }
-            catch( WebException e )
+            // A local file that can't be read fails the upload as the server's refusal does.
+            catch( Exception e )
             {
                 state.OperationException = e;
                 state.OperationComplete.Set();
@@ -375,7 +376,7 @@ namespace Zaldetor.FTPManager
 
                 // StCode stays at its default for failures other than ConnectFailure, and that
                 // default is then looked up in StateText.
-                if(e.Status == WebExceptionStatus.ConnectFailure)
+                if(e is WebException && ((WebException)e).Status == WebExceptionStatus.ConnectFailure)
                 {
                     recvState.StCode = -1002;
                 }

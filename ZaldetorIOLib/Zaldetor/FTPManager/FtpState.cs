@@ -22,7 +22,7 @@ namespace Zaldetor.FTPManager
         public FtpState()
         {
             // Starts unsignalled; only the upload callbacks set it, on success or on a
-            // WebException.
+            // failure.
             wait = new ManualResetEvent(false);
         }
  
@@ -44,7 +44,7 @@ namespace Zaldetor.FTPManager
         }
 
         /// <summary>
-        /// Stays null until a callback records a WebException, so a null value can also mean the
+        /// Stays null until a callback records a failure, so a null value can also mean the
         /// transfer is still running.
         /// </summary>
         public Exception OperationException
