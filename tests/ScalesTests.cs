@@ -289,6 +289,11 @@ namespace Tests
 
             Assert.Equal(1, app.Scales.Close(tty));
             Assert.Equal(RESULT.ERR_DEVICE_IS_NOT_EXIST, app.Scales.IsOpen(tty));
+
+            // A parameter that takes effect on a reboot has the scale rebooted on this line too.
+            Assert.Equal(1, app.Scales.Open(5200, "1.89.1,1.8,3", tty, 57600, 8, 0, 1, 1000, 1));
+            Assert.Equal(1, app.Job(send, 1000, new Parameter_and_menu { nNo = 1753, obValue = 62, blRebootScale = true }).CommState);
+            Assert.True(WaitFor(() => scale.Logged("reboot requested")));
         }
     }
 

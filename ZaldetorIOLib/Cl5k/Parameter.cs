@@ -747,14 +747,13 @@ namespace Cl5k
                 {
                     iSendDataCountOfBuffer = ((ScaleDevice)(Ethernet.Client)scaleConnect).BackupSendData.arrData.Count;
                     iMultiSendCount = ((ScaleDevice)(Ethernet.Client)scaleConnect).CountOnMultiSend;
-                    // blRebootScale is read only for kind 1. On a serial port isLastParam stays
-                    // false, so state 11 is never set.
                     isLastParam = ((Parameter_and_menu)((ScaleDevice)(Ethernet.Client)scaleConnect).BackupSendData.arrData[0]).blRebootScale;
                 }
                 else if (scaleConnect.GetKind() == 2)
                 {
                     iSendDataCountOfBuffer = ((ScaleDevice)(Serial.Port)scaleConnect).BackupSendData.arrData.Count;
                     iMultiSendCount = ((ScaleDevice)(Serial.Port)scaleConnect).CountOnMultiSend;
+                    isLastParam = ((Parameter_and_menu)((ScaleDevice)(Serial.Port)scaleConnect).BackupSendData.arrData[0]).blRebootScale;
                 }
 
                 // In a multi-part transfer, a refusal or mismatch on one part is ignored so the
