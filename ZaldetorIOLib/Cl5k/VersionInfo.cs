@@ -616,6 +616,7 @@ namespace Cl5k
                     {
                         case 0:
                             nValue = 0;
+                            nSign = 1;
                             switch ((char)ch)
                             {
                                 case '^': nState = 100; break;

@@ -252,6 +252,7 @@ namespace Cl5kJr
                         case 0: // skip
 
                             value = 0;
+                            sign = 1;
 
                             switch ((char)c)
                             {
@@ -337,9 +338,8 @@ namespace Cl5kJr
                         case 51:    // w=600
                         case 101:   // id=>2
 
-                            // Digits are collected as decimal, so every non-digit character is
-                            // also folded in as c - '0'. The '-' step still adds its own code
-                            // difference.
+                            // Digits are collected as decimal, so every non-digit character but
+                            // '-', which only sets this field's sign, is also folded in as c - '0'.
                             if (c == '.')
                             {
                                 value *= sign;
@@ -380,8 +380,11 @@ namespace Cl5kJr
                             {
                                 sign = -1;
                             }
-                            value *= 10;
-                            value += (c - '0');
+                            else
+                            {
+                                value *= 10;
+                                value += (c - '0');
+                            }
                             break;
 
                         case 61:	// main=202
