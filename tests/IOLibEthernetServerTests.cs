@@ -135,6 +135,17 @@ namespace Tests
         }
 
         [Fact]
+        public void StoppingWhileScalesHangUpStopsCleanly()
+        {
+            int port = FreePort();
+            var server = StartServer(port);
+            var scales = Enumerable.Range(0, 20).Select(i => Connect(port)).ToList();
+            Assert.True(WaitFor(() => states.Count(s => s == 10) == 20));
+            scales.ForEach(scale => scale.Close());
+            Assert.Equal(ERROR_CODE.SUCCESS, server.StopListen());
+        }
+
+        [Fact]
         public void StoppingWithAClientConnectedClosesThatClient()
         {
             int port = FreePort();

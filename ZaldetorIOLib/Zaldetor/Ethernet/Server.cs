@@ -168,12 +168,13 @@ namespace Zaldetor.Ethernet
 				}
 				else
 				{
-					handler.Shutdown(SocketShutdown.Both);
-					handler.Close();
+					// Closed and removed in one step: StopListen closes what the map still holds.
 					lock(m_mapClients)
 					{
 						if(m_mapClients.ContainsKey(strKey))
 						{
+							handler.Shutdown(SocketShutdown.Both);
+							handler.Close();
 							m_mapClients.Remove(strKey);
 						}
 					}
@@ -197,12 +198,12 @@ namespace Zaldetor.Ethernet
 			}
 			catch
 			{
-				handler.Shutdown(SocketShutdown.Both);
-				handler.Close();
 				lock(m_mapClients)
 				{
 					if(m_mapClients.ContainsKey(strKey))
 					{
+						handler.Shutdown(SocketShutdown.Both);
+						handler.Close();
 						m_mapClients.Remove(strKey);
 					}
 				}
@@ -243,12 +244,12 @@ namespace Zaldetor.Ethernet
 			}
 			catch
 			{
-				handler.Shutdown(SocketShutdown.Both);
-				handler.Close();
 				lock(m_mapClients)
 				{
 					if(m_mapClients.ContainsKey(strKey))
 					{
+						handler.Shutdown(SocketShutdown.Both);
+						handler.Close();
 						m_mapClients.Remove(strKey);
 					}
 				}
